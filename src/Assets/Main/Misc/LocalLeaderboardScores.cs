@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class LocalLeaderboardScores : MonoBehaviour
+{
+	void Start()
+	{	
+	}
+    
+    void Update()
+    {
+    }
+}

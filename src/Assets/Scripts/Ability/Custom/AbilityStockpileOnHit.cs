@@ -1,0 +1,104 @@
+using UnityEngine;
+using System.Xml.Serialization;
+using DataStructure;
+
+public class AbilityStockpileOnHit : AbilityBase
+{
+    AttributeModifier.TemporaryModifier mMod;
+    int mCurrentRepeat;
+
+    int mBuffType = -1;
+    Formula mBuff = new Formula();
+    Formula mRepeat = new Formula();
+    float mEndTime;
+
+    public AbilityStockpileOnHit()
+    {
+
+    }
+
+    protected override void Init()
+    {
+        mMod = player.modifier.AddTemporaryModifier((AugmentType)mBuffType, 0, -1);
+
+        Events.Subscribe<Player, ShellDamage>(EventEnum.Hit,
+            OnHit);
+
+        Events.Subscribe<Player>(EventEnum.MissShot,
+            OnMissShot);
+    }
+
+    protected override void Clear()
+    {
+        base.Clear();
+    }
+
+    void OnHit(Player dealer, ShellDamage damage)
+    {
+        if (dealer == player)
+        {
+            if (damage.mSource == ShellDamage.Source.Dealt)
+            {
+                ++mCurrentRepeat;
+                mCurrentRepeat = Mathf.Min((int)mRepeat.Evaluate(player, this), mCurrentRepeat);
+
+                float finalBuff = mBuff.Evaluate(player, this) * mCurrentRepeat;
+                mMod.mValue = finalBuff;
+
+                if (mBuffType == 0)
+                {
+                    mEndTime = player.ApplyAilment(AilmentType.DamageUp, 99999, Player.AilmentApplyMethod.Compare);
+                }
+            }
+        }
+    }
+
+    void OnMissShot(Player dealer)
+    {
+        if (dealer == player)
+        {
+            mCurrentRepeat = 0;
+            mMod.mValue = 0;
+
+            if (mBuffType == 0)
+            {
+                player.RemoveAilment(AilmentType.DamageUp, mEndTime);
+                mEndTime = -1;
+            }
+        }
+    }
+
+    protected override string DescStringReplaceVariable(string desc, AbilityUpgrade upgrade)
+    {
+        desc = desc.Replace("[buff]", FormulaToStringPercentage(mBuff, upgrade));
+        desc = desc.Replace("[repeat]", FormulaToString(mRepeat, upgrade, "N0"));
+
+        return desc;
+    }
+
+    protected override void SerializeLine(string key, string[] fields)
+    {
+        base.SerializeLine(key, fields);
+
+        switch (key)
+        {
+            case "buff_type":
+                {
+                    mBuffType = int.Parse(fields[0]);
+                    break;
+                }
+
+            case "buff":
+                {
+                    mBuff.Read(fields[0]);
+                    break;
+                }
+
+            case "repeat":
+                {
+                    mRepeat.Read(fields[0]);
+                    break;
+                }
+        }
+    }
+};

@@ -1,0 +1,56 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.IO;
+
+public class StaffUpgradeTable : Table
+{
+	public class Data
+	{
+		public short mLevel;
+		public short mRating;
+		public long mUpgradeExperience;
+		public long mMaterialExperience;
+	}
+	
+	protected override string assetname { get { return "StaffUpgrade"; } }
+	
+	public override void Load(string text)
+	{
+		mDataList.Clear();
+		StringReader reader = new StringReader(text);
+		string line = null;
+		string[] tokens = null;
+		
+		while (true)
+		{
+			line = reader.ReadLine();
+			if (line == null) break;
+			
+			// parse words
+			tokens = line.Split(Separator, System.StringSplitOptions.RemoveEmptyEntries);
+			if (tokens.Length < 2) continue;
+			
+			int index = 0;
+			Data data = new Data();
+			data.mLevel = short.Parse(tokens[index++]);
+			data.mRating = short.Parse(tokens[index++]);
+			data.mUpgradeExperience = long.Parse(tokens[index++]);
+			data.mMaterialExperience = long.Parse(tokens[index++]);
+			mDataList.Add(data);
+		}
+		
+		reader.Close();		
+	}
+	
+	private static List<Data> mDataList = new List<Data>();
+	public static Data GetCost(short level, short rating)
+	{
+		foreach (Data data in mDataList)
+		{
+			if (data.mLevel == level && data.mRating == rating)
+				return data;
+		}
+		
+		return null;
+	}	
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class NewEventPanel : UISystem
+{
+    public static void Show()
+    {
+    }
+
+    private void OnDestroy()
+    {
+    }
+
+    protected override void TransitionIn()
+    {
+        UIHider.Hide(UIHider.Layer.BottomBar, true);
+        Bokeh.SetIn();
+        UIHider.Show(transform, false);
+    }
+
+    protected override void TransitionOut()
+    {
+        UIHider.Hide(transform);
+        UIHider.Show(UIHider.Layer.BottomBar, true);
+        Bokeh.Lift();
+        Object.Destroy(gameObject);
+    }
+
+    public void OnGotoWPChestClick()
+    {
+        WPStorePanel.Show(true);
+        Remove();
+    }
+
+    public void OnGotoTankClick()
+    {
+        TankPanel.Show(3, -1, null);
+        Remove();
+    }
+
+    public void OnGotoRaffleClick()
+    {
+        StorePanel.Show(Merchandise.Slot, true);
+        Remove();
+    }
+
+    public void OnCloseButtonClicked()
+    {
+        Remove();
+    }
+}

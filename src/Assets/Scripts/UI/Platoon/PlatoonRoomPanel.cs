@@ -1,0 +1,6 @@
+using UnityEngine;
+using Calc = ProtoCalculateServer;
+
+public class PlatoonRoomPanel : MonoBehaviour
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class GearRandomAugument : MonoBehaviour 
+{
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

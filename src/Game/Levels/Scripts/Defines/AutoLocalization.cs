@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AutoLocalization : MonoBehaviour
+{
+	public AutoLocalization ()
+	{
+	}
+    void Start ()
+	{
+	}
+}

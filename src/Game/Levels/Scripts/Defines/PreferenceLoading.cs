@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PreferenceLoading : MonoBehaviour
+{
+	public PreferenceLoading ()
+	{
+	}
+    void Start ()
+	{
+	}
+}

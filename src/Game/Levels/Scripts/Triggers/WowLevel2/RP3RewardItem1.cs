@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class RP3RewardItem1 : MonoBehaviour
+{
+	public RP3RewardItem1 ()
+	{
+	}
+	
+	void Start ()
+	{
+		
+	}
+	
+	void Update ()
+	{
+		
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AbilityBlink : AbilityBase
+{
+    public AbilityBlink()
+    {
+    }
+
+    protected override void Init()
+    {
+    }
+}

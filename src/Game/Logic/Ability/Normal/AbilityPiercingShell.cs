@@ -1,0 +1,109 @@
+using System.IO;
+using UnityEngine;
+
+public class AbilityPiercingShell : AbilityShoot
+{
+    Formula mCharge = new Formula();
+    const float pull = 1500.0f;
+    const float spreadCoeff = 0.01134464f;
+    const float maxSpread = Mathf.PI / 4;
+
+    public AbilityPiercingShell()
+    {
+    }
+
+    protected override void Init()
+    {
+        float cd = player.modifier.ModifyAttribute(AugmentType.AbilityCooldown, mCharge.Evaluate(player, this));
+        mCooldown.Setup(cd, 0);
+        mCooldown.Reset();
+
+        ABM.Prepare("effects", "shell_piercing");
+    }
+
+    protected override void SetupUI(AbilityControl ui)
+    {
+        ui.SetCooldownSystem(mCooldown);
+        ui.SetCallback(OnTrigger);
+        ui.SetPassive(false);
+    }
+
+    public override void Tick(float timeslice)
+    {
+        switch (mCooldown.Tick(RealTime.deltaTime))
+        {
+            case CooldownStatus.OnActivate:
+                if (mUI)
+                {
+                    mUI.SetTriggered(true);
+                }
+                if (player.isLocalPlayer)
+                {
+                    AbilityDisplay.DisplayAbility(this);
+                    Dispatch(false, 0);
+                }
+                player.PlayerAbilityFireEffect(kind);
+                break;
+            case CooldownStatus.OnDeactivate:
+                if (mUI)
+                {
+                    mUI.SetTriggered(false);
+                }
+                break;
+        }
+    }
+
+    override protected void OnTrigger()
+    {
+        if (mCooldown.ready)
+        {
+            SendShootMessage(true);
+        }
+    }
+
+    protected override void TriggerOnServer(BinaryReader br)
+    {
+        mCooldown.SetTriggered();
+    }
+
+    override public Shell ApplySpecialShellMovement()
+    {
+        var go = new GameObject("_HomingShell", typeof(HomingShell));
+        var hs = go.GetComponent<HomingShell>();
+        hs.Setup(0, spreadCoeff, maxSpread, pull);
+        return hs;
+    }
+
+    public override void SetShell(Shell shell)
+    {
+        var go = ABM.Load<GameObject>("effects", "shell_piercing");
+        if (go)
+        {
+            shell.SetTrailTemplate(go);
+        }
+    }
+
+    override protected string DescStringReplaceVariable(string desc, AbilityUpgrade upgrade)
+    {
+        desc = desc.Replace("[damage]", FormulaToStringDamage(mDamage, upgrade));
+        return desc;
+    }
+
+    protected override void SerializeLine(string key, string[] fields)
+    {
+        base.SerializeLine(key, fields);
+        switch (key)
+        {
+            case "cooldown":
+                mCharge.Read(fields[0]);
+                break;
+            case "speed":
+                mSpeed.Read(fields[0]);
+                break;
+            case "damage":
+                mDamage.Read(fields[0]);
+                break;
+        }
+    }
+
+}

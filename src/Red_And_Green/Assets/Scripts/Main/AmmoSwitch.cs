@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AmmoSwitch : MonoBehaviour 
+{
+	void Start () 
+	{
+	}
+	
+	void Update () 
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SelectorOption : MonoBehaviour
+{
+    public UISprite background;
+    public UILabel labelLeft;
+    public UILabel labelRight;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TechGradeMark : MonoBehaviour
+{
+	public UILabel label;
+
+	public short grade;
+}

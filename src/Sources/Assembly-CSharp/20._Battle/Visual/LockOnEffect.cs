@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class LockOnEffect : MonoBehaviour
+{
+	private void Update()
+	{
+	}
+
+	private void StartLockOn()
+	{
+	}
+}

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using DataStructure;
+using UnityEngine;
+
+public class LocalPieceShop : MonoBehaviour
+{
+    private static long resetTime = 0;
+    private static long manualResetTime = 0;
+    private static short manualResetTimes = 0;
+    private static PieceShopSales mSales = new PieceShopSales();
+
+    void Start()
+    {
+        Servers.Forward.Subscribe(UserMessage.PieceShopRefresh, OnMsgPieceShopRefresh);
+    }
+    public static long ResetTime
+    {
+        get { return resetTime; }
+    }
+    public static long ManualResetTime
+    {
+        get { return manualResetTime; }
+    }
+
+    public static short ManualResetTimes
+    {
+        get
+        {
+            if (GameUtility.IsSameDay(Timer.sysTime, manualResetTime) == false)
+                manualResetTimes = 0;
+            return manualResetTimes;
+        }
+    }
+
+    public static PieceShopSales Sales
+    {
+        get { return mSales; }
+    }
+
+    public static long NextResetTime
+    {
+        get
+        {
+            DateTime date = DateTime.Now;
+            if (date.Hour < 12)
+                return (long)(new DateTime(date.Year, date.Month, date.Day, 12, 0, 0) - GameUtility.DateOrigin).TotalSeconds;
+            else
+                return (long)(new DateTime(date.Year, date.Month, date.Day, 0, 0, 0) - GameUtility.DateOrigin).TotalSeconds + 86400;
+        }
+    }
+
+    private void OnMsgPieceShopRefresh(BinaryReader br)
+    {
+        resetTime = br.ReadInt64();
+        manualResetTime = br.ReadInt64();
+        manualResetTimes = br.ReadInt16();
+        mSales.Read(br);
+        bool isPaid = br.ReadBoolean();
+        Events.Invoke(EventEnum.PieceShopUpdate, isPaid);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Camera))]
+public class DepthTextureEnabled : MonoBehaviour {
+	void Awake () {
+	}
+}
