@@ -63,7 +63,7 @@ public class AbilityFullScreenEffectWithHUD : MonoBehaviour
         mCountdown = null;
         Destroy(gameObject);
     }
-    public static AbilityFullScreenEffectWithHUD Create(string effectName, bool withCountdown, CooldownSystem cooldownSys)
+    public static AbilityFullScreenEffectWithHUD Create(string effectName, bool withCountdown, CooldownSystem cooldownSys = null)
     {
         GameObject go = new GameObject("_AbilityFullscreenEffect", typeof(AbilityFullScreenEffectWithHUD));
         AbilityFullScreenEffectWithHUD af = go.GetComponent<AbilityFullScreenEffectWithHUD>();

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Events = Networked.Events;
+//using Events = Networked.Events;
 
 
 public class Crosshair : MonoBehaviour 

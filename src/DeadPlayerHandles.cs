@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Events = Networked.Events;
+//using Events = Networked.Events;
 
 
 public class DeadPlayerHandles : MonoBehaviour 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Events = Networked.Events;
+//using Events = Networked.Events;
 
 
 public class Endgame : MonoBehaviour 

@@ -1,4 +1,4 @@
-using Events = Networked.Events;
+//using Events = Networked.Events;
 using UnityEngine;
 
 

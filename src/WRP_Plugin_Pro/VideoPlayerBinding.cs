@@ -339,4 +339,5 @@ internal enum AbilityEnum {
 	VenomStrike = 4048,
 	VenomTrail = 4049,
 	Last = 4050,
+	BarrelBoost = -1,
 }

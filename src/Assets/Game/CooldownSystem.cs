@@ -99,7 +99,7 @@ public class CooldownSystem
     }
 
 
-    public void Setup(float chargeDuration, float unleashDuration)
+    public void Setup(float chargeDuration, float unleashDuration = 0f)
     {
         mChargeDuration = chargeDuration;
         mUnleashDuration = unleashDuration;

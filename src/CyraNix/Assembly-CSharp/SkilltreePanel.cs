@@ -526,19 +526,19 @@ public class SkilltreePanel : UISystem
     /* TRANSITION */
     override protected void TransitionIn()
     {
-        UIHider.Hide(UIHider.Layer.BottomBar, resume: true);
+        UIHider.Hide(UIHider.Layer.BottomBar, true);
         Bokeh.SetIn();
 
-        UIHider.HideImmediately(titleBarRoot, resume: false);
-        UIHider.HideImmediately(researchingRoot, resume: false);
-        UIHider.HideImmediately(listRoot, resume: false);
-        UIHider.HideImmediately(detailsRoot, resume: false);
-        UIHider.HideImmediately(maskRoot, resume: false);
+        UIHider.HideImmediately(titleBarRoot, false);
+        UIHider.HideImmediately(researchingRoot, false);
+        UIHider.HideImmediately(listRoot, false);
+        UIHider.HideImmediately(detailsRoot, false);
+        UIHider.HideImmediately(maskRoot, false);
 
-        UIHider.Show(titleBarRoot, resume: false);
-        UIHider.Show(researchingRoot, resume: false);
-        UIHider.Show(listRoot, resume: false);
-        UIHider.Show(maskRoot, resume: false);
+        UIHider.Show(titleBarRoot, false);
+        UIHider.Show(researchingRoot, false);
+        UIHider.Show(listRoot, false);
+        UIHider.Show(maskRoot, false);
 
         upgradeDetail.Hide();
     }
@@ -551,7 +551,7 @@ public class SkilltreePanel : UISystem
         UIHider.Hide(detailsRoot);
         UIHider.Hide(maskRoot);
 
-        UIHider.Show(UIHider.Layer.BottomBar, resume: true);
+        UIHider.Show(UIHider.Layer.BottomBar, true);
         Bokeh.Lift();
 
         Destroy(gameObject, 0.3f);

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace DataStructure
 {
     // Damage caused by shell.
-    public class ShellDamage
+    public partial class ShellDamage
     {
         // Who cause the damage.
         public short mDealerId;

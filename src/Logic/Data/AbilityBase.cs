@@ -189,7 +189,7 @@ public abstract class AbilityBase : MonoBehaviour
 	{
 	}
 
-	protected void SendShootMessage(bool hasLockon)
+	protected void SendShootMessage(bool hasLockon = false)
 	{
 		NetPacket netPacket = NetPacket.Create(UserMessage.AbilityTrigger, false);
 		netPacket.Push(kind);
@@ -267,7 +267,7 @@ public abstract class AbilityBase : MonoBehaviour
 		return DescStringReplaceVariable(Localization2.Get($"ability_desc_{kind}_{mVariant}"), upgrade);
 	}
 
-	public string GetDescLite(AbilityUpgrade upgrade)
+	public string GetDescLite(AbilityUpgrade upgrade = null)
 	{
 		if (mVariant == 0)
 		{

@@ -1,4 +1,4 @@
-public class BuffModule
+public partial class BuffModule
 {
 	private bool mIsValidBuff;
 

@@ -14,7 +14,7 @@ public class ScrollItemHelper<T> where T : ScrollItem {
 		mTargetScrollView = scrollView;
 	}
 
-	public void Update(List<ScrollItemProxy<T>> items, Vector2 itemSize, int row, int col, bool reset, bool locate, bool dirty = false) {
+	public void Update(List<ScrollItemProxy<T>> items, Vector2 itemSize, int row, int col, bool reset = false, bool locate = false, bool dirty = false) {
 		mTargets = items;
 		mItemSize = itemSize;
 		mCol = col;

@@ -67,7 +67,7 @@ public class TextFlyInEffect : MonoBehaviour
         Coroutines.Append(mInstance.gameObject, mInstance.DelayedPlay(mInstance.main, text, col, finalPos, delay), "DelayedPlayMain", 1);
     }
 
-    public static void AddComplementary(string text, Color col, float delay, float finalPos = -75)
+    public static void AddComplementary(string text, Color col, float delay = 0, float finalPos = -75)
     {
         if(mInstance != null)
         {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Event = Events.EventEnum;
+using Event = EventEnum;
 
 public class StorePanel : UISystem
 {

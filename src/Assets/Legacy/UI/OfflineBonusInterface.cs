@@ -50,7 +50,7 @@ public class OnlineRewardInterface : MonoBehaviour
                 text = Localization2.GetBold("rewards_online_limit");
             }
 
-            Notification.Show(text, 1.0f);
+            Notification.Show(text, 1);
         }
     }
 

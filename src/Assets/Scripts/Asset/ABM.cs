@@ -40,7 +40,7 @@ public class ABM : MonoBehaviour {
 
     // private data
 
-    private static readonly string mServer = "http://203.0.113.10/AssetBundles/";
+    private static string mServer = "http://203.0.113.10/AssetBundles/";
 
     private static string mExternalDir = "";
     private static string mInternalDir = "";

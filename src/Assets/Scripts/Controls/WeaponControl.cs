@@ -1,7 +1,7 @@
 using UnityEngine;
 
 
-using Table;
+using static Table;
 
 public class WeaponControl : MonoBehaviour
 {

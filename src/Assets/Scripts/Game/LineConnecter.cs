@@ -307,7 +307,7 @@ public class LineConnecter : MonoBehaviour
 		mRotateTexcoords = rotate;
 	}
 
-	public static LineConnecter Create(Transform root, Transform from, float width, Material[] materials)
+	public static LineConnecter Create(Transform root, Transform from, float width, params Material[] materials)
 	{
 		GameObject go = new GameObject("_LineConnecter", typeof(LineConnecter), typeof(MeshFilter), typeof(MeshRenderer));
 		go.layer = LayerMask.NameToLayer("WorldOverlay");

@@ -256,6 +256,6 @@ public class LocalGuide : MonoBehaviour
 
     public bool Complete()
     {
-        return LocalAccount.Data.mTutorialStage >= 1000;
+        return (short)LocalAccount.Data.mTutorialStage >= 1000;
     }
 }

@@ -53,6 +53,7 @@ public abstract class Table
 		mList.Add(new WPStoreTable());
 		mList.Add(new WPStoreExchangeTable());
 		mList.Add(new TankHandbookTable());
+		mList.Add(new ChestTable());
 	}
 	
 	public static void LoadAll()

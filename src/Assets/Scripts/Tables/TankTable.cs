@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 
-public class TankTable : Table
+public partial class TankTable : Table
 {
 	public class Data
 	{

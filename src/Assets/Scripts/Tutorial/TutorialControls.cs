@@ -133,7 +133,7 @@ public class TutorialControls : MonoBehaviour {
 		Player player = Player.controlled;
 		InterpolateTransform interpolater = player.GetComponent<InterpolateTransform>();
 		
-		interpolater.Set(player, startPosition, startRotation);
+		interpolater.Set(player, startPosition, startRotation, 0, 0);
 		Events.Invoke(EventEnum.Snap, player);
 
 		GameObject tipWindowGO = (GameObject)Instantiate(tipWindowTemplate);

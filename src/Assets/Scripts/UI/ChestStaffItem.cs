@@ -120,7 +120,7 @@ public class ChestStaffItem : MonoBehaviour {
                     randAugTitle[i].gameObject.SetActive(true);
                     randAugData[i].gameObject.SetActive(true);
                     var tip = string.Format(Localization2.Get("tank_random_property_1"), Defines.StaffRandomAugmentUnlockLevel[i]);
-                    randAugTitle[i].text = GameUtility.AugmentTypeToString((DataStructure.AugmentType)staff.mAugmentType[i]) + tip;
+                    randAugTitle[i].text = GameUtility.AugmentTypeToString((AugmentType)staff.mAugmentType[i]) + tip;
                     var sardata = StaffRandomAugmentTable.Get(staff.mAugmentType[i]);
                     randAugData[i].text = string.Format("{0:P}", Mathf.Abs(sardata.mData[staff.mAugmentLevel[i]]));
                 }

@@ -8,7 +8,7 @@ public static class NGUITweenerExtension
         return TweenInt.Begin(go, getter, setter, target, duration);
     }
 
-    public static TweenFloat Begin(GameObject go, Func<float> getter, Action<float> setter, float target, float duration)
+    public static TweenFloat Begin(this GameObject go, Func<float> getter, Action<float> setter, float target, float duration)
     {
         return TweenFloat.Begin(go, getter, setter, target, duration);
     }
@@ -23,7 +23,7 @@ public static class NGUITweenerExtension
         return TweenVector2.Begin(go, getter, setter, target, duration);
     }
 
-    public static TweenVector3 Begin(GameObject go, Func<Vector3> getter, Action<Vector3> setter, Vector3 target, float duration)
+    public static TweenVector3 Begin(this GameObject go, Func<Vector3> getter, Action<Vector3> setter, Vector3 target, float duration)
     {
         return TweenVector3.Begin(go, getter, setter, target, duration);
     }

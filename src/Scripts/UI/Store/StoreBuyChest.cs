@@ -30,7 +30,7 @@ public class StoreBuyChest : MonoBehaviour
 
     public void OnButtonGoToClicked()
     {
-        Events.Invoke(Events.EventEnum.CloseStore);
+        Events.Invoke(EventEnum.CloseStore);
         DestroyImmediate(gameObject);
         ChestDisplay.Show();
     }

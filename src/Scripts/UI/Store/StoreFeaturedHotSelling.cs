@@ -1,5 +1,5 @@
 using UnityEngine;
-using Event = Events.EventEnum;
+using Event = EventEnum;
 using System.Collections.Generic;
 
 public class StoreFeaturedHotSelling : MonoBehaviour

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
-using Event = Events.EventEnum;
+using Event = EventEnum;
 
 public class StoreSlot : MonoBehaviour
 {

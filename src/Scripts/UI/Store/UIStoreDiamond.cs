@@ -1,5 +1,5 @@
 using UnityEngine;
-using Event = Events.EventEnum;
+using Event = EventEnum;
 public class StoreDiamondItem : MonoBehaviour
 {
 	public UILabel pPrice;

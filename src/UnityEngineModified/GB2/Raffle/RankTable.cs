@@ -60,7 +60,7 @@ public class RankTable : Table
 		return mDataList;
 	}
 
-	public static short GetRank( int victories, short current)
+	public static short GetRank( int victories, short current = 0)
 	{
 		short idx = current;
 		for( ; true; )

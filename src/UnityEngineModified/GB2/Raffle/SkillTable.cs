@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-public class SkillTable : Table
+public partial class SkillTable : Table
 {
 	public enum SkillTrigger{
 		PerBout,
@@ -28,7 +28,7 @@ public class SkillTable : Table
 		public string			mImageId;
 		public short			mAbility;
 		public short			mAbilityVariant;
-		public SkillTrigger		mTrigger;
+		public global::SkillTrigger		mTrigger;
 		public float			mTriggerCap;
 		public float			mTriggerCapDiff;
 		public Augmentation[]	mAugmentations = new Augmentation[ 2];
@@ -80,7 +80,7 @@ public class SkillTable : Table
 					data.mAbilityVariant	= Int16.Parse( fa[ 1]);
 				}
 
-				data.mTrigger		= (SkillTrigger)Int16.Parse( words[ index++]);
+				data.mTrigger		= (global::SkillTrigger)Int16.Parse( words[ index++]);
 				data.mTriggerCap	= Single.Parse( words[ index++]);
 				data.mTriggerCapDiff= Single.Parse( words[ index++]);
 				

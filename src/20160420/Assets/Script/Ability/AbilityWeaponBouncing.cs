@@ -24,7 +24,7 @@ public class AbilityWeaponBouncing : AbilityWeapon
 		for (int i = 0; i < (int)count; i++)
 		{
 			short playerId = br.ReadInt16();
-			Player player = Player.Get((int)playerId);
+			Player player = Player.Get(playerId);
 			if (player)
 			{
 				list.Add(player.tank.turret);

@@ -33,7 +33,7 @@ public class PlayerMark : MonoBehaviour {
                 icon.color = Color.white;
             }
         }
-        Loadout loadout = mPlayer.currentLoadout;
+        var loadout = mPlayer.currentLoadout;
         short vehicleKind = loadout.mVehicleKind;
         if (vehicleKind != mVehicleKind) {
             mVehicleKind = vehicleKind;

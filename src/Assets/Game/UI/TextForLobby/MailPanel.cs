@@ -101,14 +101,14 @@ public class MailPanel : UISystem
 			Notification.Show(err, 2);
 			return;
 		}
-		ServerUtils.MailFetch(all: false, MailItem.ActiveItem.Data.mID);
+		ServerUtils.MailFetch(false, MailItem.ActiveItem.Data.mID);
 	}
 
 	public void OnFetchAllClick()
 	{
 		if (mMailList.Count > 0)
 		{
-			ServerUtils.MailFetch(all: true, 0L);
+			ServerUtils.MailFetch(true, 0L);
 		}
 	}
 
@@ -336,7 +336,7 @@ public class MailPanel : UISystem
 	{
 		bool flag = true;
 		err = string.Empty;
-		if (reward.mType == DataStructure.ePropType.Tank)
+		if (reward.mType == RewardType.Tank)
 		{
 			TankTable.Data data = TankTable.Get(reward.mShortParam);
 			flag = null != data;
@@ -352,7 +352,7 @@ public class MailPanel : UISystem
 	{
 		UIHider.Hide(UIHider.Layer.BottomBar, true);
 		Bokeh.SetIn();
-		UIHider.HideImmediately(UIHider.Layer.SecondaryContent1, instant: false);
+		UIHider.HideImmediately(UIHider.Layer.SecondaryContent1, false);
 		UIHider.Show(UIHider.Layer.SecondaryContent1, false);
 	}
 

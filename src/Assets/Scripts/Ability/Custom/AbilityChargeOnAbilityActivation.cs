@@ -34,7 +34,7 @@ public class AbilityChargeOnAbilityActivation : AbilityBase
     {
         if (dealer == player)
         {
-            if (kind == (short)AbilityEnum.Type.BarrelBoost)
+            if (kind == (short)AbilityEnum.BarrelBoost)
                 return;
 
             var ability = dealer.GetAbility(kind);

@@ -7,6 +7,7 @@ public enum AccountCheckResult
 public enum ErrorCode
 {
 	Succeeded = 0x0,
+	Success = Succeeded,
 	UndefinedError = 0x1,
 	NoCharacter = 0x2,
 	CreateAccountExistedAccount = 0x3,
@@ -51,6 +52,7 @@ public enum Currency
 	Ticket = 0x2,
 	Count = 0x3,
 	None = 0x4,
+	Length = Count,
 }
 
 public enum ContactFlag
@@ -70,6 +72,7 @@ public enum ChatType
 	Company = 3,
 	Platoon = 4,
 	System = 5,
+	Client = System,
 }
 
 public enum FilterOrder
@@ -91,6 +94,8 @@ public enum GameMode
 	Count = 4,
 	TutorialControls = 100,
 	TutorialRehearsal = 101,
+	DeathMatch = Deathmatch,
+	Standard = Deathmatch,
 }
 
 public enum GameMeta
@@ -135,6 +140,16 @@ public enum AugmentType
 	MeleeDamage = 29,
 	RangedDamage = 30,
 	Count = 31,
+	NumOfAugmentType = Count,
+	MaxHP = Hitpoint,
+	Reload = ReloadTime,
+	Speed = SpeedLimit,
+	AngularSpeed = TraversalSpeed,
+	ViewedImpactRate = ViewRange,
+	FireSpreadRate = MaxSpread,
+	Shield = Armor,
+	MaxPenetrationDistance = MaxDamage,
+	MinPenetrationDistance = MinDamage,
 }
 
 public enum AilmentType
@@ -213,6 +228,8 @@ public enum DamageSource
 	Weapon = 0,
 	Ability = 1,
 	Secondary = 2,
+	Shell = Weapon,
+	Normal = Weapon,
 }
 
 public enum FreecaType

@@ -437,7 +437,7 @@ public class LocalAccount : MonoBehaviour
 
         bool hasReceive = mAccount.mLevel >= nextRewardLv
             && nextRewardLv > LocalQQHall.Instance.QQHallRewardInfo.mRedeemedLastLevel;
-        bool hasReceiveDaily = GameUtility.IsToday(LocalQQHall.Instance.QQHallRewardInfo.mRedeemedLastDaily) == true;
+        bool hasReceiveDaily = GameUtility.IsToday(LocalQQHall.Instance.QQHallRewardInfo.mRedeemedLastDaily) != 0;
 
         bool hasNoReceiveNew = !mAccount.mQQHallReward.mRedeemedNew;
 
@@ -459,9 +459,9 @@ public class LocalAccount : MonoBehaviour
 
         bool hasReceive = (mAccount.mLevel >= nextRewardLv
             && nextRewardLv > blueInfo.mRedeemedLastLevel);
-        bool hasReceiveDaily = GameUtility.IsToday(blueInfo.mRedeemedLastDaily) == true;
-        bool hasReceiveSuperDaily = LocalQQHall.Instance.BlueVIPInfo.isBlueSuperVip && GameUtility.IsToday(blueInfo.mRedeemedLastDailySuper) == true;
-        bool hasReceiveYearDaily = LocalQQHall.Instance.BlueVIPInfo.isBlueYearVip && GameUtility.IsToday(blueInfo.mRedeemedLastDailyYear) == true;
+        bool hasReceiveDaily = GameUtility.IsToday(blueInfo.mRedeemedLastDaily) != 0;
+        bool hasReceiveSuperDaily = LocalQQHall.Instance.BlueVIPInfo.isBlueSuperVip && GameUtility.IsToday(blueInfo.mRedeemedLastDailySuper) != 0;
+        bool hasReceiveYearDaily = LocalQQHall.Instance.BlueVIPInfo.isBlueYearVip && GameUtility.IsToday(blueInfo.mRedeemedLastDailyYear) != 0;
 
         bool hasNoReceiveNew = !mAccount.mBlueVipReward.mRedeemedNew;
 

@@ -954,7 +954,7 @@ public class Player : MonoBehaviour {
 		
 		// Effect & Event
 		if (!isTeamMate) {
-			if (damage.mSource == DataStructure.DamageSource.Weapon && damage.mHitPart == DataStructure.Collider.Marker) {
+			if (damage.mSource == DamageSource.Weapon && damage.mHitPart == VehiclePart.Armor) {
 				AbilityWeapon landmine = dealer.GetWeaponAbility();
 				if (landmine == null || !landmine.noHitBlast) {
 					GameObject effect = Effects.Play("damage_reduced", damage.mPosition, Quaternion.FromToRotation(Vector3.forward, -damage.mDirection), 1.0f);

@@ -133,7 +133,7 @@ public class TankShowcasing : MonoBehaviour
     }
 
     // 외부에서 호출하는 형태
-    public void RefreshByKind(System.Int16 tankKind, System.Int16 exteriorKind, bool resetYaw = false)
+    public void RefreshByKind(System.Int16 tankKind, System.Int16 exteriorKind = 0, bool resetYaw = false)
     {
         AppearanceTable.Data data = AppearanceTable.GetByTankKind(tankKind, exteriorKind);
         

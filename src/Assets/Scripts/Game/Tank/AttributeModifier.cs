@@ -102,7 +102,7 @@ public class AttributeModifier : MonoBehaviour
 		}
 	}
 
-	public TemporaryModifier AddTemporaryModifier(AugmentType type, float value, float timer)
+	public TemporaryModifier AddTemporaryModifier(AugmentType type, float value = 0, float timer = -1)
 	{
 		TemporaryModifier mod = new TemporaryModifier();
 		mod.mActive = true;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Net.Sockets;
 using System.Text;
 
-public class NetUtility
+public static class NetUtility
 {
     public static void SetKeepAlive(Socket socket, ulong time, ulong interval)
     {
@@ -43,7 +43,7 @@ public class NetUtility
         return Encoding.Unicode.GetString(br.ReadBytes(Length));
     }
 
-    public static string ReadString(BinaryReader br, Encoding encoding)
+    public static string ReadString(this BinaryReader br, Encoding encoding)
     {
         UInt16 Length = br.ReadUInt16();
         return encoding.GetString(br.ReadBytes(Length));

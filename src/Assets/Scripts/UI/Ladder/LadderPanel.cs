@@ -309,16 +309,16 @@ public class LadderPanel : UISystem
 		if (LocalLadder.Data.mDailyBonus) {
 			dailyBonusRedeemed.gameObject.SetActive (true);
 			dailyBonusProgress.text = string.Format (Localization2.GetBold("ladder_chest_progress"), 3, 3);
-			ABM.Bind<Texture> ("ui/textures", "ladder_daily_chest_bg_0", dailyBonusRoot);
+			ABM.Bind ("ui/textures", "ladder_daily_chest_bg_0", dailyBonusRoot);
 		} else {
 			dailyBonusRedeemed.gameObject.SetActive (false);
 
 			if (LocalLadder.Data.mDailyVictories >= 3) {
 				dailyBonusProgress.text = Localization2.GetBold("ladder_chest_fetchable");
-				ABM.Bind<Texture> ("ui/textures", "ladder_daily_chest_bg_1", dailyBonusRoot);
+				ABM.Bind ("ui/textures", "ladder_daily_chest_bg_1", dailyBonusRoot);
 			} else {
 				dailyBonusProgress.text = string.Format (Localization2.GetBold("ladder_chest_progress"), LocalLadder.Data.mDailyVictories, 3);
-				ABM.Bind<Texture> ("ui/textures", "ladder_daily_chest_bg_0", dailyBonusRoot);
+				ABM.Bind ("ui/textures", "ladder_daily_chest_bg_0", dailyBonusRoot);
 			}
 		}
 	}
@@ -379,9 +379,9 @@ public class LadderPanel : UISystem
 		}
 
 		if( redeemable )
-			ABM.Bind<Texture> ("ui/textures", "ladder_daily_chest_bg_1", rankBonusRoot);
+			ABM.Bind ("ui/textures", "ladder_daily_chest_bg_1", rankBonusRoot);
 		else
-			ABM.Bind<Texture> ("ui/textures", "ladder_daily_chest_bg_0", rankBonusRoot);
+			ABM.Bind ("ui/textures", "ladder_daily_chest_bg_0", rankBonusRoot);
 
 		rankBonusRedeemable.gameObject.SetActive (redeemable);
 		rankBonusRedeemed.gameObject.SetActive (redeemed);

@@ -194,7 +194,7 @@ public class LobbyFlow : MonoBehaviour
 
     public void OnButtonStore()
     {
-        StorePanel.Show(Instance.Merchandise.Featured, true);
+        StorePanel.Show(Merchandise.Featured, true);
     }
 
     public void OnButtonFirstCharge()
@@ -204,7 +204,7 @@ public class LobbyFlow : MonoBehaviour
 
     public void OnButtonStoreSlot()
     {
-        StorePanel.Show(Instance.Merchandise.Slot, true);
+        StorePanel.Show(Merchandise.Slot, true);
     }
 
     public void OnButtonAchievement()
@@ -296,7 +296,7 @@ public class LobbyFlow : MonoBehaviour
 
     public void OnButtonWPStore()
     {
-        WPStorePanel.Show(silver: true);
+        WPStorePanel.Show(true);
     }
 
     public static void QueueEvent(Delegates.Void del, LobbyStartupEvent priority)

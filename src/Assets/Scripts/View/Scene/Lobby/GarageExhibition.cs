@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Table;
+using static Table;
 using UnityEngine;
 
 public class GarageExhibition : MonoBehaviour

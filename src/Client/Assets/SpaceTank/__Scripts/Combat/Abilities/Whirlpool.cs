@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MathU;
+using static MathU;
 
 public class Whirlpool : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MathU;
+using static MathU;
 
 public class AimHighlight : MonoBehaviour 
 {

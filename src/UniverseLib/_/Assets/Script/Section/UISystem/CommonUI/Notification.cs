@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public class Notification : UISystem
+public partial class Notification : UISystem
 {
 	private static Notification mInstance;
 	
@@ -152,7 +152,7 @@ public class Notification : UISystem
 	
 	// 알림창에서 확인 버튼이 눌렀을 때 발생하는 이벤트를 등록합니다.
 	// 만약 확인 버튼이 눌리지 않아도 팝업이 삭제된다면 SetCallbackClose를 호출해 등록합니다.
-	public static void SetCallbackOK(Delegates.Callback1 callback, object data)
+	public static void SetCallbackOK(Delegates.Callback1 callback, object data = null)
 	{
 		if (mInstance)
 		{
@@ -162,7 +162,7 @@ public class Notification : UISystem
 	}
 	
 	// 알림창이 닫혔을 때 발생하는 이벤트를 등록합니다.
-	public static void SetCallbackClose(Delegates.Callback1 callback, object data)
+	public static void SetCallbackClose(Delegates.Callback1 callback, object data = null)
 	{
 		if (mInstance)
 		{

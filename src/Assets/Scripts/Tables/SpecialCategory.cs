@@ -1,0 +1,4 @@
+public enum SpecialCategory : short
+{
+	NORME = 0,
+}

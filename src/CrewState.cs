@@ -1,0 +1,4 @@
+public enum CrewState
+{
+	NumOfCrewState = 2,
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class SingletonMonoBehavior<T> : MonoBehaviour where T : SingletonMonoBehavior<T>
+{
+}

@@ -1,0 +1,117 @@
+// Stand-in for the QuickSDK channel SDK (quicksdk): a local user signs in, payments answer unpaid, callbacks reach the listener next frame.
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace quicksdk
+{
+	public class UserInfo
+	{
+		public string uid;
+		public string userName;
+		public string token;
+	}
+
+	public class GameRoleInfo
+	{
+		public string gameRoleName, gameRoleID, roleCreateTime, gameRoleBalance, vipLevel, serverID, serverName, partyName, gameRoleLevel;
+	}
+
+	public class OrderInfo
+	{
+		public string goodsID, goodsName, goodsDesc, quantifier, cpOrderID, callbackUrl, extrasParams;
+		public double price, amount;
+		public int count;
+	}
+
+	public class PayResult
+	{
+		public string cpOrderID, orderID, extraParam;
+	}
+
+	// The game's listener; the SDK calls it as it would through UnitySendMessage.
+	public abstract class QuickSDKListener : MonoBehaviour
+	{
+		public abstract void onInitSuccess();
+		public abstract void onLoginSuccess(UserInfo userInfo);
+		public abstract void onSwitchAccountSuccess(UserInfo userInfo);
+		public abstract void onLogoutSuccess();
+		public abstract void onPaySuccess(PayResult payResult);
+		public abstract void onPayFailed(PayResult payResult);
+		public abstract void onExitSuccess();
+	}
+
+	public class QuickSDK
+	{
+		static readonly QuickSDK sInstance = new QuickSDK();
+
+		// Stand-in only: set by a test to have pay() succeed; no game code sets it.
+		public static bool paymentApproved;
+
+		QuickSDKListener mListener;
+		UserInfo mUser;
+
+		public GameRoleInfo roleInfo { get; private set; }
+
+		public static QuickSDK getInstance() { return sInstance; }
+
+		public void setListener(QuickSDKListener listener)
+		{
+			mListener = listener;
+			Post(l => l.onInitSuccess());
+		}
+
+		public int channelType() { return 0; }
+
+		public string channelVersion() { return typeof(QuickSDK).Assembly.GetName().Version.ToString(3); }
+
+		public string userId() { return mUser != null ? mUser.uid : string.Empty; }
+
+		public void login()
+		{
+			string user = Environment.UserName;
+			mUser = new UserInfo
+			{
+				uid = user + "@" + Environment.MachineName,
+				userName = user,
+				token = Guid.NewGuid().ToString("N"),
+			};
+			UserInfo u = mUser;
+			Post(l => l.onLoginSuccess(u));
+		}
+
+		public void updateRoleInfoWith(GameRoleInfo info, bool isCreate) { roleInfo = info; }
+
+		public void pay(OrderInfo order, GameRoleInfo role)
+		{
+			if (role != null) roleInfo = role;
+			PayResult r = new PayResult { cpOrderID = order.cpOrderID, extraParam = order.extrasParams, orderID = string.Empty };
+			if (paymentApproved && mUser != null)
+			{
+				r.orderID = Guid.NewGuid().ToString("N");
+				Post(l => l.onPaySuccess(r));
+			}
+			else
+			{
+				Post(l => l.onPayFailed(r));
+			}
+		}
+
+		public bool isChannelHasExitDialog() { return false; }
+
+		public void exit() { Post(l => l.onExitSuccess()); }
+
+		public void exitGame() { Application.Quit(); }
+
+		void Post(Action<QuickSDKListener> call)
+		{
+			if (mListener != null) mListener.StartCoroutine(Deliver(mListener, call));
+		}
+
+		static IEnumerator Deliver(QuickSDKListener listener, Action<QuickSDKListener> call)
+		{
+			yield return null;
+			if (listener != null) call(listener);
+		}
+	}
+}
