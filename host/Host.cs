@@ -50,6 +50,7 @@ public class Host
 	public GameServer.StandInServer Server;
 	public TextWriter Out = Console.Out;
 	public bool Quit;
+	public Action<GameServer.StandInServer> StartServer;   // edits the stand-in before it starts (tests)
 	readonly Action mOnQuit;
 
 	// Options: --state <file> --persistent <dir> --publisher <EPublisher> --commands <file> --server <ip:loginPort:httpPort> --assets <dir>
@@ -95,6 +96,7 @@ public class Host
 			Server = new GameServer.StandInServer(StatePath);
 			if (AssetFolder != null) Server.AssetFolder = Path.GetFullPath(AssetFolder);
 			Server.State.loginPort = Server.State.forwardPort = Server.State.httpPort = 0;
+			if (StartServer != null) StartServer(Server);
 			Server.Start();
 			LoginPort = Server.LoginPort;
 			HttpPort = Server.HttpPort;
