@@ -17,8 +17,8 @@ namespace DataStructure
 			mID = br.ReadInt64();
 			mSender = br.ReadInt32();
 			mTime = br.ReadInt64();
-			mName = System.Text.Encoding.Unicode.GetString(br.ReadBytes(130)) + "";
-			mDesc = System.Text.Encoding.Unicode.GetString(br.ReadBytes(514)) + "";
+			mName = System.Text.Encoding.Unicode.GetString(br.ReadBytes(130)).TrimEnd('\0') + "";
+			mDesc = System.Text.Encoding.Unicode.GetString(br.ReadBytes(514)).TrimEnd('\0') + "";
 			mCount = br.ReadInt16();
 			for (int i = 0; i < mItems.Length; ++i)
 			{

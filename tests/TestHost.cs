@@ -31,6 +31,7 @@ public sealed class TestHost : IDisposable
 	public void Start()
 	{
 		if (Host.Server != null) Host.Stop();
+		LocalServers.ServerData.Select(null);   // a new process selects anew (the last test's server is gone)
 		Host.StartServer = s => { if (mState != null) mState(s.State); };
 		Host.Start();
 	}

@@ -40,7 +40,7 @@ namespace GameServer
 			c.Send(UserMessage.SalesRewardLoad, w => { w.Write(s.salesPurchased.Count); foreach (int id in s.salesPurchased) w.Write(id); });
 			c.Send(UserMessage.CalendarLoad, null);
 			c.Send(UserMessage.RechargeInfoLoad, null);
-			c.Send(UserMessage.BattleHistoryLoad, w => w.Write((short)0));
+			c.Send(UserMessage.BattleHistoryLoad, w => WriteHistory(w, a.id, s.history));
 			SendPieceShop(c);
 		}
 

@@ -42,12 +42,12 @@ namespace GameServer
 			On(UserMessage.LadderLoad, (c, br) => SendLadder(c));
 			On(UserMessage.PieceShopRefresh, (c, br) => SendPieceShop(c));
 
-			RegisterLobby(); RegisterGarage(); RegisterCrew(); RegisterStore(); RegisterRewards(); RegisterSocial(); RegisterLadder(); RegisterBattle(); RegisterGuide();
+			RegisterLobby(); RegisterGarage(); RegisterCrew(); RegisterStore(); RegisterRewards(); RegisterSocial(); RegisterLadder(); RegisterBattle(); RegisterGuide(); RegisterBattlePlay(); RegisterAbilities();
 		}
 
 		// Each job's messages, in a file of its own.
 		partial void RegisterLobby(); partial void RegisterGarage(); partial void RegisterCrew(); partial void RegisterStore(); partial void RegisterRewards();
-		partial void RegisterSocial(); partial void RegisterLadder(); partial void RegisterBattle(); partial void RegisterGuide();
+		partial void RegisterSocial(); partial void RegisterLadder(); partial void RegisterBattle(); partial void RegisterGuide(); partial void RegisterAbilities(); partial void RegisterBattlePlay();
 
 		public void On(UserMessage m, Action<Connection, BinaryReader> h) { mHandlers[m] = h; }
 
@@ -138,9 +138,10 @@ namespace GameServer
 
 		void OnAccountLogin(Connection c, BinaryReader br)
 		{
-			br.ReadInt32();
+			int channel = br.ReadInt32();
 			string user = br.ReadU();
 			AccountState a;
+			if (channel != (int)EChannel.Unknown && !mAccounts.ContainsKey(user)) mAccounts[user] = State.account;   // a platform sign-in owns the data file's account
 			if (!mAccounts.TryGetValue(user, out a)) {
 				a = State.account.Copy();
 				a.id = mAccounts.Count == 0 ? State.account.id : mAccounts.Values.Max(x => x.id) + 1;
@@ -194,18 +195,17 @@ namespace GameServer
 			w.Write(a.tutorialStage);
 			w.Write(a.moneySpent); w.Write(a.gold); w.Write(a.diamond); w.Write(a.ticket); w.Write(a.wpTicket);
 			w.Write(a.level); w.Write(a.exp); w.Write(a.activity);
-			for (int i = 0; i < Defines.NumActivityReward; i++) w.Write(false);
+			for (int i = 0; i < Defines.NumActivityReward; i++) w.Write((a.activityRedeemed >> i & 1) != 0);
 			w.Write(At(a.weekCard)); w.Write(At(a.monthCard)); w.Write(a.premiumPoint); w.Write(At(a.premiumExpire));
 			for (int i = 0; i < Defines.NumCrewSetMembers + 1; i++) w.Write(i < a.battleCrews.Length ? a.battleCrews[i] : (short)-1);
-			for (int i = 0; i < Defines.NumChestTypes; i++) w.Write((short)0);
-			w.Write(0L); w.Write(0L);                                                  // free chest open, free recruit
-			for (int i = 0; i < Defines.RecruitType; i++) w.Write((short)0);
+			for (int i = 0; i < Defines.NumChestTypes; i++) w.Write(i < a.chestOpens.Length ? a.chestOpens[i] : (short)0);
+			w.Write(At(a.freeChest)); w.Write(At(a.freeRecruit));                                   // free chest open, free recruit
+			for (int i = 0; i < Defines.RecruitType; i++) w.Write(i < a.recruitEnsure.Length ? a.recruitEnsure[i] : (short)0);
 			w.Write(a.raffleTimes);
-			w.Write(a.gainGold); w.Write(a.gainExp); w.Write(0L);
+			w.Write(a.gainGold); w.Write(a.gainExp); w.Write(At(a.lastGame));
 			w.Write(a.dailyVictories); w.Write(a.dailyVictoriesReceive); w.Write(a.speaker); w.Write((short)0);
-			w.Write(false); w.Write(false); w.Write(false); w.Write((short)0);        // BlueVipInfo
-			w.Write(false); w.Write((short)0); w.Write(0L);                           // QQHallReward
-			w.Write(false); w.Write((short)0); w.Write(0L); w.Write(0L); w.Write(0L); // BlueVipReward
+			w.Write(a.blueVip.vip); w.Write(a.blueVip.superVip); w.Write(a.blueVip.yearVip); w.Write(a.blueVip.vipLevel);
+			WriteBonus(w, a.qqHall, false); WriteBonus(w, a.blueVip, true);
 			w.Write(co != null ? co.id : 0); w.Write(zone.zoneId); w.WriteA(zone.name);
 			w.Write(false); w.WriteA(""); w.WriteA(""); w.WriteA(""); w.WriteA("");
 		}

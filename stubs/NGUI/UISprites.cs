@@ -56,6 +56,7 @@ public class UIFont : MonoBehaviour
 	public Material material { get { return mReplacement != null ? mReplacement.material : mMat; } set { mMat = value; } }
 }
 
+[PlaceholderAs(typeof(UISprite))]
 public abstract class UIBasicSprite : UIWidget
 {
 	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }

@@ -2,6 +2,7 @@
 using System;
 using UnityEngine;
 
+[PlaceholderAs(typeof(UIWidget))]
 public abstract class UIRect : MonoBehaviour
 {
 	protected GameObject mGo;

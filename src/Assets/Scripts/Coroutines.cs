@@ -79,7 +79,7 @@ public static class Coroutines
         void Update() { Tick(UpdateMode.Update); }
         void LateUpdate() { Tick(UpdateMode.LateUpdate); }
 
-        void Tick(UpdateMode mode)
+        public void Tick(UpdateMode mode)
         {
             for (int i = 0; i < mChannels.Count; ++i)
             {
@@ -195,6 +195,23 @@ public static class Coroutines
         }
     }
 
+    // Routines of an inactive object run on too (GuidePanel hides itself, then appends the step that shows it).
+    sealed class Driver : MonoBehaviour
+    {
+        void Update() { Tick(UpdateMode.Update); }
+        void LateUpdate() { Tick(UpdateMode.LateUpdate); }
+        static void Tick(UpdateMode mode)
+        {
+            sRunners.RemoveWhere(r => r == null);
+            foreach (Runner r in new List<Runner>(sRunners))
+                if (r != null && !r.isActiveAndEnabled)
+                    r.Tick(mode);
+        }
+    }
+
+    static readonly HashSet<Runner> sRunners = new HashSet<Runner>();
+    static Driver sDriver;
+
     static Runner Find(GameObject go, bool create)
     {
         if (go == null)
@@ -202,6 +219,12 @@ public static class Coroutines
         Runner r = go.GetComponent<Runner>();
         if (r == null && create)
             r = go.AddComponent<Runner>();
+        if (create && sRunners.Add(r) && sDriver == null)
+        {
+            GameObject d = new GameObject("Coroutines");
+            UnityEngine.Object.DontDestroyOnLoad(d);
+            sDriver = d.AddComponent<Driver>();
+        }
         return r;
     }
 

@@ -313,6 +313,7 @@ public class ShowRewards : UISystem
         pExchangeTips.gameObject.SetActive(false);
 
         pExteriorBonus.text = string.Empty;
+        pGrid.transform.DestroyChildren();
 
         foreach (DataStructure.Reward reward in rewards)
         {

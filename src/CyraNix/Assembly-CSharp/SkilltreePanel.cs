@@ -74,7 +74,7 @@ public class SkilltreePanel : UISystem
     private float mCheckTimer = 10.0f;
 
     /* PROPERTY */
-    virtual public bool CheckHandbook
+    override public bool CheckHandbook
     {
         get { return true; }
     }

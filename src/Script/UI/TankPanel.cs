@@ -170,7 +170,7 @@ public class TankPanel : UISystem {
 		Events.Subscribe<short>(EventEnum.TrialCardUpdate, OnTrialCardUpdate);
 
 		Events.Subscribe<short>(EventEnum.VehicleMasteryGetReward, OnVehicleMasteryGetReward);
-		Events.Subscribe<short>(EventEnum.VehicleMasteryUpdate, OnVehicleMasteryGetReward);
+		Events.Subscribe<Instance.Vehicle>(EventEnum.VehicleMasteryUpdate, v => OnVehicleMasteryGetReward(v.mKind));
 		Events.Subscribe(EventEnum.QuestRedeem, OnVehicleAbilityAndMasteryUpdate);
 		TransitionIn();
 	}

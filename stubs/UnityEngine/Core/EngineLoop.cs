@@ -206,7 +206,7 @@ namespace UnityEngine
 			if (type == typeof(Transform)) return g.transform;
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (rt != null && g.Own(rt) == null) AddComponent(g, rt, fill);
+					if (rt != null && g.Own(rt) == null && Placeholder.Concrete(rt) != null) AddComponent(g, Placeholder.Concrete(rt), fill);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = g;
 			g.comps.Add(c);

@@ -61,7 +61,7 @@ namespace UnityEngine
 		}
 		Component Auto(Component c, Type type)
 		{
-			if (c == null && placeholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+			if (c == null && placeholder && !destroyed && typeof(Component).IsAssignableFrom(type) && (type = Placeholder.Concrete(type)) != null && !type.ContainsGenericParameters)
 				c = EngineLoop.AddComponent(this, type, true);
 			return c;
 		}

@@ -5,6 +5,9 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+	public sealed class PlaceholderAsAttribute : Attribute { public readonly Type type; public PlaceholderAsAttribute(Type type) { this.type = type; } }
+
 	public static class Placeholder
 	{
 		public const int MaxDepth = 3;
@@ -38,6 +41,14 @@ namespace UnityEngine
 			Object o = (Object)Activator.CreateInstance(type, true);
 			o.name = name;
 			return o;
+		}
+
+		// An abstract component class asked of a placeholder: the concrete class its prefab would hold (PlaceholderAs), else none.
+		public static Type Concrete(Type t)
+		{
+			if (!t.IsAbstract) return t;
+			PlaceholderAsAttribute a = (PlaceholderAsAttribute)Attribute.GetCustomAttribute(t, typeof(PlaceholderAsAttribute), false);
+			return a != null ? a.type : null;
 		}
 
 		public static bool IsPlaceholder(GameObject go) { return go != null && go.placeholder; }
@@ -76,7 +87,7 @@ namespace UnityEngine
 
 		static object Make(Type t, GameObject owner, string name, int depth)
 		{
-			if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform))
+			if (typeof(Component).IsAssignableFrom(t) && t != typeof(Transform))
 				for (Transform a = owner.transform; a != null; a = a.mParent)
 				{
 					Component c = a.go.Own(t);
@@ -84,7 +95,7 @@ namespace UnityEngine
 				}
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
-				if (depth >= MaxDepth || t.IsAbstract) return null;
+				if (depth >= MaxDepth || (t = Concrete(t)) == null) return null;
 				GameObject g = new GameObject(name, false);
 				g.placeholder = true;
 				g.phDepth = depth + 1;

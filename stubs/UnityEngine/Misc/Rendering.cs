@@ -111,7 +111,7 @@ namespace UnityEngine
 
 		public Material[] sharedMaterials
 		{
-			get { if (mMaterials == null) mMaterials = new Material[] { new Material((Shader)null) { name = "Default-Material" } }; return (Material[])mMaterials.Clone(); }
+			get { if (mMaterials == null) mMaterials = new Material[] { new Material(Shader.Find("Standard")) { name = "Default-Material" } }; return (Material[])mMaterials.Clone(); }
 			set { mMaterials = value != null ? (Material[])value.Clone() : new Material[0]; mInstanced = false; }
 		}
 
@@ -167,6 +167,7 @@ namespace UnityEngine
 		readonly Dictionary<string, object> mProps = new Dictionary<string, object>();
 		public Shader shader;
 
+		Material() { name = ""; shader = Shader.Find("Standard"); }
 		public Material(Shader shader) { this.shader = shader; name = ""; }
 		public Material(Material source)
 		{

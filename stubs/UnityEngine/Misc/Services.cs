@@ -45,8 +45,9 @@ namespace UnityEngine
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T CallStatic<T>(string methodName, params object[] args) { return Inert<T>(methodName); }
+		public T GetStatic<T>(string fieldName) { return Inert<T>(fieldName); }
+		static T Inert<T>(string n) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(n) : default(T); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

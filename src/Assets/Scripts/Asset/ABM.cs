@@ -572,6 +572,7 @@ public class ABM : MonoBehaviour {
             ABProxy proxy;
             if (mProxies.TryGetValue(downloader.mInfo.mPath, out proxy)) {
                 proxy.mInfo = downloader.mInfo;
+                proxy.mInternal = false;
             }
             else {
                 proxy = new ABProxy(downloader.mInfo, false);

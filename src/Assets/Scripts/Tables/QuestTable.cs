@@ -13,7 +13,7 @@ public class QuestTable : Table
 
 		public static class Kind
 		{
-			public const short QuestReward = 300;
+			public const short QuestReward = 100;
 		}
 	}
 

@@ -183,13 +183,14 @@ public class NetPeer
 
     protected void StartReceive()
     {
+        Socket socket = mSocket;
         try
         {
-            while (null != mSocket)
+            while (socket == mSocket)
             {
-                if (true == mSocket.Poll(-1, SelectMode.SelectRead) && null != mSocket)
+                if (true == socket.Poll(-1, SelectMode.SelectRead) && socket == mSocket)
                 {
-                    int receiveSize = mSocket.Receive(mTempBuffer);
+                    int receiveSize = socket.Receive(mTempBuffer);
                     if (receiveSize > 0)
                     {
                         // Push buffer
@@ -216,7 +217,7 @@ public class NetPeer
                     se.ErrorCode, se.NativeErrorCode, se.SocketErrorCode));
             }
 
-            Close();
+            if (socket == mSocket) Close();
         }
     }
 }

@@ -5,10 +5,17 @@ public class NewEventPanel : UISystem
 {
     public static void Show()
     {
+        SceneManager.LoadScene("NewEvent", LoadSceneMode.Additive);
+    }
+
+    void Start()
+    {
+        TransitionIn();
     }
 
     private void OnDestroy()
     {
+        SceneManager.UnloadSceneAsync("NewEvent");
     }
 
     protected override void TransitionIn()

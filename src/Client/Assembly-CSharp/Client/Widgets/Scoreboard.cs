@@ -44,7 +44,7 @@ public class Scoreboard : UISystem
 			}
 			else
 			{
-				go = Object.Instantiate(entryTemplateL) as GameObject;
+				go = Object.Instantiate(entryTemplateR) as GameObject;
 				go.transform.SetParent(rootR, false);
 				mListR.Add(entry);
 			}

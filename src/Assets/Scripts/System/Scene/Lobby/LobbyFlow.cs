@@ -66,6 +66,7 @@ public class LobbyFlow : MonoBehaviour
                 mQueuedEvents[0].mCallback();
                 mQueuedEvents.RemoveAt(0);
             }
+            else mQueuedEvents.RemoveAt(0);
         }
         else if (inputBlock.activeSelf) inputBlock.SetActive(false);
     }

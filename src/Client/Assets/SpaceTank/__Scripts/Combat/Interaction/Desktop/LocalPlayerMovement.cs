@@ -117,7 +117,7 @@ public class LocalPlayerMovement : MonoBehaviour
 				mVelocity = forwardSpeed * forward + sidewaySpeed * sideways;
 
 				// for physical condition
-				mPlayer.tank.SetSpeed(forwardSpeed * 3.6f);
+				mPlayer.tank.SetSpeed(forwardSpeed);
 
 				// collision reaction
 				Vector3 cumulativePenetrationImpulse = Vector3.zero;

@@ -1,0 +1,38 @@
+// Stand-in battle server's abilities: AbilityTrigger echoed to the match as [player id][kind][variant] + the request's own payload.
+using System;
+using System.IO;
+using System.Linq;
+
+namespace GameServer
+{
+	public partial class StandInServer
+	{
+		partial void RegisterAbilities()
+		{
+			On(UserMessage.AbilityTrigger, (c, br) => InMatch(c, m => {
+				short kind = br.ReadInt16();
+				byte[] rest = br.ReadBytes((int)(br.BaseStream.Length - br.BaseStream.Position));
+				if (m.Local.vehicle == null || !m.Local.living) return;
+				short variant = AbilityVariant(m, kind);
+				m.Conn.Send(UserMessage.AbilityTrigger, w => { w.Write(m.Local.id); w.Write(kind); w.Write(variant); w.Write(rest); });
+			}));
+		}
+
+		// -1 for an ability of the vehicle's character file, else the variant of the staff or skill-tree skill that gives it.
+		short AbilityVariant(Match m, short kind)
+		{
+			string[] tank = Row("Tank", m.Local.vehicle.kind);
+			string file = tank == null || AssetFolder == null ? null : Path.Combine(AssetFolder, "characters", tank[1] + ".txt");
+			if (file != null && File.Exists(file) && File.ReadAllLines(file).Any(l => l.Trim() == "ability " + kind)) return -1;
+			var skills = State.staff.Where(s => m.Local.vehicle.staff.Contains(s.id)).Select(s => s.skill)
+				.Concat(State.skilltree.Select(t => { string[] r = Row("Skilltree", t.kind); return r != null ? short.Parse(r[r.Length - 1]) : (short)0; }));
+			foreach (short skill in skills)
+			{
+				string[] r = Row("Skill", skill);
+				string[] a = r == null ? null : r[4].Split('_');
+				if (a != null && short.Parse(a[0]) == kind) return a.Length > 1 ? short.Parse(a[1]) : (short)0;
+			}
+			return 0;
+		}
+	}
+}

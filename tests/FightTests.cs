@@ -1,0 +1,230 @@
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// In battle: a Deathmatch (or King of the Hill) match from the lobby, then the host's axis/key/call/click commands against the stand-in's match.
+public class FightTests
+{
+	const float Long = 600f;
+
+	static TestHost Start(bool touch = true, Action<State> more = null)
+	{
+		return new TestHost("Default", s => {
+			s.battle.queueTime = 0.1f; s.battle.pickTime = 0.3f; s.battle.countdown = 0.2f; s.battle.duration = 600; s.battle.respawnTime = 0.5f;
+			if (more != null) more(s);
+		}, "--touch", touch.ToString());
+	}
+
+	static T Live<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	static Match Game(TestHost t) { lock (t.Host.Server.Lock) return t.Host.Server.Matches.Values.Single(); }
+
+	static void Server(TestHost t, Action<Match> a) { lock (t.Host.Server.Lock) a(Game(t)); }
+
+	static Player Me { get { return Player.controlled; } }
+
+	static void Play(TestHost t, string queue = "click /ModeSelection/UIButton20")
+	{
+		t.LoginAs("Tester");
+		if (queue.StartsWith("click"))
+		{
+			t.Run("call Queueing.OnButtonQueueUp");
+			t.Until(() => Live<ModeSelection>() != null);
+		}
+		t.Run(queue);
+		t.Until(() => GameFlow.serverState == GameFlow.ServerState.Playing && Me != null && Me.spawned && Me.magazine[0] == Me.magazineSize[0], Long);
+	}
+
+	// Locks on the nearest enemy (a tap on the lock-on button) and fires once (Space), as the touch controls do.
+	static Player LockAndFire(TestHost t)
+	{
+		t.Run("click LockOnControls.buttonCollider");
+		t.Until(() => AimingController.lockon != null && AimingController.lockonComplete);
+		Player target = AimingController.lockon;
+		t.Run("key Space down"); t.Host.Step(); t.Run("key Space up");
+		return target;
+	}
+
+	[Fact]
+	public void AxesDriveTheTankItsPoseGoesOutAndRemoteTanksFollow()
+	{
+		using (TestHost t = Start(false))
+		{
+			GlobalSettings.controlScheme = (int)AnalogStick.Scheme.TankControl;
+			Play(t);
+			t.Run("axis Vertical 1");
+			t.Run("wait 1");
+			Assert.True(Me.transform.position.x > -30, Me.transform.position.ToString());
+			Assert.Equal(Me.transform.position.z, -12f, 1);
+			Assert.Contains("[b]50 km/h[/b]", t.Run("show SpeedMeter"));
+			t.Until(() => Math.Abs(Game(t).Local.x - Me.transform.position.x) < 2);
+			t.Run("axis Scoreboard 1");
+			t.Host.Step();
+			Assert.NotNull(Live<Scoreboard>());
+			t.Run("axis Scoreboard 0");
+			t.Host.Step();
+			Assert.Null(Live<Scoreboard>());
+			t.Run("axis Vertical 0");
+			t.Run("axis Horizontal 1");
+			t.Run("wait 1");
+			Assert.InRange(Me.transform.eulerAngles.y, 100f, 260f);
+			Server(t, m => { m.Players[4].x = 20; m.Players[4].z = 5; });
+			t.Until(() => (Player.Get(5).transform.position - new Vector3(20, 0, 5)).magnitude < 0.5f);
+		}
+	}
+
+	[Fact]
+	public void CameraFollowsAimLocksOnAndTheCrosshairShowsTheTarget()
+	{
+		using (TestHost t = Start())
+		{
+			Play(t);
+			Transform cam = Camera.main.transform;
+			Assert.Equal(Me.transform.position.x - 21 * cam.forward.x, cam.position.x, 0);
+			t.Run("click LockOnControls.buttonCollider");
+			t.Until(() => AimingController.lockon != null && AimingController.lockonComplete);
+			t.Run("wait 1");
+			Player first = AimingController.lockon;
+			Assert.Equal(2, first.generalInfo.mTeam);
+			Vector3 to = first.transform.position - Me.transform.position;
+			Assert.Equal(Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg, AimingController.aimAngle, 0);
+			t.Until(() => Live<Crosshair>().distanceLabel.text.Length > 0);
+			Assert.Equal("[b]" + (int)to.magnitude + "m[/b]", Live<Crosshair>().distanceLabel.text);
+			GameObject button = Live<LockOnControls>().buttonCollider.gameObject;
+			UICamera.Press(button, true); UICamera.Drag(button, new Vector2(-300, 0)); UICamera.Press(button, false);
+			Assert.NotEqual(first, AimingController.lockon);
+			Assert.Equal(2, AimingController.lockon.generalInfo.mTeam);
+		}
+	}
+
+	[Fact]
+	public void FireSendsTheShotTheShellFliesAndTheMagazineReloads()
+	{
+		using (TestHost t = Start())
+		{
+			Play(t);
+			Assert.Equal(3, Me.magazine[0]);
+			LockAndFire(t);
+			Assert.Equal(2, Me.magazine[0]);
+			Shell shell = Live<Shell>();
+			Assert.NotNull(shell);
+			Vector3 from = shell.transform.position;
+			t.Host.Step();
+			Assert.True((from - shell.transform.position).magnitude > 1);
+			t.Until(() => Game(t).Local.shots == 1);
+			Assert.Equal(2, Live<AimSupport>().smallerSet.transform.GetComponentsInChildren<UISprite>().Count(s => s.fillAmount == 1));
+			t.Until(() => Me.magazine[0] == 3);
+		}
+	}
+
+	[Fact]
+	public void HitsApplyTheSettingsDamageAndKillsRespawn()
+	{
+		using (TestHost t = Start(more: s => s.battle.hitDamage = 400))
+		{
+			Play(t);
+			Player target = LockAndFire(t);
+			int hp = target.hp;
+			t.Until(() => Live<HitFeedback>().root.gameObject.activeSelf, Long);
+			t.Until(() => target.hp == hp - 400, Long);
+			HitPointMeter meter = UnityEngine.Object.FindObjectsOfType<PlayerTag>().Single(g => g.player == target).GetComponentInChildren<HitPointMeter>();
+			t.Host.Step();
+			Assert.Equal((hp - 400f) / target.attributes.mMaxHP, meter.progress.value, 3);
+
+			t.Host.Server.State.battle.hitDamage = 5000;
+			Server(t, m => m.Shoot(m.Players[4], 0, Me.playerID, null));
+			t.Until(() => Live<HitIndicator>().transform.Find("pivot") != null, Long);   // the damage direction
+			t.Until(() => !Me.alive, Long);
+			Assert.Contains(Player.Get(5).playerName + "(", t.Run("show KillFeed"));
+			Assert.Contains("Destroyed by " + Player.Get(5).playerName, t.Run("show KillHeadsup"));
+			Assert.True(Live<DeadPlayerHandles>().root.activeSelf);
+			Assert.Equal(1, Player.Get(5).kills);
+			Assert.Equal("[b]1/3[/b]", Live<DeathmatchUI>().oppoLabel.text);
+			t.Until(() => Me.alive && Me.numRespawns == 2, Long);
+			Assert.False(Live<DeadPlayerHandles>().root.activeSelf);
+			Assert.Equal(-40f, Me.transform.position.x, 1);
+		}
+	}
+
+	// Holding fire empties the magazine and stops there; a kill counts for the shooter and drops the lock on the dead.
+	[Fact]
+	public void FiringStopsAtAnEmptyMagazineAndAKillDropsTheLock()
+	{
+		using (TestHost t = Start(more: s => s.battle.hitDamage = 5000))
+		{
+			Play(t);
+			t.Run("click LockOnControls.buttonCollider");
+			t.Until(() => AimingController.lockon != null && AimingController.lockonComplete);
+			Player target = AimingController.lockon;
+			t.Run("key Space down"); t.Run("wait 1.5"); t.Run("key Space up");
+			Assert.Equal(0, Me.magazine[0]);
+			t.Until(() => Game(t).Local.shots == 3);
+			t.Until(() => !target.alive, Long);
+			t.Host.Step();
+			Assert.NotEqual(target, AimingController.lockon);
+			Assert.Equal(1, Me.kills);
+			Assert.Equal("[b]1/3[/b]", Live<DeathmatchUI>().ownLabel.text);
+			Assert.Contains("You destroyed " + target.playerName, t.Run("show KillHeadsup"));
+		}
+	}
+
+	[Fact]
+	public void HudShowsTagsMetersMinimapAndTheScoreboard()
+	{
+		using (TestHost t = Start())
+		{
+			Play(t);
+			string tags = t.Run("show GameLoader");
+			foreach (Player p in Player.map.Values.Where(p => !p.isLocalPlayer))
+				Assert.Contains("playerName: label \"[b]" + p.playerName + "[/b]\"", tags);
+			Assert.Contains("hpMeter/label2: label \"[b] / 1100[/b]\"", tags);
+			Assert.Contains("hpMeter/frame: sprite hpmeterbg1", tags);
+			string map = t.Run("show Minimap");
+			Assert.Equal(new[] { 1, 2, 3 }, new[] { "minimap_self", "minimap_ally", "minimap_foe" }.Select(n => map.Split(n).Length - 1));
+			Assert.Equal(2, map.Split("obtainable_up").Length - 1);
+			Assert.Contains(Live<PlayerArrow>().GetComponentsInChildren<UISprite>(), a => a.enabled && a.color == Color.green);
+			Assert.Contains("[b]09:5", t.Run("show GameCountdown"));
+			t.Run("call DeathmatchUI.OnButtonScoreboard");
+			t.Host.Step();
+			string board = t.Run("show Scoreboard");
+			Assert.Contains("rootL/entryTemplateL(Clone)/name: label \"Tester\"", board);
+			Assert.Equal(3, board.Split("rootR/entryTemplateR(Clone)/name").Length - 1);
+			t.Run("click Scoreboard.listener");
+			t.Host.Step();
+			Assert.Null(Live<Scoreboard>());
+		}
+	}
+
+	[Fact]
+	public void KingOfTheHillCapturesAndScores()
+	{
+		using (TestHost t = Start(more: s => { s.battle.captureTime = 0.3f; s.battle.capturePoints = 20; }))
+		{
+			Play(t, "call Queueing.QueueUp Competitive");
+			Server(t, m => { m.Players[1].x = -60; m.Players[1].z = 0; });
+			KingOfTheHill k = Live<KingOfTheHill>();
+			t.Until(() => k.GetCapturedBy(0) == 0, Long);
+			Assert.True(k.captureCircles[0].color == (Color)new Color32(9, 255, 90, 255));
+			t.Until(() => k.ownNumber.text != "0", Long);
+			Assert.Equal("0", k.foeNumber.text);
+			Assert.Contains("[b]09:5", k.countdown.text);
+		}
+	}
+
+	[Fact]
+	public void ObtainablesAreOfferedAndGrabbed()
+	{
+		using (TestHost t = Start())
+		{
+			Play(t);
+			t.Until(() => Obtainable.all.All(o => o.up));
+			Server(t, m => { m.Players[1].x = -30; m.Players[1].z = 30; });
+			t.Until(() => !Obtainable.Get(0).up, Long);
+			Assert.NotNull(Player.Get(2).GetAbility(AbilityKind.Obtain));
+			Assert.True(Obtainable.Get(1).up);
+			Assert.Contains("obtainable_down", t.Run("show Minimap"));
+		}
+	}
+}
