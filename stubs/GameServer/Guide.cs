@@ -62,7 +62,7 @@ namespace GameServer
 		// The controls tutorial's foes, by the ids TutorialControls looks them up with, come in waves as the player clears the last one.
 		static readonly short[][] Waves = { new short[] { 6, 7 }, new short[] { 8 }, new short[] { 9, 10, 11, 12, 13 } };
 		int mWave = -1;
-		bool mPlaced;
+		bool mPlaced, mStepped;
 		float mClearAt = -1;
 		System.Threading.Timer mTutorialTimer;
 
@@ -91,11 +91,8 @@ namespace GameServer
 			return p;
 		}
 
-		// TutorialStep 1: the intro is over, the first wave comes.
-		public void TutorialStep(short step)
-		{
-			if (InTutorial && Mode == GameMode.TutorialControls && step >= 1 && mWave < 0) Wave(0);
-		}
+		// TutorialStep 1: the intro is over, the first wave comes (in play: the client's clock may be ahead).
+		public void TutorialStep(short step) { mStepped |= step >= 1; }
 
 		// Each tick: the player set where the controls tutorial starts it (TutorialControls.startPosition) once spawned; in play,
 		// destroyed foes stay so, and when all are, the next wave comes, or the match ends.
@@ -105,7 +102,7 @@ namespace GameServer
 			if (Mode == GameMode.TutorialControls && !mPlaced && Local.respawns > 0) { mPlaced = true; Local.x = 77; Local.y = 1.1f; Local.z = -49.2f; Local.rotation = 270; }
 			if (!InTutorial) return;
 			foreach (MatchPlayer p in Players) if (p.team != Local.team && !p.living) p.vehicle = null;
-			if (Players.Any(p => p.team != Local.team && p.living) || Mode == GameMode.TutorialControls && mWave < 0) return;
+			if (Players.Any(p => p.team != Local.team && p.living) || Mode == GameMode.TutorialControls && mWave < 0 && !mStepped) return;
 			if (Mode == GameMode.TutorialControls && mWave + 1 < Waves.Length) { Wave(mWave + 1); return; }
 			if (mClearAt < 0) mClearAt = Server.GameTime;
 			if (Server.GameTime - mClearAt < 2 * TickInterval) return;   // a snapshot with the last foes' hit points at 0 is out first
