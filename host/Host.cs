@@ -166,7 +166,7 @@ public class Host
 				foreach (AppearanceTable.Data a in AppearanceTable.GetAll().Values) { GameObject m = ABM.Load<GameObject>("vehicles/" + a.mPrototype, "Imported"); if (m && !m.transform.Find("Dummy_Animation_Tank")) Grow(m.transform, VehicleRig, 0); }
 			}
 			else if (c is AnalogStick) ((AnalogStick)c).inputLimit = Vector2.one;
-			else if (c is GameHandles) foreach (int s in new[] { 1, 2, 100 }) { GameObject g = Placeholder.CreateObject("AbilityControl" + s); g.SetActive(false); AbilityControl a = g.AddComponent<AbilityControl>(); Placeholder.Fill(a); a.slot = s; g.transform.SetParent(c.transform, false); g.SetActive(true); }   // the HUD's ability buttons
+			else if (c is GameHandles) foreach (int s in new[] { 1, 2, 3, 100 }) { GameObject g = Placeholder.CreateObject("AbilityControl" + s); g.SetActive(false); AbilityControl a = g.AddComponent<AbilityControl>(); Placeholder.Fill(a); a.slot = s; g.transform.SetParent(c.transform, false); g.SetActive(true); }   // the HUD's ability buttons
 			else if (c is Minimap) ((Minimap)c).pixelSize = 100;
 			else if (c is KillFeed) Kids<UILabel>(((KillFeed)c).entryTemplate.transform, 2);
 			else if (c is FloatDisplay)   // the damage number: five digits from an atlas of digit sprites

@@ -150,6 +150,7 @@ namespace GameServer
 			if (state == GameFlow.ServerState.Countdown && now >= kickoffAt) state = GameFlow.ServerState.Playing;
 			if (state == GameFlow.ServerState.Countdown || state == GameFlow.ServerState.Playing) SendSnapshot();
 			if (state == GameFlow.ServerState.Playing) Play(now);
+			if (state == GameFlow.ServerState.Playing) TickMines(now);
 			if (state == GameFlow.ServerState.Playing && now >= endAt) End(Leader());
 		}
 

@@ -42,12 +42,12 @@ namespace GameServer
 			On(UserMessage.LadderLoad, (c, br) => SendLadder(c));
 			On(UserMessage.PieceShopRefresh, (c, br) => SendPieceShop(c));
 
-			RegisterLobby(); RegisterGarage(); RegisterCrew(); RegisterStore(); RegisterRewards(); RegisterSocial(); RegisterLadder(); RegisterBattle(); RegisterGuide(); RegisterBattlePlay(); RegisterAbilities();
+			RegisterLobby(); RegisterGarage(); RegisterCrew(); RegisterStore(); RegisterRewards(); RegisterSocial(); RegisterLadder(); RegisterBattle(); RegisterGuide(); RegisterBattlePlay(); RegisterAbilities(); RegisterMines();
 		}
 
 		// Each job's messages, in a file of its own.
 		partial void RegisterLobby(); partial void RegisterGarage(); partial void RegisterCrew(); partial void RegisterStore(); partial void RegisterRewards();
-		partial void RegisterSocial(); partial void RegisterLadder(); partial void RegisterBattle(); partial void RegisterGuide(); partial void RegisterAbilities(); partial void RegisterBattlePlay();
+		partial void RegisterSocial(); partial void RegisterLadder(); partial void RegisterBattle(); partial void RegisterGuide(); partial void RegisterAbilities(); partial void RegisterBattlePlay(); partial void RegisterMines();
 
 		public void On(UserMessage m, Action<Connection, BinaryReader> h) { mHandlers[m] = h; }
 
