@@ -464,13 +464,13 @@ public static class GameUtility
 	public static void BeginParticleLoops(List<ParticleSystem> systems)
 	{
 		foreach (ParticleSystem ps in systems)
-			if (ps != null) ps.gameObject.SetActive(true);
+			if (ps != null) { ps.gameObject.SetActive(true); ps.loop = true; ps.Play(); }
 	}
 
 	public static void StopParticleLoops(List<ParticleSystem> systems)
 	{
 		foreach (ParticleSystem ps in systems)
-			if (ps != null) ps.gameObject.SetActive(false);
+			if (ps != null) { ps.loop = false; ps.Stop(); }
 	}
 
 	// the shared noise texture the wind/fade shaders sample as "_Noise"
@@ -480,6 +480,15 @@ public static class GameUtility
 		{
 			mNoise = new Texture2D(64, 64);
 			mNoise.name = "_Noise";
+			mNoise.wrapMode = TextureWrapMode.Repeat;
+			Color[] pixels = new Color[64 * 64];
+			for (int i = 0; i < pixels.Length; i++)
+			{
+				float v = (float)(PerlinNoise.Sample(i % 64 / 8.0, i / 64 / 8.0, 0.5, 8) * 0.5 + 0.5);
+				pixels[i] = new Color(v, v, v, 1f);
+			}
+			mNoise.SetPixels(pixels);
+			mNoise.Apply();
 		}
 		return mNoise;
 	}
