@@ -7,9 +7,16 @@ public class AbilityTests
 {
 	const float Long = 600f;
 
-	static TestHost Start(System.Action<State> more = null)
+	static TestHost Start(System.Action<State> more = null, bool touch = false)
 	{
-		return new TestHost("Default", s => { s.battle.queueTime = 0.2f; s.battle.pickTime = 0.5f; s.battle.countdown = 0.3f; s.battle.duration = 600; if (more != null) more(s); });
+		return new TestHost("Default", s => { s.battle.queueTime = 0.2f; s.battle.pickTime = 0.5f; s.battle.countdown = 0.3f; s.battle.duration = 600; if (more != null) more(s); }, "--touch", touch.ToString());
+	}
+
+	static Player LockOn(TestHost t)
+	{
+		t.Run("click LockOnControls.buttonCollider");
+		t.Until(() => AimingController.lockon != null && AimingController.lockonComplete);
+		return AimingController.lockon;
 	}
 
 	static void Play(TestHost t)
@@ -52,20 +59,23 @@ public class AbilityTests
 		}
 	}
 
-	// tank_8 (the first owned): sprint on button 1, endless ammo (ultimate) on button 2, prey (passive) without a button.
+	// tank_8 (the first owned): sprint on button 1, endless ammo (ultimate) on button 100, prey (passive) without a button;
+	// a skill-tree passive (row 5) and the mastery passive of step 803 (reached at 800 points).
 	[Fact]
 	public void SpawnEquipsAndButtonsActivateSkillAndUltimate()
 	{
-		using (TestHost t = Start())
+		using (TestHost t = Start(s => { s.vehicles[0].mastery = 800; s.skilltree.Add(new ItemState { kind = 5, level = 1 }); }))
 		{
 			Play(t);
 			Player p = Player.controlled;
 			Assert.Equal(8, p.currentVehicleKind);
 			Assert.Equal("[i]Sprint[/i]", AbilityControl.Get(1).nameLabel.text);
-			Assert.Equal("[i]Endless ammo[/i]", AbilityControl.Get(2).nameLabel.text);
+			Assert.Equal("[i]Endless ammo[/i]", AbilityControl.Get(100).nameLabel.text);
 			Assert.True(AbilityControl.Get(1).root.activeSelf);
-			Assert.False(AbilityControl.Get(100).root.activeSelf);
+			Assert.False(AbilityControl.Get(2).root.activeSelf);
 			Assert.NotNull(p.GetAbility(3005));
+			Assert.NotNull(p.GetAbility(3024));
+			Assert.NotNull(p.GetAbility(3016));
 
 			AbilitySprint sprint = Ability<AbilitySprint>();
 			t.Until(() => Cooldown(sprint).ready, 30);
@@ -89,7 +99,7 @@ public class AbilityTests
 			float damage = p.modifier.ModifyAttribute(AugmentType.Damage, 100);
 			Assert.True(damage > 100);   // prey: a kill raises damage
 			t.Until(() => Cooldown(ult).ready, 90);
-			t.Run("click /GameHandles/AbilityControl2");
+			t.Run("click /GameHandles/AbilityControl100");
 			t.Until(() => Cooldown(ult).status == CooldownStatus.Unleashing, Long);
 			Assert.NotNull(Object.FindObjectOfType<AbilityFullScreenEffectWithHUD>());
 		}
@@ -107,12 +117,95 @@ public class AbilityTests
 			Assert.NotNull(p.GetAbility(3010));
 			AbilityUltimate ult = p.GetUltimate();
 			t.Until(() => Cooldown(ult).ready, 90);
-			t.Run("click /GameHandles/AbilityControl2");
+			t.Run("click /GameHandles/AbilityControl100");
 			t.Until(() => Cooldown(ult).status == CooldownStatus.Unleashing, Long);
 			t.Host.Wait(1);
-			t.Run("click /GameHandles/AbilityControl2");
+			t.Run("click /GameHandles/AbilityControl100");
 			t.Until(() => Cooldown(ult).status == CooldownStatus.Charging, Long);
 			Assert.Equal(2, Sent(t));
 		}
+	}
+
+	// tank_15: the slowing shot flies at the locked-on foe; the stand-in's hit of the ability slows it.
+	[Fact]
+	public void SlowingShotHitSlowsTheFoe()
+	{
+		using (TestHost t = Start(s => { s.vehicles[0].owned = false; s.vehicles[1].owned = false; s.vehicles[2].owned = true; }, true))
+		{
+			Play(t);
+			AbilitySlowshot shot = Ability<AbilitySlowshot>();
+			t.Until(() => Cooldown(shot).ready, 30);
+			Player foe = LockOn(t);
+			int hp = foe.hp;
+			t.Run("click /GameHandles/AbilityControl1");
+			t.Until(() => Object.FindObjectOfType<Shell>() != null, Long);
+			t.Until(() => foe.hp < hp, Long);
+			Assert.Equal(hp - 100, foe.hp);
+			Assert.True(foe.HasAilment(AilmentType.Frozen));
+			Assert.True(foe.modifier.ModifyAttribute(AugmentType.SpeedLimit, 100f) < 100f);
+		}
+	}
+
+	// A kill sets off the staff's kill-stockpiled skill (Quick hands): the stand-in's PassiveActivation shows its notice, the reload bonus grows.
+	[Fact]
+	public void KillActivatesTheStaffPassiveAndItsNotice()
+	{
+		using (TestHost t = Start(s => { s.battle.hitDamage = 5000; s.vehicles[0].staff[1] = 11; }, true))
+		{
+			Play(t);
+			Player p = Player.controlled;
+			Assert.Equal(0f, p.modifier.GetModifierOfType(AugmentType.ReloadTime));
+			t.Until(() => p.magazine[0] == p.magazineSize[0], Long);
+			LockOn(t);
+			t.Run("key Space down"); t.Host.Step(); t.Run("key Space up");
+			PassiveActivationNotifyPanel panel = null;
+			t.Until(() => (panel = Object.FindObjectOfType<PassiveActivationNotifyPanel>()) != null, Long);
+			Assert.Equal("Quick hands takes effect!", panel.words.text);
+			t.Until(() => p.kills == 1, Long);
+			Assert.True(p.modifier.GetModifierOfType(AugmentType.ReloadTime) > 0);
+		}
+	}
+
+	// The rules every ability shares: the cooldown's charge, trigger, unleash and end; modifiers stacking, multiplying and running out.
+	[Fact]
+	public void CooldownAndModifierRules()
+	{
+		CooldownSystem c = new CooldownSystem();
+		c.Setup(2, 1);
+		c.SetLegacy(0.5f);
+		c.Reset();
+		Assert.Equal(0.5f, c.ratio);
+		c.Pause();
+		Assert.Equal(CooldownStatus.Charging, c.Tick(5));
+		Assert.False(c.ready);
+		c.Resume();
+		c.Boost(1);
+		c.Tick(0.1f);
+		Assert.True(c.ready);
+		c.SetTriggered();
+		Assert.Equal(CooldownStatus.OnActivate, c.Tick(0.1f));
+		Assert.False(c.ready);
+		Assert.Equal(CooldownStatus.Unleashing, c.Tick(0.5f));
+		c.AccelerateByRatio(1);   // only while charging
+		Assert.Equal(CooldownStatus.OnDeactivate, c.Tick(0.6f));
+		Assert.Equal(CooldownStatus.Charging, c.Tick(0.1f));
+		Assert.Equal(0.05f, c.ratio, 3);
+		c.SetTriggered(); c.Tick(0.1f); c.Tick(0.1f);
+		c.EndUnleashing();
+		Assert.Equal(CooldownStatus.OnDeactivate, c.Tick(0.1f));
+
+		AttributeModifier m = new GameObject("modifier").AddComponent<AttributeModifier>();
+		Timer.SetGameServerTime(100);
+		m.AddTemporaryModifier(AugmentType.Damage, 0.2f, 5);
+		m.AddTemporaryModifier(AugmentType.Damage, -0.1f, 50);
+		AttributeModifier.TemporaryModifier handle = m.AddTemporaryModifier(AugmentType.SpeedLimit);
+		handle.mValue = 0.3f;
+		m.AddTemporaryModifier(AugmentType.SpeedLimit, -0.3f, 5);
+		Assert.Equal(0.1f, m.GetModifierOfType(AugmentType.Damage), 4);
+		Assert.Equal(110, m.ModifyAttribute(AugmentType.MinDamage, 100));
+		Assert.Equal(100f, m.ModifyAttribute(AugmentType.SpeedLimit, 100f), 3);   // (1 + 0.3) / (1 + 0.3)
+		Timer.SetGameServerTime(110);
+		Assert.Equal(-0.1f, m.GetModifierOfType(AugmentType.Damage), 4);
+		Assert.Equal(130f, m.ModifyAttribute(AugmentType.SpeedLimit, 100f), 3);
 	}
 }

@@ -184,7 +184,10 @@ public class GuideTests
 			Assert.Equal(Player.Get(6), AimingController.lockon);
 			for (int i = 0; i < 90 && tips.Count < 11; i++) Fire(t, tips);   // two foes, then the one to flick to, then five for the ultimate
 			Assert.Equal(13, Player.map.Count);
-			t.Run("call " + Player.controlled.GetUltimate().GetType().Name + ".OnTrigger");   // the tutorial's ultimate button: the characters data has ultimates in slot 2, not 100
+			Play(t, tips, () => Player.controlled.GetUltimate().cooldown.ready);
+			t.Run("axis Ability100 1");   // the F key on the tutorial's ultimate button
+			t.Host.Step();
+			t.Run("axis Ability100 0");
 			Play(t, tips, () => tips.Count == 12 && Player.controlled.LivingEnemies() == 0);
 			t.Run("call TutorialControls.OnScreenTapped");
 			Play(t, tips, () => t.Scene == GameUtility.LobbyLevel && tips.Count == 13);   // and TutorialEnd over it

@@ -374,13 +374,27 @@ namespace GameServer
 				List<ItemState> tree = p == Local ? Server.State.skilltree : new List<ItemState>();
 				for (int i = 0; i < Defines.MaxSkilltreeActive; i++) w.Write(i < tree.Count ? tree[i].kind : (short)0);
 				for (int i = 0; i < Defines.MaxSkilltreeActive; i++) w.Write(i < tree.Count ? tree[i].level : (short)0);
-				for (int i = 0; i < 126 * 2; i++) w.Write((short)0);
+				List<short> mastery = p == Local ? MasterySkills() : new List<short>();
+				for (int i = 0; i < 126 * 2; i++) w.Write(i < mastery.Count ? mastery[i] : (short)0);
 				w.Write(p == Local ? Account.gold : 0L);
 				w.Write(false); w.Write(false); w.Write(false); w.Write((short)0);
 			}
 		}
 
-		short ExteriorKind(VehicleState v)
+		// Tank kind and skill kind of each mastery step the owned vehicles have reached (Mastery rows <kind>01, <kind>02...: tank, points, skill).
+		List<short> MasterySkills()
+		{
+			List<short> l = new List<short>();
+			foreach (VehicleState v in Server.State.vehicles.Where(x => x.owned))
+				for (short k = (short)(v.kind * 100 + 1); Server.Row("Mastery", k) != null; k++)
+				{
+					string[] r = Server.Row("Mastery", k);
+					if (r[3] != "0" && v.mastery >= long.Parse(r[2])) { l.Add(v.kind); l.Add(short.Parse(r[3])); }
+				}
+			return l;
+		}
+
+				short ExteriorKind(VehicleState v)
 		{
 			ItemState e = Server.State.exteriors.Find(x => x.id == v.exterior);
 			return e != null ? e.kind : (short)0;

@@ -66,22 +66,30 @@ namespace GameServer
 			float now = Server.GameTime, last;
 			string[] tank = Server.Row("Tank", p.vehicle.kind), ammo = tank == null ? null : Server.Row("Ammo", short.Parse(tank[26]));
 			int size = ammo != null ? int.Parse(ammo[19]) : 1, burst;
-			float reload = ammo != null ? F(ammo[20]) : 1, speed = ammo != null ? F(ammo[2]) : 200, range = tank != null ? F(tank[17]) : 100;
+			float reload = ammo != null ? F(ammo[20]) : 1, speed = ammo != null ? F(ammo[2]) : 200;
 			mLastShot.TryGetValue(p.id, out last); mBurst.TryGetValue(p.id, out burst);
 			mBurst[p.id] = burst = now - last >= reload ? 1 : burst + 1;
 			mLastShot[p.id] = now;
 			p.shots++;
+			Fire(p, weapon, (short)Math.Max(0, size - burst), speed, targetId, at, DamageSource.Weapon, 0, Settings.hitDamage);
+		}
+
+		// A shell of the weapon (an ability's: weapon -1, its kind in the magazine's place) at the target or the aimed-at enemy in range; the hit deals the damage from the source.
+		public void Fire(MatchPlayer p, short weapon, short magazine, float speed, short targetId, float[] at, DamageSource source, short sourceData, int damage)
+		{
+			string[] tank = Server.Row("Tank", p.vehicle.kind);
+			float range = tank != null ? F(tank[17]) : 100;
 			MatchPlayer t = targetId > 0 ? Players.Find(x => x.id == targetId) : Aimed(p, at, range);
 			if (t != null && (!t.living || t.team == p.team || Dist(p, t.x, t.z) > range)) t = null;
 			float sx = p.x, sy = p.y + 2, sz = p.z;
 			float[] to = t != null ? new[] { t.x, t.y + 1, t.z } : at ?? new[] { sx, sy, sz + 1 };
 			float dx = to[0] - sx, dy = to[1] - sy, dz = to[2] - sz, len = Math.Max(0.01f, (float)Math.Sqrt(dx * dx + dy * dy + dz * dz));
-			short shell = ++mShell, magazine = (short)Math.Max(0, size - burst);
+			short shell = ++mShell;
 			mShots.Add(w => {
 				w.Write(p.id); w.Write(shell); w.Write(weapon); w.Write(magazine); w.Write(sx); w.Write(sy); w.Write(sz);
 				w.Write(t != null ? t.id : (short)0); w.Write(0f); w.Write(0f); w.Write(0f); w.Write(dx / len); w.Write(dy / len); w.Write(dz / len); w.Write(speed);
 			});
-			mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(now + len / speed, w => Hit(w, p, t != null && t.living ? t : null, shell, to)));
+			mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(Server.GameTime + len / speed, w => Hit(w, p, t != null && t.living ? t : null, shell, to, source, sourceData, damage)));
 		}
 
 		// The nearest living enemy in range whose tank the line of fire passes within reach of.
@@ -99,17 +107,16 @@ namespace GameServer
 		static float Dist(MatchPlayer p, float x, float z) { return (float)Math.Sqrt((p.x - x) * (p.x - x) + (p.z - z) * (p.z - z)); }
 
 		// Hit: Int16 shell, 3×Single position, ShellDamage (dealer, taker, source, source data, [ultimate, part, critical, Int32 damage, final blow]).
-		void Hit(BinaryWriter w, MatchPlayer dealer, MatchPlayer taker, short shell, float[] at)
+		void Hit(BinaryWriter w, MatchPlayer dealer, MatchPlayer taker, short shell, float[] at, DamageSource source, short sourceData, int damage)
 		{
 			w.Write(shell);
-			if (taker == null) { w.Write(at[0]); w.Write(at[1]); w.Write(at[2]); w.Write(dealer.id); w.Write((short)0); w.Write((short)DamageSource.Weapon); w.Write((short)0); return; }
-			int damage = Settings.hitDamage;
+			if (taker == null) { w.Write(at[0]); w.Write(at[1]); w.Write(at[2]); w.Write(dealer.id); w.Write((short)0); w.Write((short)source); w.Write(sourceData); return; }
 			taker.hp = (short)Math.Max(0, taker.hp - damage);
 			bool final = taker.hp == 0;
 			dealer.hits++; dealer.output += damage; taker.taken += damage;
-			if (final) { taker.living = false; dealer.kills++; mDiedAt[taker.id] = Server.GameTime; }
+			if (final) { taker.living = false; dealer.kills++; mDiedAt[taker.id] = Server.GameTime; PassiveActivation(dealer, SkillTrigger.KillStockpile); }
 			w.Write(taker.x); w.Write(taker.y + 1); w.Write(taker.z);
-			w.Write(dealer.id); w.Write(taker.id); w.Write((short)DamageSource.Weapon); w.Write((short)0);
+			w.Write(dealer.id); w.Write(taker.id); w.Write((short)source); w.Write(sourceData);
 			w.Write(false); w.Write((short)VehiclePart.HullFront); w.Write(false); w.Write(damage); w.Write(final);
 		}
 

@@ -138,7 +138,7 @@ namespace GameServer
 				t.hp = (short)Math.Min((int)t.hp, Settings.hitDamage);
 				short shell = ++mShell;
 				float[] at = { t.x, t.y + 1, t.z };
-				mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(Server.GameTime, w => Hit(w, Local, t, shell, at)));
+				mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(Server.GameTime, w => Hit(w, Local, t, shell, at, DamageSource.Weapon, 0, Settings.hitDamage)));
 			}
 		}
 
