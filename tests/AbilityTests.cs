@@ -102,6 +102,8 @@ public class AbilityTests
 			t.Run("click /GameHandles/AbilityControl100");
 			t.Until(() => Cooldown(ult).status == CooldownStatus.Unleashing, Long);
 			Assert.NotNull(Object.FindObjectOfType<AbilityFullScreenEffectWithHUD>());
+			t.Host.Wait(1);
+			Assert.InRange(float.Parse(Object.FindObjectOfType<UltimateCountdown>().remainTime.text, System.Globalization.CultureInfo.InvariantCulture), 0.1f, 7.9f);   // of the 8 s unleash
 		}
 	}
 
@@ -126,7 +128,7 @@ public class AbilityTests
 		}
 	}
 
-	// tank_15: the slowing shot flies at the locked-on foe; the stand-in's hit of the ability slows it.
+	// tank_15: the slowing shot flies at the locked-on foe, its name and short description pop up; the stand-in's hit of the ability slows it.
 	[Fact]
 	public void SlowingShotHitSlowsTheFoe()
 	{
@@ -139,6 +141,8 @@ public class AbilityTests
 			int hp = foe.hp;
 			t.Run("click /GameHandles/AbilityControl1");
 			t.Until(() => Object.FindObjectOfType<Shell>() != null, Long);
+			AbilityDisplayItem shown = Object.FindObjectsOfType<AbilityDisplayItem>().Single(i => i.kind == 4002);
+			Assert.Equal("[b][Slowing shot][/b] [b]Slows the target[/b]", shown.mName.text + " " + shown.mDesc.text);
 			t.Until(() => foe.hp < hp, Long);
 			Assert.Equal(hp - 100, foe.hp);
 			Assert.True(foe.HasAilment(AilmentType.Frozen));
