@@ -29,9 +29,7 @@ namespace GameServer
 		// -1 for an ability of the vehicle's character file, else the variant of the staff or skill-tree skill that gives it.
 		short AbilityVariant(Match m, short kind)
 		{
-			string[] tank = Row("Tank", m.Local.vehicle.kind);
-			string file = tank == null || AssetFolder == null ? null : Path.Combine(AssetFolder, "characters", tank[1] + ".txt");
-			if (file != null && File.Exists(file) && File.ReadAllLines(file).Any(l => l.Trim() == "ability " + kind)) return -1;
+			if (CharacterLines(m.Local).Any(l => l.Trim() == "ability " + kind)) return -1;
 			var skills = State.staff.Where(s => m.Local.vehicle.staff.Contains(s.id)).Select(s => s.skill)
 				.Concat(State.skilltree.Select(t => { string[] r = Row("Skilltree", t.kind); return r != null ? short.Parse(r[r.Length - 1]) : (short)0; }));
 			foreach (short skill in skills)

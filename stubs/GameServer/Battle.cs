@@ -54,21 +54,24 @@ namespace GameServer
 			else m.Resume(c);
 		}
 
-		// Rows of a data table (tables/<name>.txt) by their first column, as the client reads them.
+		// The rows of a data table (tables/<name>.txt), split as the client's Table.Load splits them.
+		public IEnumerable<string[]> Rows(string table)
+		{
+			string path = AssetFolder == null ? null : Path.Combine(AssetFolder, "tables", table + ".txt");
+			if (path == null || !File.Exists(path)) return new string[0][];
+			return File.ReadAllLines(path).Select(l => l.Split(Table.Separator, StringSplitOptions.RemoveEmptyEntries)).Where(r => r.Length > 1);
+		}
+
+		// Rows of a data table by their first column.
 		public string[] Row(string table, short kind)
 		{
 			Dictionary<short, string[]> rows;
 			if (!mTables.TryGetValue(table, out rows))
 			{
 				rows = mTables[table] = new Dictionary<short, string[]>();
-				string path = AssetFolder == null ? null : Path.Combine(AssetFolder, "tables", table + ".txt");
-				if (path != null && File.Exists(path))
-					foreach (string line in File.ReadAllLines(path))
-					{
-						string[] t = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-						short k;
-						if (t.Length > 1 && short.TryParse(t[0], out k)) rows[k] = t;
-					}
+				short k;
+				foreach (string[] t in Rows(table))
+					if (short.TryParse(t[0], out k)) rows[k] = t;
 			}
 			string[] r;
 			return rows.TryGetValue(kind, out r) ? r : null;
@@ -367,18 +370,24 @@ namespace GameServer
 			foreach (MatchPlayer p in Players)
 			{
 				w.Write(p.id);
-				w.Write(Settings.server); w.Write(p.account); w.Write(0); w.Write((short)0); w.WriteFixed(p.name, 34); w.Write((short)0); w.Write(p.avatar);
-				w.Write(p.ladder); w.Write(p.team);
-				for (int i = 0; i < Defines.MaxVehicles; i++) w.Write(i < p.vehicles.Count ? p.vehicles[i].kind : (short)0);
-				for (int i = 0; i < Defines.MaxVehicles; i++) w.Write(i < p.vehicles.Count ? ExteriorKind(p.vehicles[i]) : (short)0);
-				List<ItemState> tree = p == Local ? Server.State.skilltree : new List<ItemState>();
-				for (int i = 0; i < Defines.MaxSkilltreeActive; i++) w.Write(i < tree.Count ? tree[i].kind : (short)0);
-				for (int i = 0; i < Defines.MaxSkilltreeActive; i++) w.Write(i < tree.Count ? tree[i].level : (short)0);
-				List<short> mastery = p == Local ? MasterySkills() : new List<short>();
-				for (int i = 0; i < 126 * 2; i++) w.Write(i < mastery.Count ? mastery[i] : (short)0);
-				w.Write(p == Local ? Account.gold : 0L);
-				w.Write(false); w.Write(false); w.Write(false); w.Write((short)0);
+				WriteGamePlayer(w, p);
 			}
+		}
+
+		// GamePlayer: ids, name, avatar, ladder, team, vehicles and exteriors; the local player's skill tree, mastery skills and gold.
+		void WriteGamePlayer(BinaryWriter w, MatchPlayer p)
+		{
+			w.Write(Settings.server); w.Write(p.account); w.Write(0); w.Write((short)0); w.WriteFixed(p.name, 34); w.Write((short)0); w.Write(p.avatar);
+			w.Write(p.ladder); w.Write(p.team);
+			for (int i = 0; i < Defines.MaxVehicles; i++) w.Write(i < p.vehicles.Count ? p.vehicles[i].kind : (short)0);
+			for (int i = 0; i < Defines.MaxVehicles; i++) w.Write(i < p.vehicles.Count ? ExteriorKind(p.vehicles[i]) : (short)0);
+			List<ItemState> tree = p == Local ? Server.State.skilltree : new List<ItemState>();
+			for (int i = 0; i < Defines.MaxSkilltreeActive; i++) w.Write(i < tree.Count ? tree[i].kind : (short)0);
+			for (int i = 0; i < Defines.MaxSkilltreeActive; i++) w.Write(i < tree.Count ? tree[i].level : (short)0);
+			List<short> mastery = p == Local ? MasterySkills() : new List<short>();
+			for (int i = 0; i < 126 * 2; i++) w.Write(i < mastery.Count ? mastery[i] : (short)0);
+			w.Write(p == Local ? Account.gold : 0L);
+			w.Write(false); w.Write(false); w.Write(false); w.Write((short)0);
 		}
 
 		// Tank kind and skill kind of each mastery step the owned vehicles have reached (Mastery rows <kind>01, <kind>02...: tank, points, skill).

@@ -33,7 +33,7 @@ namespace GameServer
 				List<ItemState> food = new List<ItemState>();
 				while (br.BaseStream.Position < br.BaseStream.Length) { ItemState f = CrewGet(br.ReadInt16()); if (f != null && f != t) food.Add(f); }
 				if (t == null) return;
-				string[] row = CrewRows("Crew").First(x => x[0] == t.kind.ToString());
+				string[] row = Rows("Crew").First(x => x[0] == t.kind.ToString());
 				short r = short.Parse(row[2]), to = short.Parse(row[3]);
 				if (to == 0 || t.level != Defines.MaxCrewLevel || food.Count < Defines.NumCrewEvolveMaterials[r - 1] || food.Any(f => CrewRating(f.kind) != r)) return;
 				if (!CrewPay(c, Currency.Gold, r < 5 ? Defines.CrewEvoloveCosts[r - 1] : 0)) return;
@@ -47,7 +47,7 @@ namespace GameServer
 				free = free && type == 1 && count == 0 && At(a.freeRecruit) + Defines.FreeRecruitInterval <= Now;
 				if (!free && !CrewPay(c, type == 0 ? Currency.Gold : Currency.Diamond, (count == 0 ? Defines.RecruitPrices : Defines.RecruitPricesSeries)[type])) return;
 				if (free) a.freeRecruit = -1;
-				List<string[]> pool = CrewRows("Crew").Where(x => x[5] == "1").ToList();
+				List<string[]> pool = Rows("Crew").Where(x => x[5] == "1").ToList();
 				List<ItemState> got = new List<ItemState>();
 				for (int i = 0; i < Defines.RecruitBatch[count]; i++) {
 					List<string[]> from = pool;
@@ -71,7 +71,7 @@ namespace GameServer
 			On(UserMessage.SkilltreeResearch, (c, br) => {
 				short kind = br.ReadInt16(), level = br.ReadInt16();
 				ItemState t = State.skilltree.Find(x => x.kind == kind);
-				string[] row = CrewRows("Skilltree").FirstOrDefault(x => x[0] == kind.ToString());
+				string[] row = Rows("Skilltree").FirstOrDefault(x => x[0] == kind.ToString());
 				if (row == null || State.skilltree.Any(x => SkillUnlock(x) > Now) || level != (t == null ? 1 : t.level + 1) || level > Defines.MaxSkilltreeLevel) return;
 				if (t == null) State.skilltree.Add(t = new ItemState { kind = kind });
 				t.level = level; t.time = long.Parse(row[4 + level]); t.exp = Now + t.time;
@@ -81,7 +81,7 @@ namespace GameServer
 				short kind = br.ReadInt16(), level = br.ReadInt16();
 				ItemState t = State.skilltree.Find(x => x.kind == kind && x.level == level);
 				if (t == null || SkillUnlock(t) <= Now) return;
-				string[] row = CrewRows("Skilltree").First(x => x[0] == kind.ToString());
+				string[] row = Rows("Skilltree").First(x => x[0] == kind.ToString());
 				long cost = kind == 1 && level == 1 ? 0 : (long)Math.Ceiling(int.Parse(row[15]) * (SkillUnlock(t) - Now) / 3600.0);
 				if (cost > 0 && !CrewPay(c, Currency.Diamond, cost)) return;
 				t.time = t.exp = 0;
@@ -116,16 +116,11 @@ namespace GameServer
 
 		ItemState CrewGet(short id) { return State.crews.Find(x => x.id == id); }
 
-		short CrewRating(short kind) { return short.Parse(CrewRows("Crew").First(x => x[0] == kind.ToString())[2]); }
+		short CrewRating(short kind) { return short.Parse(Rows("Crew").First(x => x[0] == kind.ToString())[2]); }
 
 		string[] CrewFusionRow(short level, short rating)
 		{
-			return CrewRows("CrewFusion").FirstOrDefault(x => x[0] == level.ToString() && x[1] == rating.ToString()) ?? new[] { "", "", "0", "0" };
-		}
-
-		IEnumerable<string[]> CrewRows(string table)
-		{
-			return File.ReadAllLines(Path.Combine(AssetFolder, "tables", table + ".txt")).Select(l => l.Split(Table.Separator, StringSplitOptions.RemoveEmptyEntries)).Where(r => r.Length > 1);
+			return Rows("CrewFusion").FirstOrDefault(x => x[0] == level.ToString() && x[1] == rating.ToString()) ?? new[] { "", "", "0", "0" };
 		}
 
 		static void CrewWrite(BinaryWriter w, ItemState i) { w.Write(i.id); w.Write(i.kind); w.Write(i.level); w.Write(i.exp); }

@@ -13,7 +13,7 @@ namespace GameServer
 			On(UserMessage.VehicleUnlock, (c, br) => {
 				short kind = br.ReadInt16();
 				Currency cur = (Currency)br.ReadInt16();
-				string[] t = GarageRow("Tank", kind);
+				string[] t = Row("Tank", kind);
 				VehicleState v = State.vehicles.Find(x => x.kind == kind);
 				if (t == null || v == null || v.owned || cur >= Currency.Count || !GarageCharge(c, cur, long.Parse(t[31 + (int)cur]))) return;
 				v.owned = true; v.expire = 0;
@@ -31,7 +31,7 @@ namespace GameServer
 			});
 			On(UserMessage.PurchaseExterior, (c, br) => {
 				short kind = br.ReadInt16();
-				string[] e = GarageRow("Exterior", kind);
+				string[] e = Row("Exterior", kind);
 				if (e == null || State.exteriors.Exists(x => x.kind == kind) || !GarageCharge(c, Currency.Ticket, long.Parse(e[6]))) return;
 				ItemState x2 = new ItemState { id = GarageNewId(), kind = kind };
 				State.exteriors.Add(x2);
@@ -48,7 +48,7 @@ namespace GameServer
 			});
 			On(UserMessage.VehicleMasteryGetReward, (c, br) => {
 				short kind = br.ReadInt16();
-				string[] m = GarageRow("Mastery", kind);
+				string[] m = Row("Mastery", kind);
 				VehicleState v = m == null ? null : State.vehicles.Find(x => x.kind == short.Parse(m[1]));
 				long bit = 1L << (kind % 100 - 1);
 				if (v == null || v.mastery < long.Parse(m[2]) || (v.masteryRedeem & bit) != 0) return;
@@ -61,7 +61,7 @@ namespace GameServer
 				VehicleState v = State.vehicles.Find(x => x.id == vid);
 				StaffState st = State.staff.Find(x => x.id == sid);
 				if (v == null || st == null) return;
-				int slot = int.Parse(GarageRow("Staff", st.kind)[3]);
+				int slot = int.Parse(Row("Staff", st.kind)[3]);
 				VehicleState prev = State.vehicles.Find(x => x != v && x.staff[slot] == sid);
 				if (prev != null) prev.staff[slot] = -1;
 				v.staff[slot] = sid;
@@ -82,8 +82,8 @@ namespace GameServer
 				StaffState st = State.staff.Find(x => x.id == sid);
 				List<StaffState> food = State.staff.FindAll(x => ids.Contains(x.id) && x != st && !State.vehicles.Exists(v => v.staff.Contains(x.id)));
 				if (st == null || food.Count == 0) return;
-				short rating = short.Parse(GarageRow("Staff", st.kind)[2]);
-				foreach (StaffState f in food) st.exp += GarageStaffCost(f.level, short.Parse(GarageRow("Staff", f.kind)[2]))?[1] ?? 0;
+				short rating = short.Parse(Row("Staff", st.kind)[2]);
+				foreach (StaffState f in food) st.exp += GarageStaffCost(f.level, short.Parse(Row("Staff", f.kind)[2]))?[1] ?? 0;
 				for (long[] up; st.level < 15 && (up = GarageStaffCost(st.level, rating)) != null && st.exp >= up[0]; st.level++) st.exp -= up[0];
 				State.staff.RemoveAll(food.Contains);
 				c.Send(UserMessage.StaffUpgrade, w => { WriteStaff(w, st); w.Write((short)food.Count); foreach (StaffState f in food) w.Write(f.id); });
@@ -98,8 +98,8 @@ namespace GameServer
 				if (free != 0) a.freeChest = -1;
 				else { chest.stack -= count; c.Send(UserMessage.ChestUpdate, w => { w.Write(chest.id); w.Write(chest.kind); w.Write(chest.stack); }); }
 				// staff of the chest's quality or lower, taken in turn
-				short quality = short.Parse(GarageRow("Chest", kind)[2]);
-				List<string[]> kinds = GarageRows("Staff").Where(r => short.Parse(r[2]) <= quality).ToList();
+				short quality = short.Parse(Row("Chest", kind)[2]);
+				List<string[]> kinds = Rows("Staff").Where(r => short.Parse(r[2]) <= quality).ToList();
 				List<short> got = new List<short>();
 				for (int i = 0; i < count; i++) {
 					string[] r = kinds[(a.chestOpens[type] + i) % kinds.Count];
@@ -119,19 +119,8 @@ namespace GameServer
 		// StaffUpgrade.txt: { experience to level up, experience given as material } of a staff of this level and rating.
 		long[] GarageStaffCost(short level, short rating)
 		{
-			string[] r = GarageRows("StaffUpgrade").FirstOrDefault(x => short.Parse(x[0]) == level && short.Parse(x[1]) == rating);
+			string[] r = Rows("StaffUpgrade").FirstOrDefault(x => short.Parse(x[0]) == level && short.Parse(x[1]) == rating);
 			return r == null ? null : new[] { long.Parse(r[2]), long.Parse(r[3]) };
-		}
-
-		// The row of a data table (as the client's Table.Load splits it) whose first column is the kind.
-		string[] GarageRow(string table, int kind)
-		{
-			return GarageRows(table).FirstOrDefault(r => int.Parse(r[0]) == kind);
-		}
-
-		IEnumerable<string[]> GarageRows(string table)
-		{
-			return File.ReadAllLines(Path.Combine(AssetFolder, "tables", table + ".txt")).Select(l => l.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)).Where(r => r.Length > 1);
 		}
 
 		// Inventory ids are unique across every item type.

@@ -141,16 +141,5 @@ namespace GameServer
 				mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(Server.GameTime, w => Hit(w, Local, t, shell, at, DamageSource.Weapon, 0, Settings.hitDamage)));
 			}
 		}
-
-		// GamePlayer as WriteMatchup writes it, for one player.
-		void WriteGamePlayer(BinaryWriter w, MatchPlayer p)
-		{
-			w.Write(Settings.server); w.Write(p.account); w.Write(0); w.Write((short)0); w.WriteFixed(p.name, 34); w.Write((short)0); w.Write(p.avatar);
-			w.Write(p.ladder); w.Write(p.team);
-			for (int i = 0; i < Defines.MaxVehicles; i++) w.Write(i < p.vehicles.Count ? p.vehicles[i].kind : (short)0);
-			for (int i = 0; i < Defines.MaxVehicles; i++) w.Write(i < p.vehicles.Count ? ExteriorKind(p.vehicles[i]) : (short)0);
-			for (int i = 0; i < Defines.MaxSkilltreeActive * 2 + 126 * 2; i++) w.Write((short)0);
-			w.Write(0L); w.Write(false); w.Write(false); w.Write(false); w.Write((short)0);
-		}
 	}
 }

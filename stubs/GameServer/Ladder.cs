@@ -41,7 +41,7 @@ namespace GameServer
 			On(UserMessage.LadderRedeemRankBonus, (c, br) => {
 				short lv = br.ReadInt16();
 				LadderState l = State.ladder;
-				string[] row = LadderRows().Find(r => r[0] == lv.ToString());
+				string[] row = Rows("Ladder").FirstOrDefault(r => r[0] == lv.ToString());
 				if (row == null || row[5] == "0" || LadderLevel(l.point, l.roundDown) < lv || (l.levelBonus >> lv & 1) != 0) return;
 				l.levelBonus |= 1L << lv;
 				c.Send(UserMessage.LadderRedeemRankBonus, w => { w.Write(lv); w.Write(l.levelBonus); });
@@ -52,9 +52,9 @@ namespace GameServer
 				if (l.finalBonus != 1) return;
 				l.finalBonus = 2;
 				List<RewardState> rewards = new List<RewardState>();
-				string[] row = LadderRows().Find(r => r[0] == l.finalMaxLevel.ToString());
+				string[] row = Rows("Ladder").FirstOrDefault(r => r[0] == l.finalMaxLevel.ToString());
 				if (row != null) rewards.AddRange(LadderRewards(row, 6 + 3 * int.Parse(row[5])));
-				string[] tier = LadderRows("LeaderboardReward").Find(r => l.finalRank > 0 ? int.Parse(r[0]) <= l.finalRank && l.finalRank <= int.Parse(r[1]) : r[0] == "0");
+				string[] tier = Rows("LeaderboardReward").FirstOrDefault(r => l.finalRank > 0 ? int.Parse(r[0]) <= l.finalRank && l.finalRank <= int.Parse(r[1]) : r[0] == "0");
 				if (tier != null) rewards.AddRange(LadderRewards(tier, 2));
 				MailState m = new MailState { id = State.mails.Count == 0 ? 1 : State.mails.Max(x => x.id) + 1, title = "Season rewards", text = "Rewards of the last ladder season.", rewards = rewards.Take(4).ToList() };
 				State.mails.Add(m);
@@ -102,18 +102,12 @@ namespace GameServer
 		{
 			short lv = 0;
 			int req = -1;
-			foreach (string[] r in LadderRows()) {
+			foreach (string[] r in Rows("Ladder")) {
 				int q = int.Parse(r[4]);
 				if (q > req && (q < point || !roundDown && q == point)) { lv = short.Parse(r[0]); req = q; }
 				else if (req < 0) { lv = short.Parse(r[0]); req = q; }
 			}
 			return lv;
-		}
-
-		// Rows of a table; Ladder's: level, segment, grade, name, requirement, reward count, rewards, season reward count, season rewards.
-		List<string[]> LadderRows(string table = "Ladder")
-		{
-			return File.ReadLines(Path.Combine(AssetFolder, "tables", table + ".txt")).Select(s => s.Split(Table.Separator, StringSplitOptions.RemoveEmptyEntries)).Where(t => t.Length > 1).ToList();
 		}
 
 		// The count at t[n], then that many rewards of type, short and long parameter.

@@ -33,18 +33,23 @@ namespace GameServer
 		Dictionary<string, float> AbilityValues(MatchPlayer p, short kind)
 		{
 			var d = new Dictionary<string, float> { { "install_time", 0 }, { "sensor_radius", 0 }, { "delay", 0 } };
-			string[] tank = Row("Tank", p.vehicle.kind);
-			string file = tank == null || AssetFolder == null ? null : Path.Combine(AssetFolder, "characters", tank[1] + ".txt");
-			if (file == null || !File.Exists(file)) return d;
 			bool inside = false;
 			float v;
-			foreach (string l in File.ReadAllLines(file))
+			foreach (string l in CharacterLines(p))
 			{
 				string[] f = l.Trim().Split(' ');
 				if (f[0] == "ability") inside = f.Length > 1 && f[1] == kind.ToString();
 				else if (inside && f.Length > 1 && float.TryParse(f[1], NumberStyles.Float, CultureInfo.InvariantCulture, out v)) d[f[0]] = v;
 			}
 			return d;
+		}
+
+		// The lines of the vehicle's character file (characters/<tank name key>.txt).
+		string[] CharacterLines(MatchPlayer p)
+		{
+			string[] tank = Row("Tank", p.vehicle.kind);
+			string file = tank == null || AssetFolder == null ? null : Path.Combine(AssetFolder, "characters", tank[1] + ".txt");
+			return file != null && File.Exists(file) ? File.ReadAllLines(file) : new string[0];
 		}
 	}
 

@@ -247,13 +247,7 @@ public class UIGrid : MonoBehaviour
 
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
-		}
+		List<Transform> list = Children(transform, hideInactive);
 		if (sorting != Sorting.None && arrangement != Arrangement.CellSnap)
 		{
 			if (sorting == Sorting.Alphabetic) list.Sort(SortByName);
@@ -261,6 +255,18 @@ public class UIGrid : MonoBehaviour
 			else if (sorting == Sorting.Vertical) list.Sort(SortVertical);
 			else if (onCustomSort != null) list.Sort(onCustomSort);
 			else Sort(list);
+		}
+		return list;
+	}
+
+	// The children in order, the inactive ones left out when hidden.
+	internal static List<Transform> Children(Transform parent, bool hideInactive)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform t = parent.GetChild(i);
+			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
 		}
 		return list;
 	}
@@ -364,13 +370,7 @@ public class UITable : MonoBehaviour
 
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
-		}
+		List<Transform> list = UIGrid.Children(transform, hideInactive);
 		if (sorting == Sorting.Alphabetic) list.Sort(UIGrid.SortByName);
 		else if (sorting == Sorting.Horizontal) list.Sort(UIGrid.SortHorizontal);
 		else if (sorting == Sorting.Vertical) list.Sort(UIGrid.SortVertical);
