@@ -95,8 +95,10 @@ public class Host
 		Application.persistentDataPath = PersistentPath;
 		Defines.TouchControl = Touch;
 		if (Publisher != null) Defines.Publisher = (EPublisher)Enum.Parse(typeof(EPublisher), Publisher, true);
+		NewProcess();
 		if (ServerAddress == null)
 		{
+			GameServer.StandInServer.UseClock(() => Time.realtimeSinceStartup);   // one clock: the stand-in is ticked from the frame loop (Step)
 			Server = new GameServer.StandInServer(StatePath);
 			if (AssetFolder != null) Server.AssetFolder = Path.GetFullPath(AssetFolder);
 			Server.State.loginPort = Server.State.forwardPort = Server.State.httpPort = 0;
@@ -117,7 +119,21 @@ public class Host
 		SceneManager.Register("Start", BuildStart);
 		foreach (KeyValuePair<string, string> kv in Scenes) { string names = kv.Value; SceneManager.Register(kv.Key, () => Build(names, null)); }
 		SceneManager.LoadScene("Start");
+		mReal.Restart();
 		Step();
+	}
+
+	// The statics a new process starts with: a start in the same process (tests) begins as a new one would.
+	static void NewProcess()
+	{
+		const BindingFlags S = BindingFlags.NonPublic | BindingFlags.Static;
+		typeof(Tutorials).GetField("mCompleted", S).SetValue(null, false);
+		typeof(GlobalSettings).GetField("mControlScheme", S).SetValue(null, -1);
+		((System.Collections.IList)typeof(LobbyFlow).GetField("mQueuedEvents", S).GetValue(null)).Clear();
+		((System.Collections.IList)typeof(Table).GetField("mList", S).GetValue(null)).Clear();
+		while (GameReport.Pop() != null) { }
+		global::Timer.SetServerSysTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+		global::Timer.SetGameServerTime(0);
 	}
 
 	public void Stop()
@@ -451,7 +467,14 @@ public class Host
 		return a;
 	}
 
-	public void Step() { EngineLoop.Step(Dt); Thread.Sleep(1); }
+	// One frame; the stand-in in this process ticks on the same clock, one run elsewhere (--server) keeps real time: frames are paced to it.
+	public void Step()
+	{
+		EngineLoop.Step(Dt);
+		if (Server != null) Server.Tick();
+		Thread.Sleep(Server != null ? 1 : Math.Max(1, (int)((Time.realtimeSinceStartup - mReal.Elapsed.TotalSeconds) * 1000)));
+	}
+	readonly System.Diagnostics.Stopwatch mReal = new System.Diagnostics.Stopwatch();
 
 	public void Wait(float seconds) { for (int i = 0, n = Mathf.CeilToInt(seconds / Dt); i < n && !Quit; i++) Step(); }
 

@@ -5,7 +5,7 @@ using Xunit;
 
 public class AbilityTests
 {
-	const float Long = 600f;
+	const float Long = 120f;
 
 	static TestHost Start(System.Action<State> more = null, bool touch = false)
 	{

@@ -6,14 +6,10 @@ using Xunit;
 
 public class BattleTests
 {
-	// The stand-in's match runs on the real clock while the host steps frames faster: short times, long frame budgets.
-	const float Long = 600f;
+	const float Long = 120f;
 
 	static TestHost Start(float queue = 0.2f, float duration = 1.5f)
 	{
-		// LobbyFlow's event queue and GameReport's reports are static: drop what an earlier test left behind (their targets are gone).
-		((System.Collections.IList)typeof(LobbyFlow).GetField("mQueuedEvents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-		while (GameReport.Pop() != null) { }
 		return new TestHost("Default", s => { s.battle.queueTime = queue; s.battle.pickTime = 1.5f; s.battle.countdown = 0.5f; s.battle.duration = duration; });
 	}
 

@@ -194,7 +194,7 @@ public class CrewTests
 	[Fact]
 	public void ResearchCheckedInWhenTimerEndsAndAttributesFollow()
 	{
-		using (TestHost t = Open("LobbyFlow.OnButtonHandBook", s => s.skilltree[0] = new GameServer.ItemState { kind = 1, level = 2, time = 2 }))
+		using (TestHost t = Open("LobbyFlow.OnButtonHandBook", s => s.skilltree[0] = new GameServer.ItemState { kind = 1, level = 2, time = 30 }))
 		{
 			Instance.Vehicle v = LocalInventory.GetListOf<Instance.Vehicle>()[0];
 			Func<float> hp = () => {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -14,7 +15,7 @@ public class DataTests
 			t.Until(TestHost.CreateRoleShown);
 			List<Table> tables = (List<Table>)typeof(Table).GetField("mList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			PropertyInfo asset = typeof(Table).GetProperty("assetname", BindingFlags.NonPublic | BindingFlags.Instance);
-			Assert.True(tables.Count >= 40);
+			Assert.Equal(typeof(Table).Assembly.GetTypes().Where(x => x.IsSubclassOf(typeof(Table))).OrderBy(x => x.Name), tables.Select(x => x.GetType()).OrderBy(x => x.Name));
 			foreach (Table table in tables)
 				Assert.True(ABM.Load<TextAsset>("tables", (string)asset.GetValue(table)) != null, table.GetType().Name);
 			Assert.Equal(8, TankTable.Get(8).mKind);

@@ -7,7 +7,7 @@ using Xunit;
 // In battle: a Deathmatch (or King of the Hill) match from the lobby, then the host's axis/key/call/click commands against the stand-in's match.
 public class FightTests
 {
-	const float Long = 600f;
+	const float Long = 120f;
 
 	static TestHost Start(bool touch = true, Action<State> more = null)
 	{
@@ -152,7 +152,7 @@ public class FightTests
 	[Fact]
 	public void FiringStopsAtAnEmptyMagazineAndAKillDropsTheLock()
 	{
-		using (TestHost t = Start(more: s => s.battle.hitDamage = 5000))
+		using (TestHost t = Start(more: s => { s.battle.hitDamage = 5000; s.battle.respawnTime = 30; }))
 		{
 			Play(t);
 			t.Run("click LockOnControls.buttonCollider");

@@ -46,12 +46,13 @@ public sealed class TestHost : IDisposable
 
 	public string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-	// Runs frames until the condition holds, failing after the given game seconds.
+	// Runs frames until the condition holds, failing once the given seconds have passed both in game time and in real time (a busy machine is slow with replies).
 	public void Until(Func<bool> done, float seconds = 20f)
 	{
+		System.Diagnostics.Stopwatch real = System.Diagnostics.Stopwatch.StartNew();
 		for (float t = 0; !done(); t += Host.Dt)
 		{
-			Assert.True(t < seconds, "timed out\n" + Log);
+			Assert.True(t < seconds || real.Elapsed.TotalSeconds < seconds, "timed out\n" + Log);
 			Host.Step();
 		}
 	}

@@ -11,7 +11,19 @@ namespace GameServer
 		public readonly Dictionary<int, Match> Matches = new Dictionary<int, Match>();   // by account id
 		readonly Dictionary<string, Dictionary<short, string[]>> mTables = new Dictionary<string, Dictionary<short, string[]>>();
 
-		public float GameTime { get { return (float)mClock.Elapsed.TotalSeconds; } }
+		public float GameTime { get { return (float)Seconds; } }
+		float mNextTick;
+
+		// Every running match, each TickInterval of the clock.
+		public void Tick()
+		{
+			lock (Lock)
+			{
+				if (GameTime < mNextTick) return;
+				mNextTick = GameTime + Match.TickInterval;
+				foreach (Match m in Matches.Values.ToList()) { m.Tick(); m.TutorialTick(); }
+			}
+		}
 
 		partial void RegisterBattle()
 		{
@@ -109,7 +121,7 @@ namespace GameServer
 		}
 	}
 
-	// One match: the queue wait, then Load → Picking → Countdown → Playing → Ended on the server's game clock, ticking every 0.1 s while its player is connected.
+	// One match: the queue wait, then Load → Picking → Countdown → Playing → Ended on the server's game clock, ticking every 0.1 s (StandInServer.Tick) while its player is connected.
 	public partial class Match
 	{
 		public const float TickInterval = 0.1f;
@@ -126,7 +138,7 @@ namespace GameServer
 		public short winner;
 		int mStamp;
 		bool mResumed;
-		System.Threading.Timer mTimer;
+		bool mRunning;
 
 		BattleState Settings { get { return Server.State.battle; } }
 
@@ -138,13 +150,13 @@ namespace GameServer
 			assignAt = server.GameTime + Settings.queueTime;
 		}
 
-		public void Run() { if (mTimer == null) mTimer = new System.Threading.Timer(_ => { lock (Server.Lock) Tick(); }, null, 0, (int)(TickInterval * 1000)); }
+		public void Run() { mRunning = true; }
 
-		public void Stop() { if (mTimer != null) mTimer.Dispose(); mTimer = null; }
+		public void Stop() { mRunning = false; }
 
 		public void Tick()
 		{
-			if (mTimer == null) return;
+			if (!mRunning) return;
 			if (Conn.Closed) { Stop(); return; }
 			float now = Server.GameTime;
 			if (queued) { if (now >= assignAt) Assign(now); return; }

@@ -64,7 +64,6 @@ namespace GameServer
 		int mWave = -1;
 		bool mPlaced, mStepped;
 		float mClearAt = -1;
-		System.Threading.Timer mTutorialTimer;
 
 		bool InTutorial { get { return (Mode == GameMode.TutorialControls || Mode == GameMode.TutorialRehearsal) && state == GameFlow.ServerState.Playing; } }
 
@@ -80,7 +79,6 @@ namespace GameServer
 			loadDeadline = now + Settings.loadTime;
 			Conn.Send(UserMessage.GameAssigned, w => { w.Write(Settings.server); w.Write(loadDeadline); if (controls) w.Write(now); WriteMatchup(w); });
 			Run();
-			mTutorialTimer = new System.Threading.Timer(_ => { lock (Server.Lock) TutorialTick(); }, null, 0, (int)(TickInterval * 1000));
 		}
 
 		MatchPlayer Bot(short id, short team)
@@ -96,9 +94,9 @@ namespace GameServer
 
 		// Each tick: the player set where the controls tutorial starts it (TutorialControls.startPosition) once spawned; in play,
 		// destroyed foes stay so, and when all are, the next wave comes, or the match ends.
-		void TutorialTick()
+		public void TutorialTick()
 		{
-			if (Conn.Closed || !Server.Matches.ContainsValue(this)) { mTutorialTimer.Dispose(); return; }
+			if (Conn.Closed || !Server.Matches.ContainsValue(this) || Mode != GameMode.TutorialControls && Mode != GameMode.TutorialRehearsal) return;
 			if (Mode == GameMode.TutorialControls && !mPlaced && Local.respawns > 0) { mPlaced = true; Local.x = 77; Local.y = 1.1f; Local.z = -49.2f; Local.rotation = 270; }
 			if (!InTutorial) return;
 			foreach (MatchPlayer p in Players) if (p.team != Local.team && !p.living) p.vehicle = null;

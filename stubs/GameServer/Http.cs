@@ -13,15 +13,19 @@ namespace GameServer
 	{
 		HttpListener mHttp;
 
+		// Port 0: a free one; another process may take it between the probe and the bind, then the next probe's.
 		int StartHttp(int port)
 		{
-			if (port == 0) {
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start(); port = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
+			for (int tries = port == 0 ? 10 : 1; ; tries--) {
+				int p = port;
+				if (p == 0) {
+					TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+					probe.Start(); p = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
+				}
+				mHttp = new HttpListener();
+				mHttp.Prefixes.Add("http://127.0.0.1:" + p + "/");
+				try { mHttp.Start(); port = p; break; } catch (HttpListenerException) { if (tries <= 1) throw; }
 			}
-			mHttp = new HttpListener();
-			mHttp.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			mHttp.Start();
 			Thread t = new Thread(() => {
 				try {
 					while (mHttp.IsListening) {

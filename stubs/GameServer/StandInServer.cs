@@ -24,7 +24,15 @@ namespace GameServer
 		readonly Dictionary<string, AccountState> mAccounts = new Dictionary<string, AccountState>();
 		readonly List<Connection> mConnections = new List<Connection>();
 		readonly List<TcpListener> mListeners = new List<TcpListener>();
-		readonly Stopwatch mClock = Stopwatch.StartNew();
+		System.Threading.Timer mTicker;
+
+		// The clock, in seconds: real time when the stand-in runs on its own; the host lends its frame clock (UseClock) and ticks
+		// the matches from its frame loop, so that the client's frames and the stand-in keep one time.
+		static Func<double> sClock;
+		static readonly Stopwatch sReal = Stopwatch.StartNew();
+		static long sEpoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		static double Seconds { get { return sClock != null ? sClock() : sReal.Elapsed.TotalSeconds; } }
+		public static void UseClock(Func<double> clock) { sClock = clock; sEpoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Seconds; }
 
 		public StandInServer(string statePath)
 		{
@@ -57,6 +65,7 @@ namespace GameServer
 			LoginPort = Listen(State.loginPort, true);
 			ForwardPort = Listen(State.forwardPort, false);
 			HttpPort = StartHttp(State.httpPort);
+			if (sClock == null) mTicker = new System.Threading.Timer(_ => Tick(), null, 0, (int)(Match.TickInterval * 1000));
 		}
 
 		int Listen(int port, bool login)
@@ -79,6 +88,7 @@ namespace GameServer
 
 		public void Stop()
 		{
+			if (mTicker != null) mTicker.Dispose();
 			foreach (TcpListener l in mListeners) l.Stop();
 			StopHttp();
 			List<Connection> all;
@@ -111,7 +121,7 @@ namespace GameServer
 			return State.account;
 		}
 
-		public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
+		public static long Now { get { return sEpoch + (long)Seconds; } }
 		public static long At(long t) { return t == 0 ? 0 : Now + t; }
 
 		// login server
@@ -154,7 +164,7 @@ namespace GameServer
 				return;
 			}
 			c.Send(UserMessage.AccountTransmit, w => {
-				w.Write(a.id); w.WriteA("127.0.0.1"); w.Write(ForwardPort); w.Write((float)mClock.Elapsed.TotalSeconds); w.Write(Now);
+				w.Write(a.id); w.WriteA("127.0.0.1"); w.Write(ForwardPort); w.Write(GameTime); w.Write(Now);
 			});
 		}
 

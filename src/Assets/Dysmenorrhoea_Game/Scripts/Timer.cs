@@ -1,17 +1,15 @@
-// The server clocks: set from the server's messages, advancing with real time in between.
+// The server clocks: set from the server's messages, advancing with the engine's real time in between.
 using System;
-using System.Diagnostics;
 
 public static class Timer
 {
 	public const int SEC_OF_DAY = 86400;
 
-	static readonly Stopwatch mClock = Stopwatch.StartNew();
 	static double mGameBase, mGameAt, mSysAt;
 	static long mSysBase = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 	static float mGameStamp;
 
-	static double now { get { return mClock.Elapsed.TotalSeconds; } }
+	static double now { get { return UnityEngine.Time.realtimeSinceStartup; } }
 
 	// seconds on the game server's clock (match times are given on it)
 	public static double gameServerTime { get { return mGameBase + (now - mGameAt); } }
