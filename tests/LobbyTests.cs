@@ -153,6 +153,7 @@ public class LobbyTests
 			t.Run("call GlobalSettings.OnSliderMusicVolume 0.3");
 			t.Run("call GlobalSettings.OnSliderSfxVolume 0.5");
 			t.Run("click /GlobalSettings/Russian");
+			Assert.Equal("[b]В бой[/b]", Object.FindObjectOfType<Queueing>().buttonText.text);
 			t.Run("click /GlobalSettings/FreeMovement");
 			t.Run("call GlobalSettings.OnButtonOK");
 			Assert.Equal(0.3f, PlayerPrefs.GetFloat("music_volume"));
