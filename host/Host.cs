@@ -150,7 +150,7 @@ public class Host
 			Component c = t == typeof(VehicleSwitch) ? VehicleSwitchScene(t, n) : t == typeof(VIPPanel) ? Named(t, n, VipTree) : Popups.Contains(" " + n + " ") ? Popup(t, n) : Placeholder.Create(t, n);
 			if (parent != null) c.transform.SetParent(parent, false);
 			if (c is LocalServers) Set(c, "url", Ip + ":" + HttpPort);
-			else if (c is Login) ((Login)c).serverListRoot.GetComponent<LoginServerList>();
+			else if (c is Login) { Login l = (Login)c; l.serverListRoot.GetComponent<LoginServerList>(); l.splashScreen = Kids<UISprite>(l, 2).Select(s => s.gameObject).ToArray(); l.splashPause = new[] { 1f, 1f }; }   // two splash screens, the last stays behind the login
 			else if (c is VerifyAndLaunch) { GameObject q = ((VerifyAndLaunch)c).mQuickSDKHandle; q.SetActive(false); q.AddComponent<QuickSDKHandler>(); }
 			else if (c is LobbyFlow) Placeholder.CreateObject("LobbyCamera").transform.SetParent(c.transform, false);
 			else if (c is ModeSelection) foreach (UIButton2 b in ((ModeSelection)c).modeButtons = Kids<UIButton2>(c, 4)) b.onClick.Add(new EventDelegate(((ModeSelection)c).OnButtonMode));
@@ -159,7 +159,7 @@ public class Host
 			{
 				GameObject tag = ((GameLoader)c).PlayerTagTemplate = Placeholder.Prefab("PlayerTagTemplate");   // a prefab: its PlayerTag and HP meter (found from the tag up) only live in the copies
 				tag.AddComponent<UIWidget>();
-				tag.GetComponent<PlayerTag>();
+				Grow(tag.GetComponent<PlayerTag>().ailmentIconTemplate.transform, "Icon Countdown Progress", 0);   // an ailment icon's parts, found by name
 				GameObject hp = new GameObject("hpMeter");
 				hp.transform.SetParent(tag.transform, false);
 				Placeholder.Fill(hp.AddComponent<HitPointMeter>());
@@ -210,6 +210,7 @@ public class Host
 				p.CrewTipMemberRoot.Members = Kids<CrewTipMember>(p.CrewTipMemberRoot, 4);
 				p.crewEvolveRoot.CrewEvolveItems = Kids<CrewEvolveItem>(p.crewEvolveRoot, 4);
 				p.crewRecruitPanel.gameObject.SetActive(false);
+				p.CrewItemsRoot.prefab = Template(p.CrewItemsRoot.prefab); p.crewItemsForUpgrade.prefab = Template(p.crewItemsForUpgrade.prefab); p.crewRecruitPanel.prefab = Template(p.crewRecruitPanel.prefab);
 			}
 			else if (c is GlobalSettings) SettingsScene((GlobalSettings)c);
 			else if (c is ResourceBar) { ResourceBar r = (ResourceBar)c; foreach (RollingNumber x in new[] { r.gold, r.diamond, r.ticket, r.wpticket }) x.maxDuration = 0.5f; }
@@ -382,7 +383,7 @@ public class Host
 	}
 
 	// Popups their prefabs mark non-exclusive: they open over the panel that called them.
-	const string Popups = " CurrencyShortage ShowRewards VehicleDetails ChestStaffPanel ChatPanel WPChestDisplayPanel ";
+	const string Popups = " CurrencyShortage ShowRewards VehicleDetails ChestStaffPanel ChatPanel WPChestDisplayPanel LevelUpRewardPanel ";
 	static Component Popup(Type t, string n)
 	{
 		GameObject g = Placeholder.CreateObject(n);
@@ -437,6 +438,9 @@ public class Host
 
 	// A list item's prefab, its own parts filled (a template deep in a placeholder would be cut off).
 	static GameObject Prefab<T>() where T : Component { return Placeholder.Prefab(typeof(T).Name).GetComponent<T>().gameObject; }
+
+	// A template field that the placeholder filled with a live child: the prefab asset instead, so the template itself never runs.
+	static T Template<T>(T live) where T : Component { Object.DestroyImmediate(live.gameObject); return Prefab<T>().GetComponent<T>(); }
 
 	static void Tabs(UIGrid g, int n, EventDelegate.Callback click)
 	{

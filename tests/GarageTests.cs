@@ -48,7 +48,7 @@ public class GarageTests
 	[Fact]
 	public void UnlockTankWithTicketsAfterDiamondShortageAndUseTrialCard()
 	{
-		using (TestHost t = Open("TankPanel.Show 15"))
+		using (TestHost t = Open("TankPanel.Show 15", s => s.vehicles[1].owned = false))
 		{
 			Assert.Equal("X2d", Tanks.trialCardCount.text);
 			t.Run("call TankPanel.OnButtonTrialCard");
@@ -66,6 +66,12 @@ public class GarageTests
 			Assert.Equal(20, LocalAccount.Data.mTicket);
 			Assert.False(Tanks.getTankRoot.gameObject.activeSelf);
 			Assert.Equal(Color.white, Item(15).texture.color);
+			Item(11).OnClicked();                                // locked, not on trial: the overlay is on until it is unlocked
+			Assert.True(Tanks.locked.gameObject.activeSelf);
+			t.Run("call TankPanel.OnUnlockByGoldClick");
+			Confirm(t);
+			Assert.True(Tank(11).mOwned);
+			Assert.False(Tanks.locked.gameObject.activeSelf);
 		}
 	}
 

@@ -78,12 +78,12 @@ public class LobbyTests
 	[Fact]
 	public void AccountWidgetsShowTheServersValuesAndFollowItsUpdates()
 	{
-		using (TestHost t = new TestHost("Default", s => { Quiet(s); s.account.dailyVictories = 3; s.account.lastGame = -60; }))
+		using (TestHost t = new TestHost("Default", s => { Quiet(s); s.account.dailyVictories = 3; s.account.lastGame = -60; s.account.premiumPoint = 150000; }))
 		{
 			t.LoginAs("Tester");
 			t.Host.Wait(1);
 			string ui = t.Run("show");
-			foreach (string s in new[] { "[b]Tester[/b]", "LV.5", "VIP1", "rank_1", "50,000", "\"300\"", "\"100\"", "Daily victories 3/3" }) Assert.Contains(s, ui);
+			foreach (string s in new[] { "[b]Tester[/b]", "LV.5", "VIP10", "rank_1", "50,000", "\"300\"", "\"100\"", "Daily victories 3/3" }) Assert.Contains(s, ui);
 
 			t.Run("call LobbyDailyVictories.OnButtonClick");
 			t.Until(() => LocalAccount.Data.mDailyVictoriesReveiveTimes == 1);

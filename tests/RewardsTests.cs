@@ -205,7 +205,8 @@ public class RewardsTests
 			Assert.InRange(LocalRewards.onlineRewardRemainingSeconds, 295, 300);
 
 			t.Run("call LobbyFlow.OnButtonNewServerQuest");
-			t.Until(() => HappyNewServerPanel.instance != null);
+			t.Until(() => HappyNewServerPanel.instance != null && Object.FindObjectOfType<HappyNewServerItem>() != null);
+			Assert.True(On(Object.FindObjectOfType<HappyNewServerItem>().goToButton));   // the crate quest, unfinished: its way to the store
 			t.Run("click /HappyNewServerPanel/tabsGrid/UIButton22");
 			t.Host.Wait(0.5f);
 			HappyNewServerItem staff = Object.FindObjectOfType<HappyNewServerItem>();

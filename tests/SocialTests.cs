@@ -50,7 +50,7 @@ public class SocialTests
 	[Fact]
 	public void ChatSendsWhispersRefusesCensoredWordsShowsErrorsAndBuysSpeakers()
 	{
-		using (TestHost t = Lobby(s => s.chat.Add(new ChatState { sender = 20004, text = "Back later." })))
+		using (TestHost t = Lobby(s => { s.chat.Add(new ChatState { sender = 20004, text = "Back later." }); s.account.diamond = 150; }))
 		{
 			ChatPanel chat = ChatPanel.instance;
 			Do(t, "call ChatPanel.OnButtonDetailShow");
@@ -77,7 +77,9 @@ public class SocialTests
 			Do(t, "call ChatPanel.OnButtonSpeakerClick");
 			Do(t, "call ChatPanel.OnButtonPurchaseSpeakerTen");
 			Do(t, "call Notification.OnButtonOK", () => chat.channelSpeakers.text == "13");
-			Assert.Equal(200, LocalAccount.Data.mDiamond);
+			Assert.Equal(50, LocalAccount.Data.mDiamond);
+			Do(t, "call ChatPanel.OnButtonPurchaseSpeakerTen", "Not enough Diamonds.");   // 50 < 100: refused with a toast
+			Assert.Equal(1, t.Host.Server.Log.Count(m => m == "SpeakerPurchase"));
 		}
 	}
 

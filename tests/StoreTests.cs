@@ -121,12 +121,12 @@ public class StoreTests
 			t.Run("call LobbyFlow.OnButtonVIP");
 			t.Host.Wait(1);
 			string ui = t.Run("show VIPPanel");
-			Assert.Contains("rank: label \"3\nVIP\"", ui);
-			Assert.Contains("exp: bar 0.15", ui);
-			Assert.Contains("expTips: label \"850 more points to reach VIP 4\"", ui);
-			Assert.Contains("label_bonus: label \"[b]VIP 3 benefits[/b]\"", ui);
+			Assert.Contains("rank: label \"2\nVIP\"", ui);   // 100 reached, 500 not: the rule list's VIP2
+			Assert.Contains("exp: bar 0.3", ui);
+			Assert.Contains("expTips: label \"350 more points to reach VIP 3\"", ui);
+			Assert.Contains("label_bonus: label \"[b]VIP 2 benefits[/b]\"", ui);
 			t.Run("click /VIPPanel/root/NormalPanel/btnNext");
-			Assert.Contains("Crew purchases a day: 4", t.Run("show VIPPanel"));
+			Assert.Contains("Crew purchases a day: 3", t.Run("show VIPPanel"));
 			t.Run("click /VIPPanel/root/NormalPanel/btnRecharge");
 			t.Host.Wait(1);
 			Assert.True(StorePanel.instance.panels[(int)Merchandise.Diamond].gameObject.activeSelf);

@@ -11,24 +11,6 @@ public static class NGUITools
 		return comp;
 	}
 
-	public static GameObject AddChild(GameObject parent)
-	{
-		GameObject go = new GameObject();
-		if (parent != null)
-		{
-			go.transform.SetParent(parent.transform, false);
-			go.layer = parent.layer;
-		}
-		return go;
-	}
-
-	public static T AddChild<T>(GameObject parent) where T : Component
-	{
-		GameObject go = AddChild(parent);
-		go.name = typeof(T).Name;
-		return go.AddComponent<T>();
-	}
-
 	public static bool GetActive(Behaviour mb) { return mb != null && mb.enabled && mb.gameObject.activeInHierarchy; }
 	public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
 

@@ -184,14 +184,13 @@ public class UIEventListener : MonoBehaviour
 	public delegate void VectorDelegate(GameObject go, Vector2 delta);
 
 	public VoidDelegate onSubmit, onClick, onDragStart, onDragEnd;
-	public BoolDelegate onHover, onPress, onSelect;
+	public BoolDelegate onHover, onPress;
 	public VectorDelegate onDrag;
 
 	protected void OnSubmit() { if (onSubmit != null) onSubmit(gameObject); }
 	protected void OnClick() { if (onClick != null) onClick(gameObject); }
 	protected void OnHover(bool isOver) { if (onHover != null) onHover(gameObject, isOver); }
 	protected void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
-	protected void OnSelect(bool selected) { if (onSelect != null) onSelect(gameObject, selected); }
 	protected void OnDragStart() { if (onDragStart != null) onDragStart(gameObject); }
 	protected void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
 	protected void OnDragEnd() { if (onDragEnd != null) onDragEnd(gameObject); }

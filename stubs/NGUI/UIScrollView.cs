@@ -19,7 +19,6 @@ public class UIScrollView : MonoBehaviour
 	public OnDragNotification onDragStarted;
 	public OnDragNotification onDragFinished;
 	public OnDragNotification onMomentumMove;
-	public OnDragNotification onStoppedMoving;
 
 	protected UIPanel mPanel;
 	protected Vector3 mMomentum = Vector3.zero;
@@ -97,7 +96,7 @@ public class UIScrollView : MonoBehaviour
 		return true;
 	}
 
-	public void DisableSpring()
+	void DisableSpring()
 	{
 		SpringPanel sp = NGUITools.Find<SpringPanel>(gameObject);
 		if (sp != null) sp.enabled = false;
@@ -167,7 +166,6 @@ public class UIScrollView : MonoBehaviour
 			if (restrictWithinPanel && panel.clipping != UIDrawCall.Clipping.None)
 				RestrictWithinBounds(dragEffect == DragEffect.None, canMoveHorizontally, canMoveVertically);
 			if (mDragStarted && onDragFinished != null) onDragFinished();
-			if (!mShouldMove && onStoppedMoving != null) onStoppedMoving();
 		}
 	}
 
@@ -207,7 +205,6 @@ public class UIScrollView : MonoBehaviour
 				SpringPanel sp = NGUITools.Find<SpringPanel>(gameObject);
 				if (sp != null && sp.enabled) return;
 				mShouldMove = false;
-				if (onStoppedMoving != null) onStoppedMoving();
 			}
 		}
 		else NGUIMath.SpringDampen(ref mMomentum, 9f, delta);
@@ -272,7 +269,6 @@ public class UIGrid : MonoBehaviour
 	}
 
 	public Transform GetChild(int index) { List<Transform> list = GetChildList(); return index < list.Count ? list[index] : null; }
-	public int GetIndex(Transform trans) { return GetChildList().IndexOf(trans); }
 
 	public static int SortByName(Transform a, Transform b) { return string.Compare(a.name, b.name); }
 	public static int SortHorizontal(Transform a, Transform b) { return a.localPosition.x.CompareTo(b.localPosition.x); }

@@ -182,7 +182,6 @@ public class UILabel : UIWidget
 	[SerializeField] Color mEffectColor = Color.black;
 
 	public string text { get { return mText; } set { if (mText != value) { mText = value ?? ""; MarkAsChanged(); } } }
-	public UIFont bitmapFont { get { return mFont; } set { if (mFont != value) { mFont = value; MarkAsChanged(); } } }
 	public int fontSize { get { return mFontSize; } set { value = Mathf.Clamp(value, 0, 256); if (mFontSize != value) { mFontSize = value; MarkAsChanged(); } } }
 	public Color effectColor { get { return mEffectColor; } set { mEffectColor = value; MarkAsChanged(); } }
 

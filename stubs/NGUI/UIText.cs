@@ -6,9 +6,6 @@ using UnityEngine;
 
 public static class Localization
 {
-	public delegate byte[] LoadFunction(string path);
-
-	public static LoadFunction loadFunction;
 	public static Dictionary<string, string> dictionary = new Dictionary<string, string>();
 	static string mLanguage;
 
@@ -28,19 +25,9 @@ public static class Localization
 
 	static bool LoadDictionary(string lang)
 	{
-		string text = null;
-		if (loadFunction != null)
-		{
-			byte[] bytes = loadFunction(lang);
-			if (bytes != null) text = Encoding.UTF8.GetString(bytes);
-		}
-		else
-		{
-			TextAsset asset = Resources.Load<TextAsset>(lang);
-			if (asset != null) text = asset.text;
-		}
-		if (text == null) return false;
-		dictionary = ReadDictionary(text);
+		TextAsset asset = Resources.Load<TextAsset>(lang);
+		if (asset == null) return false;
+		dictionary = ReadDictionary(asset.text);
 		return true;
 	}
 

@@ -202,15 +202,15 @@ public static class Coroutines
         void LateUpdate() { Tick(UpdateMode.LateUpdate); }
         static void Tick(UpdateMode mode)
         {
-            sRunners.RemoveWhere(r => r == null);
-            foreach (Runner r in new List<Runner>(sRunners))
+            mRunners.RemoveWhere(r => r == null);
+            foreach (Runner r in new List<Runner>(mRunners))
                 if (r != null && !r.isActiveAndEnabled)
                     r.Tick(mode);
         }
     }
 
-    static readonly HashSet<Runner> sRunners = new HashSet<Runner>();
-    static Driver sDriver;
+    static readonly HashSet<Runner> mRunners = new HashSet<Runner>();
+    static Driver mDriver;
 
     static Runner Find(GameObject go, bool create)
     {
@@ -219,11 +219,11 @@ public static class Coroutines
         Runner r = go.GetComponent<Runner>();
         if (r == null && create)
             r = go.AddComponent<Runner>();
-        if (create && sRunners.Add(r) && sDriver == null)
+        if (create && mRunners.Add(r) && mDriver == null)
         {
             GameObject d = new GameObject("Coroutines");
             UnityEngine.Object.DontDestroyOnLoad(d);
-            sDriver = d.AddComponent<Driver>();
+            mDriver = d.AddComponent<Driver>();
         }
         return r;
     }

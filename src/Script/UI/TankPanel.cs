@@ -419,6 +419,7 @@ public class TankPanel : UISystem {
 	void RefreshPurchaseInfo() {
 		if (mVehicle.mOwned) {
 			getTankRoot.gameObject.SetActive(false);
+			locked.gameObject.SetActive(false);
 			return;
 		} 
 		getTankRoot.gameObject.SetActive(true);

@@ -74,7 +74,7 @@ public class HappyNewServerItem : MonoBehaviour {
 
         if (table == null)
             return;
-        if (table.mCondition == QuestGoal.OpenChest) {
+        if (table.mCondition == QuestGoal.PurchaseChest) {
             rewardButton.gameObject.SetActive(status == 0 && mLog.mMeta >= mLog.mData.mRequirement);
             rewardButton.isEnabled = status == 0 && mLog.mMeta >= mLog.mData.mRequirement;
             goToButton.gameObject.SetActive(status == 0 && mLog.mMeta < mLog.mData.mRequirement);

@@ -375,7 +375,7 @@ public static class GameUtility
 		AttributeHelp.Calc(AugmentType.Damage, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
 		values[0] = (min + max) * 0.5f / 2000f;
 		AttributeHelp.Calc(AugmentType.Armor, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
-		values[1] = max / 160f;
+		values[1] = (100f / max - 1f) / 160f;   // the armor behind AttributeHelp's damage taken, 100 / (1 + armor)
 		AttributeHelp.Calc(AugmentType.Hitpoint, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
 		values[2] = max / 14000f;
 		AttributeHelp.Calc(AugmentType.ReloadTime, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);

@@ -400,10 +400,9 @@ public class LocalAccount : MonoBehaviour
         var vipLevels = VIPTable.AllData;
         for (int i = 0; i < vipLevels.Count;i++ )
         {
-            if(vipLevels[i].mExp > mAccount.mPremiumPoint)
+            if(vipLevels[i].mExp <= mAccount.mPremiumPoint)
             {
                 vip = i + 1;
-                break;
             }
         }
         return vip;
