@@ -151,7 +151,7 @@ public class Host
 			if (parent != null) c.transform.SetParent(parent, false);
 			if (c is LocalServers) Set(c, "url", Ip + ":" + HttpPort);
 			else if (c is Login) ((Login)c).serverListRoot.GetComponent<LoginServerList>();
-			else if (c is VerifyAndLaunch) { GameObject q = ((VerifyAndLaunch)c).mQuickSDKHandle; q.SetActive(false); q.AddComponent<QuickSDKHandler>(); }
+			else if (c is VerifyAndLaunch) { GameObject q = ((VerifyAndLaunch)c).mQuickSDKHandle; q.SetActive(false); q.AddComponent<QuickSDKHandler>(); q.transform.SetParent(GameObject.FindGameObjectWithTag("stable").transform, false); }   // the SDK's listener outlives the boot scene
 			else if (c is LobbyFlow) Placeholder.CreateObject("LobbyCamera").transform.SetParent(c.transform, false);
 			else if (c is ModeSelection) foreach (UIButton2 b in ((ModeSelection)c).modeButtons = Kids<UIButton2>(c, 4)) b.onClick.Add(new EventDelegate(((ModeSelection)c).OnButtonMode));
 			else if (c is Synchronizer) { Object.DestroyImmediate(((Synchronizer)c).gameLoader.gameObject); ((Synchronizer)c).gameLoader = Object.FindObjectOfType<GameLoader>(); }
@@ -473,6 +473,9 @@ public class Host
 			switch (a[0])
 			{
 				case "call": return Call(a.Skip(1).ToArray());
+				case "server":   // a public method of the running stand-in, under its lock as its own handlers run
+					if (Server == null) throw new ArgumentException("the stand-in runs elsewhere (--server)");
+					lock (Server.Lock) return "server " + a[1] + Invoke(typeof(GameServer.StandInServer), a[1], a.Skip(2).ToArray(), BindingFlags.Public | BindingFlags.Instance, m => Server);
 				case "click":
 				{
 					GameObject go = Target(a[1]);
@@ -492,7 +495,7 @@ public class Host
 				case "wait": Wait(float.Parse(a[1], CultureInfo.InvariantCulture)); return "waited " + a[1] + " s, time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + ", scene " + SceneManager.GetActiveScene().name + (Quit ? ", application quit" : "");
 				case "show": return Show(a.Length > 1 ? a[1] : null);
 				case "quit": Quit = true; return "quit";
-				default: return "error: unknown command '" + a[0] + "' (call, click, type, axis, key, wait, show, quit)";
+				default: return "error: unknown command '" + a[0] + "' (call, server, click, type, axis, key, wait, show, quit)";
 			}
 		}
 		catch (Exception e)
@@ -506,20 +509,25 @@ public class Host
 	{
 		string name;
 		Type t = ClassOf(a[0], out name);
+		return "called " + a[0] + Invoke(t, name, a.Skip(1).ToArray(), Any, m => m.IsStatic ? null : Live(t, a[0]));
+	}
+
+	// The method of t (or a base) of that name that takes the arguments, called on the target; " -> result" if it has one.
+	static string Invoke(Type t, string name, string[] a, BindingFlags flags, Func<MethodInfo, object> target)
+	{
 		object[] args = null;
 		MethodInfo m = null;
 		for (Type x = t; x != null && m == null; x = x.BaseType)
-			foreach (MethodInfo c in x.GetMethods(Any))
+			foreach (MethodInfo c in x.GetMethods(flags | BindingFlags.DeclaredOnly))
 			{
 				ParameterInfo[] ps = c.GetParameters();
-				if (c.Name != name || c.IsGenericMethodDefinition || ps.Length < a.Length - 1 || ps.Count(p => !p.IsOptional) > a.Length - 1) continue;
-				try { args = ps.Select((p, i) => i + 1 < a.Length ? Parse(a[i + 1], p.ParameterType) : p.DefaultValue).ToArray(); m = c; break; }
+				if (c.Name != name || c.IsGenericMethodDefinition || ps.Length < a.Length || ps.Count(p => !p.IsOptional) > a.Length) continue;
+				try { args = ps.Select((p, i) => i < a.Length ? Parse(a[i], p.ParameterType) : p.DefaultValue).ToArray(); m = c; break; }
 				catch (Exception) { }
 			}
-		if (m == null) throw new ArgumentException("no method " + a[0] + " taking (" + string.Join(", ", a.Skip(1)) + ")");
-		object target = m.IsStatic ? null : Live(t, a[0]);
-		object r = m.Invoke(target, args);
-		return "called " + a[0] + (m.ReturnType != typeof(void) ? " -> " + (r ?? "null") : "");
+		if (m == null) throw new ArgumentException("no method " + t.Name + "." + name + " taking (" + string.Join(", ", a) + ")");
+		object r = m.Invoke(target(m), args);
+		return m.ReturnType != typeof(void) ? " -> " + (r ?? "null") : "";
 	}
 
 	static string Describe(Exception e) { return e.GetType().Name + ": " + e.Message + " " + (e.StackTrace ?? "").Split('\n')[0].Trim(); }
@@ -577,7 +585,7 @@ public class Host
 		if (sTypes == null)
 		{
 			sTypes = new Dictionary<string, Type>();
-			foreach (Assembly asm in new[] { typeof(UICamera).Assembly, typeof(Object).Assembly, typeof(Login).Assembly })
+			foreach (Assembly asm in new[] { typeof(UICamera).Assembly, typeof(Object).Assembly, typeof(Login).Assembly, typeof(quicksdk.QuickSDK).Assembly })
 				foreach (Type t in asm.GetTypes())
 				{
 					sTypes[t.FullName.Replace('+', '.')] = t;

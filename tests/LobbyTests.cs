@@ -129,13 +129,12 @@ public class LobbyTests
 			ServerUtils.AnnouncementSync();
 			t.Until(() => Ticker() == "Welcome to the local server.", 60);
 			Assert.False(Held(1));
-			GameServer.StandInServer sv = t.Host.Server;
-			sv.AnnouncementAdd(9, "Double gold this weekend", true, 600);
+			t.Run("server AnnouncementAdd 9 \"Double gold this weekend\" true 600");
 			t.Until(() => Ticker() == "Double gold this weekend", 90);
 			Assert.True(Held(9));
-			sv.AnnouncementUpdate(9, "Double gold all week", true, 600);
+			t.Run("server AnnouncementUpdate 9 \"Double gold all week\" true 600");
 			t.Until(() => Held(9, "Double gold all week"));
-			sv.AnnouncementCancel(9);
+			t.Run("server AnnouncementCancel 9");
 			t.Until(() => !Held(9));
 			t.Until(() => !Announcement.IsPlaying, 30);
 			Assert.Equal("", Ticker());

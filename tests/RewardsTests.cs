@@ -42,6 +42,8 @@ public class RewardsTests
 			items[0].OnButtonRedeem();
 			Assert.Contains("icon_activity", Page(t));
 			Assert.Equal(1, t.Host.Server.State.quests.Find(q => q.kind == 101).status);
+			Assert.Equal(50300, LocalAccount.Data.mGold);   // the quest row's 300 gold and 30 activity are credited
+			Assert.Equal(70, LocalAccount.Data.mActivity);
 			Continue(t);
 			Assert.Null(ShowRewards.instance);
 			Assert.NotNull(DailyQuestPanel.instance);
@@ -202,7 +204,9 @@ public class RewardsTests
 			t.Until(() => LocalRewards.onlineRewardTier == 1);
 			t.Host.Wait(1.2f);
 			Assert.Contains("00:0", t.Run("show OnlineRewardInterface"));
-			Assert.InRange(LocalRewards.onlineRewardRemainingSeconds, 295, 300);
+			Assert.InRange(LocalRewards.onlineRewardRemainingSeconds, 295, 301);   // both clocks count whole seconds
+			Assert.Equal(55000, LocalAccount.Data.mGold);
+			ServerUtils.OnlineRewardRedeem();   // the next tier before its time online: refused (the quest's reply below comes after)
 
 			t.Run("call LobbyFlow.OnButtonNewServerQuest");
 			t.Until(() => HappyNewServerPanel.instance != null);
@@ -212,6 +216,8 @@ public class RewardsTests
 			Assert.Equal(QuestGoal.OwnRatingStaff, staff.GetQuestPorgress().mData.mCondition);
 			staff.OnButtonReward();
 			Assert.Contains("icon_chest_1", Page(t));
+			Assert.Equal(55000, LocalAccount.Data.mGold);
+			Assert.Equal(1, LocalRewards.onlineRewardTier);
 			Continue(t);
 			Assert.True(On(staff.getRewardedLabel));
 			t.Run("call HappyNewServerPanel.OnButtonBack");

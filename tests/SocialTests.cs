@@ -38,6 +38,7 @@ public class SocialTests
 			foreach (string l in new[] { "mMailTitle: label \"Welcome\"", "mMailText: label \"Welcome, commander.\"", "nameLabel: label \"X500\"", "mName: label \"Supplies\"" })
 				Assert.Contains(l, ui);
 			Do(t, "call MailPanel.OnFetchItemClick", () => LocalMail.Mails.Count == 1);
+			Assert.Equal(50500, LocalAccount.Data.mGold);   // its 500 gold attachment
 			Assert.Equal(new long[] { 7 }, t.Host.Server.State.mails.Select(m => m.id));
 			Assert.True(LocalMail.Mails.ContainsKey(7));
 			Do(t, "call MailPanel.OnFetchAllClick", () => LocalMail.Mails.Count == 0);
@@ -231,7 +232,9 @@ public class SocialTests
 			Do(t, "call LobbyFlow.OnButtonRanking", () => Open<RankItem>());
 			RankItem one = All<RankItem>()[1];
 			Assert.True(one.redeem.isEnabled && !one.redeemed.activeSelf && !All<RankItem>()[2].redeem.isEnabled);
+			ServerUtils.RankRewardRedeem(2);   // 20 victories needed, 12 reached: refused (before rank 1's reply)
 			Do(t, "call RankItem#1.OnButtonRedeem", () => LocalRewards.RankRedeemed(1));
+			Assert.False(LocalRewards.RankRedeemed(2));
 			Assert.True(one.redeemed.activeSelf && !one.redeem.gameObject.activeSelf);
 			Assert.Contains(t.Host.Server.State.rankRewards, r => r.rank == 1);
 		}

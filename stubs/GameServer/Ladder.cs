@@ -35,6 +35,7 @@ namespace GameServer
 				LadderState l = State.ladder;
 				if (l.dailyBonus || l.dailyVictories < 3) return;
 				l.dailyBonus = true;
+				GrantChest(c, 1);   // the chest the client shows
 				c.Send(UserMessage.LadderRedeemDailyBonus, null);
 			});
 			// a level's bonus (bit `level` of levelBonus): once, when the level has one and the player has reached it
@@ -44,6 +45,7 @@ namespace GameServer
 				string[] row = Rows("Ladder").FirstOrDefault(r => r[0] == lv.ToString());
 				if (row == null || row[5] == "0" || LadderLevel(l.point, l.roundDown) < lv || (l.levelBonus >> lv & 1) != 0) return;
 				l.levelBonus |= 1L << lv;
+				StoreGrant(c, LadderRewards(row, 5));
 				c.Send(UserMessage.LadderRedeemRankBonus, w => { w.Write(lv); w.Write(l.levelBonus); });
 			});
 			// the last season's reward: its level's season rewards and its standing's tier, by mail

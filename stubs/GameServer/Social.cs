@@ -28,8 +28,10 @@ namespace GameServer
 			On(UserMessage.MailRedeem, (c, br) => {
 				bool all = br.ReadInt16() != 0;
 				long id = br.ReadInt64();
-				List<long> ids = State.mails.Where(m => all || m.id == id).Select(m => m.id).ToList();
-				State.mails.RemoveAll(m => ids.Contains(m.id));
+				List<MailState> got = State.mails.Where(m => all || m.id == id).ToList();
+				List<long> ids = got.Select(m => m.id).ToList();
+				State.mails.RemoveAll(got.Contains);
+				foreach (MailState m in got) StoreGrant(c, m.rewards);
 				c.Send(UserMessage.MailRedeem, w => { w.Write((long)ids.Count); ids.ForEach(w.Write); });
 			});
 
@@ -107,7 +109,8 @@ namespace GameServer
 			});
 			On(UserMessage.RankRewardRedeem, (c, br) => {
 				short rank = br.ReadInt16();
-				if (State.rankRewards.Exists(r => r.rank == rank)) return;
+				string[] row = Row("Rank", rank);   // rank, name, victories required
+				if (row == null || int.Parse(row[2]) > Self(c).victories || State.rankRewards.Exists(r => r.rank == rank)) return;
 				State.rankRewards.Add(new RankRewardState { rank = rank, date = -1 });
 				c.Send(UserMessage.RankRewardRedeem, w => w.Write(rank));
 			});

@@ -31,6 +31,8 @@ namespace GameServer
 			State = State.Load(statePath);
 			if (!string.IsNullOrEmpty(State.assetFolder))
 				AssetFolder = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(statePath)), State.assetFolder));
+			if (AssetFolder != null && !Directory.Exists(Path.Combine(AssetFolder, "tables")))   // without its tables no reply could be built: stop
+				throw new DirectoryNotFoundException("asset folder not found (no tables/ in it): '" + AssetFolder + "'; the data file's assetFolder \"" + State.assetFolder + "\" is relative to the data file " + statePath);
 			if (!string.IsNullOrEmpty(State.account.name)) mAccounts[State.account.name] = State.account;
 			On(UserMessage.VersionVerification, OnVersionVerification);
 			On(UserMessage.AccountCheckExist, OnAccountCheckExist);

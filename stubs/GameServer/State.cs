@@ -66,6 +66,7 @@ namespace GameServer
 		public BonusState qqHall, blueVip;      // QQ hall and Blue VIP bonuses redeemed (times relative); blueVip also the QQ profile's VIP flags
 		public short[] chestOpens = { 0, 0 };   // opens per chest type toward the guarantee (Defines.ChestKinds order)
 		public long freeChest;                 // last free chest opening (relative seconds; 0 = never)
+		public short onlineTier; public long onlineRedeemed;   // online reward: the next tier today, the last redeem (unix seconds; 0 = never)
 		public AccountState Copy() { AccountState a = (AccountState)MemberwiseClone(); a.battleCrews = (short[])battleCrews.Clone(); a.recruitEnsure = (short[])recruitEnsure.Clone(); a.chestOpens = (short[])chestOpens.Clone(); return a; }
 	}
 

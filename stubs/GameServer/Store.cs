@@ -18,7 +18,7 @@ namespace GameServer
 				long[] row = StoreRows("Rewards", id == 0 ? "FirstRecharge" : "Sales").FirstOrDefault(r => id == 0 || r[0] == id);
 				if (row == null || State.salesPurchased.Contains(id) || (id == 0 ? a.moneySpent <= 0 : !StorePay(c, a, row[2]))) return;
 				State.salesPurchased.Add(id);
-				for (int i = id == 0 ? 1 : 4; i + 2 < row.Length; i += 3) StoreGrant(c, a, (RewardType)row[i], (short)row[i + 1], row[i + 2]);
+				StoreGrant(c, RowRewards(row, id == 0 ? 0 : 3));
 				c.Send(UserMessage.SalesRewardPurchase, w => w.Write(id));
 			});
 			On(UserMessage.PurchaseDiamond, (c, br) => {
@@ -85,8 +85,8 @@ namespace GameServer
 			});
 		}
 
-		// Recharge as the billing server confirms it: only a test calls this. Credits the goods' tickets and the money spent.
-		public void Recharge(int accountId, short goodsId, int count = 1)
+		// Recharge as the billing server confirms it: only a test calls this (internal: not a host command). Credits the goods' tickets and the money spent.
+		internal void Recharge(int accountId, short goodsId, int count = 1)
 		{
 			lock (Lock) {
 				long[] g = StoreRows("Goods", null).FirstOrDefault(r => r[0] == goodsId);
@@ -144,6 +144,14 @@ namespace GameServer
 			return (short)(ids.DefaultIfEmpty((short)0).Max() + 1);
 		}
 
+		// The rewards of a table row: the count at r[n], then that many of type, short and long parameter.
+		static IEnumerable<RewardState> RowRewards(long[] r, int n)
+		{
+			for (int i = 0; r != null && i < r[n]; i++) yield return new RewardState { type = (RewardType)r[n + 1 + 3 * i], shortParam = (short)r[n + 2 + 3 * i], longParam = r[n + 3 + 3 * i] };
+		}
+
+		void StoreGrant(Connection c, IEnumerable<RewardState> rewards) { foreach (RewardState r in rewards) StoreGrant(c, Account(c), r.type, r.shortParam, r.longParam); }
+
 		// Credits a reward to the account and tells the client in the messages its handlers read.
 		void StoreGrant(Connection c, AccountState a, RewardType type, short kind, long n)
 		{
@@ -152,6 +160,13 @@ namespace GameServer
 				case RewardType.Diamond: a.diamond += n; c.Send(UserMessage.UpdateDiamond, w => w.Write(a.diamond)); break;
 				case RewardType.Ticket: a.ticket += n; c.Send(UserMessage.UpdateTicket, w => w.Write(a.ticket)); break;
 				case RewardType.Experience: a.exp += n; c.Send(UserMessage.UpdateExperience, w => { w.Write(a.level); w.Write(a.exp); }); break;
+				case RewardType.Activity: a.activity += (short)n; c.Send(UserMessage.UpdateActivity, w => w.Write(a.activity)); break;
+				case RewardType.Mastery:
+					VehicleState mv = State.vehicles.Find(x => x.kind == kind);
+					if (mv == null) break;
+					mv.mastery += n;
+					c.Send(UserMessage.VehicleMasteryUpdate, w => { w.Write(mv.id); w.Write(mv.mastery); });
+					break;
 				case RewardType.Chest: case RewardType.TrialCard:
 					List<ItemState> list = type == RewardType.Chest ? State.chests : State.trialCards;
 					ItemState item = list.Find(x => x.kind == kind);

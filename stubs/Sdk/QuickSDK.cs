@@ -1,4 +1,4 @@
-// Stand-in for the QuickSDK channel SDK (quicksdk): a local user signs in, payments answer unpaid, callbacks reach the listener next frame.
+// Stand-in for the QuickSDK channel SDK (quicksdk): a local user signs in (or out, or as another from the SDK's menu), payments answer unpaid, callbacks reach the listener next frame.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -69,15 +69,27 @@ namespace quicksdk
 
 		public void login()
 		{
-			string user = Environment.UserName;
-			mUser = new UserInfo
+			UserInfo u = SignIn(Environment.UserName);
+			Post(l => l.onLoginSuccess(u));
+		}
+
+		// The SDK's own menu (its floating toolbar), pressed by a user of the host: log out, or switch to another account.
+		public static void MenuLogout() { sInstance.mUser = null; sInstance.Post(l => l.onLogoutSuccess()); }
+
+		public static void MenuSwitchAccount(string userName)
+		{
+			UserInfo u = sInstance.SignIn(userName);
+			sInstance.Post(l => l.onSwitchAccountSuccess(u));
+		}
+
+		UserInfo SignIn(string user)
+		{
+			return mUser = new UserInfo
 			{
 				uid = user + "@" + Environment.MachineName,
 				userName = user,
 				token = Guid.NewGuid().ToString("N"),
 			};
-			UserInfo u = mUser;
-			Post(l => l.onLoginSuccess(u));
 		}
 
 		public void updateRoleInfoWith(GameRoleInfo info, bool isCreate) { roleInfo = info; }
