@@ -126,7 +126,7 @@ namespace GameServer
 		}
 
 		// a unix time on today's local date
-		static bool Today(long t) { return DateTimeOffset.FromUnixTimeSeconds(t).ToLocalTime().Date == DateTime.Now.Date; }
+		static bool Today(long t) { return DateTimeOffset.FromUnixTimeSeconds(t).ToLocalTime().Date == DateTimeOffset.FromUnixTimeSeconds(Now).ToLocalTime().Date; }
 
 		static void WriteBonus(BinaryWriter w, BonusState b, bool vip)
 		{
