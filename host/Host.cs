@@ -474,11 +474,27 @@ public class Host
 	// One frame; the stand-in in this process ticks on the same clock, one run elsewhere (--server) keeps real time: frames are paced to it.
 	public void Step()
 	{
+		Settle();
 		EngineLoop.Step(Dt);
 		if (Server != null) Server.Tick();
 		Thread.Sleep(Server != null ? 1 : Math.Max(1, (int)((Time.realtimeSinceStartup - mReal.Elapsed.TotalSeconds) * 1000)));
 	}
 	readonly System.Diagnostics.Stopwatch mReal = new System.Diagnostics.Stopwatch();
+
+	// A reply on this machine takes less than a frame: before each frame the stand-in has handled what the client sent
+	// and the client's connections hold nothing unread, however busy the machine (at most a second of waiting).
+	void Settle()
+	{
+		if (Server == null) return;
+		System.Diagnostics.Stopwatch w = System.Diagnostics.Stopwatch.StartNew();
+		while (w.ElapsedMilliseconds < 1000 && !(Server.Idle && new[] { Servers.Login, Servers.Forward }.All(Drained))) Thread.Sleep(0);
+	}
+	static readonly FieldInfo sProxy = typeof(ServerProxyManager).GetField("mProxy", Any);
+	static bool Drained(ServerProxyManager m)
+	{
+		System.Net.Sockets.Socket s = m == null ? null : ((NetPeer)sProxy.GetValue(m)).GetSocket();
+		try { return s == null || s.Available == 0; } catch (ObjectDisposedException) { return true; }
+	}
 
 	public void Wait(float seconds) { for (int i = 0, n = Mathf.CeilToInt(seconds / Dt); i < n && !Quit; i++) Step(); }
 

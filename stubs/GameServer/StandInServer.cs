@@ -106,6 +106,9 @@ namespace GameServer
 			foreach (Connection c in all) c.Close();
 		}
 
+		// Every message received is handled (its replies sent).
+		public bool Idle { get { List<Connection> all; lock (Lock) all = new List<Connection>(mConnections); return all.TrueForAll(c => c.Idle); } }
+
 		internal void Closed(Connection c) { lock (Lock) mConnections.Remove(c); }
 
 		internal void Dispatch(Connection c, UserMessage m, BinaryReader br)
@@ -203,7 +206,7 @@ namespace GameServer
 			CompanyState co = State.company;
 			ServerEntry zone = State.servers.Count > 0 ? State.servers[0] : new ServerEntry();
 			w.Write(a.id); w.WriteFixed(a.name, 130); w.WriteFixed(a.name, 130); w.Write((short)0); w.Write(false);
-			w.WriteFixed(a.name, 34); w.Write(a.avatar); w.Write(Now - 86400); w.Write(Now); w.Write(Now - 3600);
+			w.WriteFixed(a.name, 34); w.Write(a.avatar); w.Write(Now - 86400 - 3600); w.Write(Now); w.Write(Now - 3600);   // created a day (and an hour: the client counts whole seconds behind) ago
 			w.Write(a.tutorialStage);
 			w.Write(a.moneySpent); w.Write(a.gold); w.Write(a.diamond); w.Write(a.ticket); w.Write(a.wpTicket);
 			w.Write(a.level); w.Write(a.exp); w.Write(a.activity);

@@ -16,6 +16,11 @@ namespace GameServer
 		public readonly bool Login;
 		public int AccountId;
 		public bool Closed;
+		readonly object mIdleLock = new object();
+		bool mBusy;
+
+		// Nothing unread and no message being handled.
+		public bool Idle { get { lock (mIdleLock) { try { return Closed || !mBusy && mClient.Available == 0; } catch (ObjectDisposedException) { return true; } } } }
 
 		public Connection(StandInServer server, TcpClient client, bool login)
 		{
@@ -28,13 +33,18 @@ namespace GameServer
 		{
 			byte[] header = new byte[4];
 			try {
-				while (ReadFully(header, 4)) {
-					int len = BitConverter.ToUInt16(header, 0);
-					ushort type = BitConverter.ToUInt16(header, 2);
-					if (len < 4) break;
-					byte[] payload = new byte[len - 4];
-					if (!ReadFully(payload, payload.Length)) break;
-					Server.Dispatch(this, (UserMessage)type, new BinaryReader(new MemoryStream(payload)));
+				while (mClient.Client.Poll(-1, SelectMode.SelectRead)) {
+					lock (mIdleLock) mBusy = true;
+					do {
+						if (!ReadFully(header, 4)) return;
+						int len = BitConverter.ToUInt16(header, 0);
+						ushort type = BitConverter.ToUInt16(header, 2);
+						if (len < 4) return;
+						byte[] payload = new byte[len - 4];
+						if (!ReadFully(payload, payload.Length)) return;
+						Server.Dispatch(this, (UserMessage)type, new BinaryReader(new MemoryStream(payload)));
+					} while (mClient.Available > 0);
+					lock (mIdleLock) mBusy = false;
 				}
 			} catch (IOException) {
 			} catch (ObjectDisposedException) {
