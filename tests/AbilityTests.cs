@@ -9,7 +9,7 @@ public class AbilityTests
 
 	static TestHost Start(System.Action<State> more = null, bool touch = false)
 	{
-		return new TestHost("Default", s => { s.battle.queueTime = 0.2f; s.battle.pickTime = 0.5f; s.battle.countdown = 0.3f; s.battle.duration = 600; if (more != null) more(s); }, "--touch", touch.ToString());
+		return new TestHost("Default", s => { s.battle.queueTime = 0.2f; s.battle.pickTime = 0.5f; s.battle.countdown = 0.3f; s.battle.duration = 600; s.battle.botInterval = 0; if (more != null) more(s); }, "--touch", touch.ToString());
 	}
 
 	static Player LockOn(TestHost t)
@@ -60,11 +60,11 @@ public class AbilityTests
 	}
 
 	// tank_8 (the first owned): sprint on button 1, endless ammo (ultimate) on button 100, prey (passive) without a button;
-	// a skill-tree passive (row 5) and the mastery passive of step 803 (reached at 800 points).
+	// a skill-tree passive (row 5) and the mastery passive of step 803 (reached at 800 points); a kill charges the ultimate and sets prey off.
 	[Fact]
 	public void SpawnEquipsAndButtonsActivateSkillAndUltimate()
 	{
-		using (TestHost t = Start(s => { s.vehicles[0].mastery = 800; s.skilltree.Add(new ItemState { kind = 5, level = 1 }); }))
+		using (TestHost t = Start(s => { s.vehicles[0].mastery = 800; s.skilltree.Add(new ItemState { kind = 5, level = 1 }); s.battle.hitDamage = 5000; }, true))
 		{
 			Play(t);
 			Player p = Player.controlled;
@@ -94,7 +94,9 @@ public class AbilityTests
 
 			AbilityUltimate ult = p.GetUltimate();
 			float charged = Cooldown(ult).ratio;
-			Events.Invoke(EventEnum.Kill, p, Player.Get(6));
+			LockOn(t);
+			t.Run("key Space down"); t.Host.Step(); t.Run("key Space up");
+			t.Until(() => p.kills == 1, Long);
 			Assert.True(Cooldown(ult).ratio > charged);
 			float damage = p.modifier.ModifyAttribute(AugmentType.Damage, 100);
 			Assert.True(damage > 100);   // prey: a kill raises damage

@@ -10,7 +10,7 @@ public class BattleTests
 
 	static TestHost Start(float queue = 0.2f, float duration = 1.5f)
 	{
-		return new TestHost("Default", s => { s.battle.queueTime = queue; s.battle.pickTime = 1.5f; s.battle.countdown = 0.5f; s.battle.duration = duration; });
+		return new TestHost("Default", s => { s.battle.queueTime = queue; s.battle.pickTime = 1.5f; s.battle.countdown = 0.5f; s.battle.duration = duration; s.battle.botInterval = 0; s.battle.loseMastery = 100; });
 	}
 
 	static T Live<T>() where T : Object { return Object.FindObjectOfType<T>(); }
@@ -88,9 +88,17 @@ public class BattleTests
 			Assert.Null(Game(t));
 			t.Run("call ReportPanel3.OnHonorPanelGoOnButtonClicked");
 			t.Host.Wait(1);
-			Assert.Contains("x20", t.Run("show ReportPanel3"));
+			string rewards = t.Run("show ReportPanel3");
+			Assert.Contains("x20", rewards);
+			Assert.Contains("T-34(mastery) x100", rewards);   // a draw: the settings' mastery of a loss, to the tank played
+			Assert.Equal(100, LocalInventory.GetVehicleByKind(11).mMastery);
 			t.Run("call ReportPanel3.OnRewardPanelGoOnButtonClicked");
 			t.Until(() => GameReport.Peek() == null);
+			t.Run("call TankPanel.Show 11");   // the garage: its first mastery segment (100) reached
+			t.Until(() => TankPanel.instance != null);
+			t.Run("call TankPanel.OnMasteryClick");
+			Assert.Equal("100", TankPanel.instance.MasteryRoot.TankMasteryPoint.text);
+			Assert.True(TankPanel.instance.MasteryNoticeSprite.gameObject.activeSelf);
 		}
 	}
 

@@ -4,7 +4,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// In battle: a Deathmatch (or King of the Hill) match from the lobby, then the host's axis/key/call/click commands against the stand-in's match.
+// In battle: a Deathmatch (or King of the Hill) match from the lobby, then the host's axis/key/call/click commands against the stand-in's match (its bots calm unless a test sets them going).
 public class FightTests
 {
 	const float Long = 120f;
@@ -12,7 +12,7 @@ public class FightTests
 	static TestHost Start(bool touch = true, Action<State> more = null)
 	{
 		return new TestHost("Default", s => {
-			s.battle.queueTime = 0.1f; s.battle.pickTime = 0.3f; s.battle.countdown = 0.2f; s.battle.duration = 600; s.battle.respawnTime = 0.5f;
+			s.battle.queueTime = 0.1f; s.battle.pickTime = 0.3f; s.battle.countdown = 0.2f; s.battle.duration = 600; s.battle.respawnTime = 0.5f; s.battle.botInterval = 0;
 			if (more != null) more(s);
 		}, "--touch", touch.ToString());
 	}
@@ -47,10 +47,23 @@ public class FightTests
 		return target;
 	}
 
+	// Steers toward the point and drives on, as a player on the keyboard would, until done.
+	static void DriveTo(TestHost t, Vector3 to, Func<bool> done)
+	{
+		t.Until(() => {
+			Vector3 d = to - Me.transform.position;
+			float turn = Mathf.Clamp(Mathf.DeltaAngle(Me.transform.eulerAngles.y, Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg) / 20, -1, 1);
+			t.Run("axis Horizontal " + turn.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			t.Run("axis Vertical 1");
+			return done();
+		}, Long);
+		t.Run("axis Vertical 0"); t.Run("axis Horizontal 0");
+	}
+
 	[Fact]
 	public void AxesDriveTheTankItsPoseGoesOutAndRemoteTanksFollow()
 	{
-		using (TestHost t = Start(false))
+		using (TestHost t = Start(false, s => { s.battle.botInterval = 30; s.battle.botRange = 40; }))   // the bots close in, holding fire
 		{
 			GlobalSettings.controlScheme = (int)AnalogStick.Scheme.TankControl;
 			Play(t);
@@ -70,8 +83,9 @@ public class FightTests
 			t.Run("axis Horizontal 1");
 			t.Run("wait 1");
 			Assert.InRange(Me.transform.eulerAngles.y, 100f, 260f);
-			Server(t, m => { m.Players[4].x = 20; m.Players[4].z = 5; });
-			t.Until(() => (Player.Get(5).transform.position - new Vector3(20, 0, 5)).magnitude < 0.5f);
+			MatchPlayer bot = Game(t).Players[4];
+			t.Until(() => bot.speed == 0 && (Player.Get(5).transform.position - new Vector3(bot.x, bot.y, bot.z)).magnitude < 0.5f);
+			Assert.InRange(bot.x, -10f, 30f);   // from 40, toward its nearest foe
 		}
 	}
 
@@ -119,12 +133,14 @@ public class FightTests
 		}
 	}
 
+	// King of the Hill (kills do not end it): the player's hits, then the bots' fire from where they stand; the player's staff
+	// has the hit-taken passive (skill 201, 10% less damage), the bot across from it has it as its nearest foe.
 	[Fact]
-	public void HitsApplyTheSettingsDamageAndKillsRespawn()
+	public void HitsApplyTheSettingsDamageAndBotsFireKillThePlayerWhoRespawns()
 	{
-		using (TestHost t = Start(more: s => s.battle.hitDamage = 400))
+		using (TestHost t = Start(more: s => { s.battle.hitDamage = 400; s.battle.botRange = 200; s.staff[0].skill = 201; }))
 		{
-			Play(t);
+			Play(t, "call Queueing.QueueUp Competitive");
 			Player target = LockAndFire(t);
 			int hp = target.hp;
 			t.Until(() => Live<HitFeedback>().root.gameObject.activeSelf, Long);
@@ -133,15 +149,18 @@ public class FightTests
 			t.Host.Step();
 			Assert.Equal((hp - 400f) / target.attributes.mMaxHP, meter.progress.value, 3);
 
-			t.Host.Server.State.battle.hitDamage = 5000;
-			Server(t, m => m.Shoot(m.Players[4], 0, Me.playerID, null));
+			int mine = Me.hp;
+			t.Host.Server.State.battle.botInterval = 2;
+			t.Until(() => Me.hp == mine - 360, Long);
+			Assert.True((bool)typeof(AbilityReductionOnHitTaken).GetField("mTriggered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Me.GetAbility(3010)));
 			t.Until(() => Live<HitIndicator>().transform.Find("pivot") != null, Long);   // the damage direction
+			t.Host.Server.State.battle.hitDamage = 5000;
 			t.Until(() => !Me.alive, Long);
-			Assert.Contains(Player.Get(5).playerName + "(", t.Run("show KillFeed"));
-			Assert.Contains("Destroyed by " + Player.Get(5).playerName, t.Run("show KillHeadsup"));
+			Player killer = Player.Get(4);
+			Assert.Contains(killer.playerName + "(", t.Run("show KillFeed"));
+			Assert.Contains("Destroyed by " + killer.playerName, t.Run("show KillHeadsup"));
 			Assert.True(Live<DeadPlayerHandles>().root.activeSelf);
-			Assert.Equal(1, Player.Get(5).kills);
-			Assert.Equal("[b]1/3[/b]", Live<DeathmatchUI>().oppoLabel.text);
+			Assert.Equal(1, killer.kills);
 			t.Until(() => Me.alive && Me.numRespawns == 2, Long);
 			Assert.False(Live<DeadPlayerHandles>().root.activeSelf);
 			Assert.Equal(-40f, Me.transform.position.x, 1);
@@ -213,11 +232,13 @@ public class FightTests
 		}
 	}
 
+	// A bot grabs the first (a damage pickup), the player drives to the second (type 1, damage reduction) and uses it.
 	[Fact]
-	public void ObtainablesAreOfferedAndGrabbed()
+	public void ObtainablesAreOfferedGrabbedAndUsed()
 	{
-		using (TestHost t = Start())
+		using (TestHost t = Start(false))
 		{
+			GlobalSettings.controlScheme = (int)AnalogStick.Scheme.TankControl;
 			Play(t);
 			t.Until(() => Obtainable.all.All(o => o.up));
 			Server(t, m => { m.Players[1].x = -30; m.Players[1].z = 30; });
@@ -225,6 +246,11 @@ public class FightTests
 			Assert.NotNull(Player.Get(2).GetAbility(AbilityKind.Obtain));
 			Assert.True(Obtainable.Get(1).up);
 			Assert.Contains("obtainable_down", t.Run("show Minimap"));
+			DriveTo(t, Obtainable.Get(1).info.mLocation, () => Me.GetAbility(AbilityKind.Obtain) != null);
+			Assert.Equal(1, Me.GetAbility(AbilityKind.Obtain).variant);
+			t.Run("click /GameHandles/AbilityControl2");
+			t.Until(() => Me.HasAilment(AilmentType.ReductionUp), Long);
+			Assert.Null(Me.GetAbility(AbilityKind.Obtain));
 		}
 	}
 }

@@ -143,9 +143,6 @@ public class GarageTests
 			Assert.Equal(1, Tank(8).mMasteryRedeemRecord);
 			Assert.Equal(51000, LocalAccount.Data.mGold);
 			Assert.False(Tanks.MasteryNoticeSprite.gameObject.activeSelf);
-			Connection(t).Send(UserMessage.VehicleMasteryUpdate, w => { w.Write((short)1); w.Write(300L); }); // segment 802 reached
-			t.Host.Wait(1);
-			Assert.True(Tanks.MasteryNoticeSprite.gameObject.activeSelf);
 		}
 	}
 
@@ -267,11 +264,5 @@ public class GarageTests
 			t.Host.Wait(1);
 			Assert.Equal(0, Sent(t, UserMessage.ChestOpen));
 		}
-	}
-
-	static GameServer.Connection Connection(TestHost t)
-	{
-		var all = (System.Collections.Generic.List<GameServer.Connection>)typeof(GameServer.StandInServer).GetField("mConnections", (System.Reflection.BindingFlags)36).GetValue(t.Host.Server);
-		lock (t.Host.Server.Lock) return all.First(c => !c.Login);
 	}
 }

@@ -7,11 +7,11 @@ public class MineTests
 {
 	static object MineState(Mine m) { return typeof(Mine).GetField("mState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(m).ToString(); }
 
-	// tank_15: the mine launcher on button 3 plants the tank for the install, a mine goes down, a foe on it starts its countdown and it blows.
+	// tank_15: the mine launcher on button 3 plants the tank for the install, a mine goes down, a foe on it starts its countdown and it blows, hurting the foe.
 	[Fact]
 	public void MineLauncherPlacesAMineThatAFoeSetsOff()
 	{
-		using (TestHost t = new TestHost("Default", s => { s.battle.queueTime = 0.2f; s.battle.pickTime = 0.5f; s.battle.countdown = 0.3f; s.battle.duration = 600; s.vehicles[0].owned = false; s.vehicles[1].owned = false; s.vehicles[2].owned = true; }))
+		using (TestHost t = new TestHost("Default", s => { s.battle.queueTime = 0.2f; s.battle.pickTime = 0.5f; s.battle.countdown = 0.3f; s.battle.duration = 600; s.battle.botInterval = 0; s.vehicles[0].owned = false; s.vehicles[1].owned = false; s.vehicles[2].owned = true; }))
 		{
 			t.LoginAs("Tester");
 			t.Run("call Queueing.OnButtonQueueUp");
@@ -30,16 +30,20 @@ public class MineTests
 			t.Until(() => (mine = Object.FindObjectOfType<Mine>()) != null, 600);
 			Assert.Equal("Idle", MineState(mine));
 			Assert.Equal(p.transform.position.x, mine.transform.position.x, 0);
+			Player hurt;
 			lock (t.Host.Server.Lock)
 			{
 				Match m = t.Host.Server.Matches.Values.Single();
 				Match.Mine n = m.Mines.Single();
 				MatchPlayer foe = m.Players.First(x => x.team != m.Local.team && x.living);
 				foe.x = n.x + 1; foe.z = n.z;
+				hurt = Player.Get(foe.id);
 			}
+			int hp = hurt.hp;
 			var seen = new System.Collections.Generic.List<object>();
 			t.Until(() => { seen.Add(MineState(mine)); return mine == null; }, 600);
 			Assert.Equal(new object[] { "Idle", "Countdown", "Off" }, seen.Distinct());
+			t.Until(() => hurt.hp == hp - 150, 600);   // the mine's damage
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in battle server's abilities: AbilityTrigger echoed to the match as [player id][kind][variant] + the request's own payload;
-// an ability with a shell speed fires its shell at the locked-on or aimed-at foe; a kill sets off the staff skills that a kill triggers (PassiveActivation).
+// an ability with a shell speed fires its shell at the locked-on or aimed-at foe, an ultimate runs its duration; a kill sets off the staff skills that a kill triggers (PassiveActivation);
+// a hit taken sets off the hit-taken passive (AbilityTrigger from the server).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,8 @@ namespace GameServer
 {
 	public partial class StandInServer
 	{
+		public const short ReductionOnHitTaken = 3010, UltimateSlot = 100;
+
 		partial void RegisterAbilities()
 		{
 			On(UserMessage.AbilityTrigger, (c, br) => InMatch(c, m => {
@@ -18,7 +21,8 @@ namespace GameServer
 				short variant = AbilityVariant(m, kind);
 				m.Conn.Send(UserMessage.AbilityTrigger, w => { w.Write(m.Local.id); w.Write(kind); w.Write(variant); w.Write(rest); });
 				Dictionary<string, float> a = AbilityValues(m.Local, kind);
-				float speed, damage;
+				float speed, damage, slot;
+				if (a.TryGetValue("slot", out slot) && slot == UltimateSlot) m.Local.ultimateUntil = GameTime + a["duration"];
 				if (!a.TryGetValue("speed", out speed) || rest.Length < 2) return;
 				short target = BitConverter.ToInt16(rest, 0);
 				float[] at = target == 0 && rest.Length >= 14 ? new[] { BitConverter.ToSingle(rest, 2), BitConverter.ToSingle(rest, 6), BitConverter.ToSingle(rest, 10) } : null;
@@ -26,24 +30,43 @@ namespace GameServer
 			}));
 		}
 
-		// -1 for an ability of the vehicle's character file, else the variant of the staff or skill-tree skill that gives it.
+		// The grabbed pickup's type for the pickup's ability, -1 for an ability of the vehicle's character file, else the variant of the staff or skill-tree skill that gives it.
 		short AbilityVariant(Match m, short kind)
 		{
+			if (kind == AbilityKind.Obtain) return m.Local.obtained;
 			if (CharacterLines(m.Local).Any(l => l.Trim() == "ability " + kind)) return -1;
+			string[] a = SkillAbilities(m).FirstOrDefault(x => short.Parse(x[0]) == kind);
+			return a != null && a.Length > 1 ? short.Parse(a[1]) : (short)0;
+		}
+
+		// The abilities (kind, variant) that the staff on the player's vehicle and the skill-tree skills give, as their Skill rows name them.
+		internal IEnumerable<string[]> SkillAbilities(Match m)
+		{
 			var skills = State.staff.Where(s => m.Local.vehicle.staff.Contains(s.id)).Select(s => s.skill)
 				.Concat(State.skilltree.Select(t => { string[] r = Row("Skilltree", t.kind); return r != null ? short.Parse(r[r.Length - 1]) : (short)0; }));
-			foreach (short skill in skills)
-			{
-				string[] r = Row("Skill", skill);
-				string[] a = r == null ? null : r[4].Split('_');
-				if (a != null && short.Parse(a[0]) == kind) return a.Length > 1 ? short.Parse(a[1]) : (short)0;
-			}
-			return 0;
+			return skills.Select(s => Row("Skill", s)).Where(r => r != null).Select(r => r[4].Split('_'));
 		}
 	}
 
 	public partial class Match
 	{
+		readonly Random mRandom = new Random();
+
+		// The player's hit-taken passive (its ability file's rate and reduction): set off at its rate, it lowers the damage; AbilityTrigger [player id][kind][variant][Int16 set off] goes out before the hit.
+		int HitTaken(MatchPlayer taker, int damage)
+		{
+			if (taker != Local) return damage;
+			foreach (string[] a in Server.SkillAbilities(this).Where(x => short.Parse(x[0]) == StandInServer.ReductionOnHitTaken).ToList())
+			{
+				Dictionary<string, float> v = Server.AbilityFile(StandInServer.ReductionOnHitTaken);
+				bool on = mRandom.NextDouble() < v["rate"];
+				short variant = a.Length > 1 ? short.Parse(a[1]) : (short)0;
+				Conn.Send(UserMessage.AbilityTrigger, w => { w.Write(taker.id); w.Write(StandInServer.ReductionOnHitTaken); w.Write(variant); w.Write((short)(on ? 1 : 0)); });
+				if (on) damage = (int)Math.Round(damage * (1 - v["reduction"]));
+			}
+			return damage;
+		}
+
 		// PassiveActivation: Int16 staff kind, Int16 skill kind, for each staff on the player's vehicle whose skill the trigger sets off.
 		void PassiveActivation(MatchPlayer p, SkillTrigger trigger)
 		{

@@ -98,8 +98,9 @@ namespace GameServer
 		public List<VehicleState> vehicles = new List<VehicleState>();
 		public VehicleState vehicle;                // the current pick
 		public float x, y, z, rotation, speed, yaw, pitch, lastRead, spawnedAt;
-		public short throttleState, hp, shield;
+		public short throttleState, hp, shield, obtained;   // obtained: the type of the pickup last grabbed
 		public bool living;
+		public float ultimateUntil;                 // game time the ultimate unleashed last runs to
 		public short eliminations, kills, hits, shots, ultimateKills;
 		public int output, taken;
 
@@ -326,12 +327,13 @@ namespace GameServer
 			StatsState s = Server.State.stats.Find(x => x.mode == Mode);
 			if (s == null) Server.State.stats.Add(s = new StatsState { mode = Mode });
 			if (s.values.Length < 14) Array.Resize(ref s.values, 14);
-			int[] add = { 1, winner == Local.team ? 1 : 0, Local.living && !forfeited ? 1 : 0, mvp ? 1 : 0, Local.shots, Local.hits, Local.kills, 0, Local.output, Local.eliminations };
+			int[] add = { 1, winner == Local.team ? 1 : 0, Local.living && !forfeited ? 1 : 0, mvp ? 1 : 0, Local.shots, Local.hits, Local.kills, Local.respawns - (Local.living ? 1 : 0), Local.output, Local.eliminations };
 			for (int i = 0; i < add.Length; i++) s.values[i] += add[i];
 			Conn.Send(UserMessage.StatsUpdate, w => { w.Write((short)s.mode); for (int i = 0; i < 14; i++) w.Write(i < s.values.Length ? s.values[i] : 0); });
 		}
 
-		// GameResult (kept by the client's GameReport for the lobby): the rewards of the result (none after a forfeit), the account's new gold, exp and level first; a competitive one moves the ladder.
+		// GameResult (kept by the client's GameReport for the lobby): the rewards of the result (none after a forfeit), the account's new gold, exp and level
+		// and the vehicle played's mastery (VehicleMasteryUpdate) first; a competitive one moves the ladder.
 		void Report()
 		{
 			Connection c = Conn;
@@ -351,6 +353,12 @@ namespace GameServer
 				c.Send(UserMessage.UpdateGold, w => w.Write(a.gold));
 				c.Send(UserMessage.UpdateExperience, w => { w.Write(a.level); w.Write(a.exp); });
 				c.Send(UserMessage.GainDailyUpdate, w => { w.Write(a.gainGold); w.Write(a.gainExp); w.Write(a.lastGame); w.Write(a.dailyVictories); w.Write(a.dailyVictoriesReceive); });
+				if (Local.vehicle != null)
+				{
+					RewardState mastery = new RewardState { type = RewardType.Mastery, shortParam = Local.vehicle.kind, longParam = won ? Settings.winMastery : Settings.loseMastery };
+					rewards.Add(mastery);
+					Server.StoreGrant(c, a, mastery.type, mastery.shortParam, mastery.longParam);
+				}
 			}
 			bool ladder = Mode == GameMode.Competitive;
 			c.Send(UserMessage.GameResult, w => {

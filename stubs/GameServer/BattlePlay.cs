@@ -1,4 +1,4 @@
-// Stand-in battle server, the fight: shots and their hits on the locked-on (or aimed-at) enemy with the settings' damage, kills, respawns, King of the Hill captures, obtainables.
+// Stand-in battle server, the fight: shots and their hits on the locked-on (or aimed-at) enemy with the settings' damage, kills, respawns, bots that close in and fire, King of the Hill captures, obtainables.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -64,7 +64,7 @@ namespace GameServer
 		{
 			if (state != GameFlow.ServerState.Playing || !p.living || p.vehicle == null) return;
 			float now = Server.GameTime, last;
-			string[] tank = Server.Row("Tank", p.vehicle.kind), ammo = tank == null ? null : Server.Row("Ammo", short.Parse(tank[26]));
+			string[] ammo = AmmoRow(p);
 			int size = ammo != null ? int.Parse(ammo[19]) : 1, burst;
 			float reload = ammo != null ? F(ammo[20]) : 1, speed = ammo != null ? F(ammo[2]) : 200;
 			mLastShot.TryGetValue(p.id, out last); mBurst.TryGetValue(p.id, out burst);
@@ -72,6 +72,13 @@ namespace GameServer
 			mLastShot[p.id] = now;
 			p.shots++;
 			Fire(p, weapon, (short)Math.Max(0, size - burst), speed, targetId, at, DamageSource.Weapon, 0, Settings.hitDamage);
+		}
+
+		// The Ammo row of the player's tank (Tank row's ammo kind).
+		string[] AmmoRow(MatchPlayer p)
+		{
+			string[] tank = Server.Row("Tank", p.vehicle.kind);
+			return tank == null ? null : Server.Row("Ammo", short.Parse(tank[26]));
 		}
 
 		// A shell of the weapon (an ability's: weapon -1, its kind in the magazine's place) at the target or the aimed-at enemy in range; the hit deals the damage from the source.
@@ -89,7 +96,7 @@ namespace GameServer
 				w.Write(p.id); w.Write(shell); w.Write(weapon); w.Write(magazine); w.Write(sx); w.Write(sy); w.Write(sz);
 				w.Write(t != null ? t.id : (short)0); w.Write(0f); w.Write(0f); w.Write(0f); w.Write(dx / len); w.Write(dy / len); w.Write(dz / len); w.Write(speed);
 			});
-			mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(Server.GameTime + len / speed, w => Hit(w, p, t != null && t.living ? t : null, shell, to, source, sourceData, damage)));
+			mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(Server.GameTime + len / speed, w => Hit(w, p, t, shell, to, source, sourceData, damage)));
 		}
 
 		// The nearest living enemy in range whose tank the line of fire passes within reach of.
@@ -106,11 +113,13 @@ namespace GameServer
 
 		static float Dist(MatchPlayer p, float x, float z) { return (float)Math.Sqrt((p.x - x) * (p.x - x) + (p.z - z) * (p.z - z)); }
 
-		// Hit: Int16 shell, 3×Single position, ShellDamage (dealer, taker, source, source data, [ultimate, part, critical, Int32 damage, final blow]).
+		// Hit: Int16 shell, 3×Single position, ShellDamage (dealer, taker, source, source data, [ultimate, part, critical, Int32 damage, final blow]); a taker dead by then is a miss.
 		void Hit(BinaryWriter w, MatchPlayer dealer, MatchPlayer taker, short shell, float[] at, DamageSource source, short sourceData, int damage)
 		{
 			w.Write(shell);
+			if (taker != null && !taker.living) taker = null;
 			if (taker == null) { w.Write(at[0]); w.Write(at[1]); w.Write(at[2]); w.Write(dealer.id); w.Write((short)0); w.Write((short)source); w.Write(sourceData); return; }
+			damage = HitTaken(taker, damage);
 			taker.hp = (short)Math.Max(0, taker.hp - damage);
 			bool final = taker.hp == 0;
 			dealer.hits++; dealer.output += damage; taker.taken += damage;
@@ -134,13 +143,14 @@ namespace GameServer
 
 		public void Respawn(MatchPlayer p) { Spawn(p, Server.GameTime); }
 
-		// Each tick in play: the dead back after the respawn time, captures, grabs, and a Deathmatch team out of lives loses.
+		// Each tick in play: the dead back after the respawn time, the bots, captures, grabs (the grabber keeps the type), and a Deathmatch team out of lives loses.
 		void Play(float now)
 		{
 			float dt = mLastPlay < 0 ? 0 : now - mLastPlay, died;
 			mLastPlay = now;
 			foreach (MatchPlayer p in Players)
 				if (!p.living && p.respawns > 0 && p.vehicle != null && mDiedAt.TryGetValue(p.id, out died) && now - died >= Settings.respawnTime) Spawn(p, now);
+			Bots(dt);
 			InitObtainables();
 			List<float[]> spots = Places(true);
 			for (short i = 0; i < spots.Count; i++)
@@ -148,6 +158,7 @@ namespace GameServer
 				float[] s = spots[i];
 				MatchPlayer g = now < obtainableUp[i] ? null : Players.FirstOrDefault(p => p.living && p.respawns > 0 && Dist(p, s[0], s[2]) <= GrabRadius);
 				if (g == null) continue;
+				g.obtained = Obtainables[i];
 				short id = i, next = Obtainables[i] = (short)((Obtainables[i] + 1) % 6);
 				obtainableUp[i] = now + ObtainableCooldown;
 				Conn.Send(UserMessage.ObtainableGrab, w => { w.Write(id); w.Write(g.id); w.Write(next); });
@@ -156,6 +167,37 @@ namespace GameServer
 			else if (Mode == GameMode.Deathmatch || Mode == GameMode.AI)
 				for (short t = 1; t <= 2; t++)
 					if (Players.Where(p => p.team != t).Sum(p => p.kills) >= Players.Count / 2) { End((short)(3 - t)); return; }
+		}
+
+		// Outside the tutorials, while the settings give bots an interval: each living bot turns toward the nearest living foe at its tank's angular speed
+		// and drives at its forward speed until within the settings' range, then fires at it each interval.
+		void Bots(float dt)
+		{
+			if (Settings.botInterval <= 0 || Mode == GameMode.TutorialControls || Mode == GameMode.TutorialRehearsal) return;
+			foreach (MatchPlayer p in Players.Where(x => x != Local && x.living && x.vehicle != null))
+			{
+				MatchPlayer foe = Nearest(p);
+				p.speed = 0; p.throttleState = 0;
+				if (foe == null) continue;
+				string[] tank = Server.Row("Tank", p.vehicle.kind);
+				float dist = Dist(p, foe.x, foe.z), turn = (float)(Math.Atan2(foe.x - p.x, foe.z - p.z) * 180 / Math.PI) - p.rotation, most = F(tank[6]) * dt;
+				turn = ((turn % 360) + 540) % 360 - 180;
+				p.rotation = (p.rotation + Math.Max(-most, Math.Min(most, turn)) + 360) % 360;
+				if (dist <= Settings.botRange) { Volley(p, foe, Settings.botInterval); continue; }
+				float step = Math.Min(F(tank[4]) * dt, dist - Settings.botRange), r = p.rotation * (float)Math.PI / 180;
+				p.x += step * (float)Math.Sin(r); p.z += step * (float)Math.Cos(r);
+				p.speed = F(tank[4]); p.throttleState = 1;
+			}
+		}
+
+		MatchPlayer Nearest(MatchPlayer p) { return Players.Where(e => e.living && e.respawns > 0 && e.team != p.team).OrderBy(e => Dist(p, e.x, e.z)).FirstOrDefault(); }
+
+		// A main-gun shot at the foe once the interval has passed since the player's last shot and its spawn.
+		void Volley(MatchPlayer p, MatchPlayer foe, float interval)
+		{
+			float last;
+			mLastShot.TryGetValue(p.id, out last);
+			if (Server.GameTime - Math.Max(last, p.spawnedAt) >= interval) Shoot(p, 0, foe.id, null);
 		}
 
 		// A point goes to the team alone on it for the capture time; each held point scores for its team; 100 wins.

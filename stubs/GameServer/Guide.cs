@@ -25,7 +25,6 @@ namespace GameServer
 				Match old;
 				if (Matches.TryGetValue(c.AccountId, out old)) old.Stop();
 				Match m = Matches[c.AccountId] = new Match(this, c, Account(c).tutorials > 0 ? GameMode.TutorialRehearsal : GameMode.TutorialControls);
-				if (!mUltimateHooked) { mUltimateHooked = true; Action<Connection, BinaryReader> ability = mHandlers[UserMessage.AbilityTrigger]; On(UserMessage.AbilityTrigger, (x, r) => { ability(x, r); InMatch(x, y => y.TutorialUltimate()); }); }
 				m.Tutorial();
 			});
 			On(UserMessage.TutorialStep, (c, br) => InMatch(c, m => m.TutorialStep(br.ReadInt16())));
@@ -39,8 +38,6 @@ namespace GameServer
 				if (a.tutorialStage == NamingGuide && a.name == name) NextGuide(c);
 			});
 		}
-
-		bool mUltimateHooked;   // AbilityTrigger is registered after RegisterGuide: wrapped at the first tutorial
 
 		// The guide after the account's current one in the guide table, or done.
 		void NextGuide(Connection c)
@@ -93,13 +90,16 @@ namespace GameServer
 		public void TutorialStep(short step) { mStepped |= step >= 1; }
 
 		// Each tick: the player set where the controls tutorial starts it (TutorialControls.startPosition) once spawned; in play,
-		// destroyed foes stay so, and when all are, the next wave comes, or the match ends.
+		// destroyed foes stay so, and when all are, the next wave comes, or the match ends. In the last wave the tutorial hides the fire button:
+		// while the player's ultimate runs, its main gun fires at the nearest foe at its ammo's fire interval.
 		public void TutorialTick()
 		{
 			if (Conn.Closed || !Server.Matches.ContainsValue(this) || Mode != GameMode.TutorialControls && Mode != GameMode.TutorialRehearsal) return;
 			if (Mode == GameMode.TutorialControls && !mPlaced && Local.respawns > 0) { mPlaced = true; Local.x = 77; Local.y = 1.1f; Local.z = -49.2f; Local.rotation = 270; }
 			if (!InTutorial) return;
 			foreach (MatchPlayer p in Players) if (p.team != Local.team && !p.living) p.vehicle = null;
+			MatchPlayer foe = Nearest(Local);
+			if (Mode == GameMode.TutorialControls && mWave == Waves.Length - 1 && Server.GameTime < Local.ultimateUntil && foe != null) Volley(Local, foe, F(AmmoRow(Local)[21]));
 			if (Players.Any(p => p.team != Local.team && p.living) || Mode == GameMode.TutorialControls && mWave < 0 && !mStepped) return;
 			if (Mode == GameMode.TutorialControls && mWave + 1 < Waves.Length) { Wave(mWave + 1); return; }
 			if (mClearAt < 0) mClearAt = Server.GameTime;
@@ -124,19 +124,6 @@ namespace GameServer
 				Switch(p, p.vehicles[0].kind);
 				Spawn(p, Server.GameTime);
 				p.x = -10 * i; p.y = -6.14f; p.z = -49.2f + (k - (Waves[i].Length - 1) / 2f) * 8; p.rotation = 90;
-			}
-		}
-
-		// The ultimate in the last wave: every foe left takes a final blow.
-		public void TutorialUltimate()
-		{
-			if (!InTutorial || Mode != GameMode.TutorialControls || mWave != Waves.Length - 1) return;
-			foreach (MatchPlayer t in Players.Where(p => p.team != Local.team && p.living).ToList())
-			{
-				t.hp = (short)Math.Min((int)t.hp, Settings.hitDamage);
-				short shell = ++mShell;
-				float[] at = { t.x, t.y + 1, t.z };
-				mHits.Add(new KeyValuePair<float, Action<BinaryWriter>>(Server.GameTime, w => Hit(w, Local, t, shell, at, DamageSource.Weapon, 0, Settings.hitDamage)));
 			}
 		}
 	}

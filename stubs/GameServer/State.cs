@@ -88,8 +88,9 @@ namespace GameServer
 	public class ActivityState { public short id; public long start, end; }
 	public class PassiveState { public short logins = 1, loginRedeemed, checkInRedeemed, levelupRedeemed; public bool loginRedeemedToday, checkInRedeemedToday; }
 	public struct BonusState { public bool vip, superVip, yearVip, redeemedNew; public short vipLevel, lastLevel; public long lastDaily, lastDailySuper, lastDailyYear; }
-	// seconds: queue wait, load deadline, pick time, kick-off countdown, match length; rewards by result
-	public class BattleState { public float queueTime = 3, loadTime = 30, pickTime = 10, countdown = 5, duration = 300; public int queueCount = 12; public short map = 1, teamSize = 3, server = 1; public long winGold = 40, winExp = 100, loseGold = 20, loseExp = 50;
-		public int hitDamage = 300; public float respawnTime = 10, captureTime = 5, capturePoints = 2; }   // a hit's damage; seconds dead, on a point to capture it; score a second per point held
+	// seconds: queue wait, load deadline, pick time, kick-off countdown, match length; rewards by result (mastery: to the vehicle played)
+	public class BattleState { public float queueTime = 3, loadTime = 30, pickTime = 10, countdown = 5, duration = 300; public int queueCount = 12; public short map = 1, teamSize = 3, server = 1; public long winGold = 40, winExp = 100, loseGold = 20, loseExp = 50, winMastery = 50, loseMastery = 25;
+		public int hitDamage = 300; public float respawnTime = 10, captureTime = 5, capturePoints = 2;   // a hit's damage; seconds dead, on a point to capture it; score a second per point held
+		public float botInterval = 6, botRange = 50; }   // bots: seconds between a bot's shots (0: bots stand still and hold fire), the distance they close to before firing
 	public class PieceShopState { public short[] kinds = new short[6]; public long[] purchased = new long[6]; public long reset, manualReset; public short manualResets; public bool paid; }
 }

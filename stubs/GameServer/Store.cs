@@ -153,7 +153,7 @@ namespace GameServer
 		void StoreGrant(Connection c, IEnumerable<RewardState> rewards) { foreach (RewardState r in rewards) StoreGrant(c, Account(c), r.type, r.shortParam, r.longParam); }
 
 		// Credits a reward to the account and tells the client in the messages its handlers read.
-		void StoreGrant(Connection c, AccountState a, RewardType type, short kind, long n)
+		internal void StoreGrant(Connection c, AccountState a, RewardType type, short kind, long n)
 		{
 			switch (type) {
 				case RewardType.Gold: a.gold += n; c.Send(UserMessage.UpdateGold, w => w.Write(a.gold)); break;
