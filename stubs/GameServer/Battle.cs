@@ -21,7 +21,7 @@ namespace GameServer
 			{
 				if (GameTime < mNextTick) return;
 				mNextTick = GameTime + Match.TickInterval;
-				foreach (Match m in Matches.Values.ToList()) { m.Tick(); m.TutorialTick(); }
+				Connection.Batch(() => { foreach (Match m in Matches.Values.ToList()) { m.Tick(); m.TutorialTick(); } });
 			}
 		}
 

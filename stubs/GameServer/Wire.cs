@@ -1,5 +1,6 @@
 // Stand-in game server: one TCP connection, framed as the client's NetPacket writes it: [u16 length incl. header][u16 UserMessage][payload], little-endian.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
@@ -35,15 +36,18 @@ namespace GameServer
 			try {
 				while (mClient.Client.Poll(-1, SelectMode.SelectRead)) {
 					lock (mIdleLock) mBusy = true;
-					do {
-						if (!ReadFully(header, 4)) return;
-						int len = BitConverter.ToUInt16(header, 0);
-						ushort type = BitConverter.ToUInt16(header, 2);
-						if (len < 4) return;
-						byte[] payload = new byte[len - 4];
-						if (!ReadFully(payload, payload.Length)) return;
-						Server.Dispatch(this, (UserMessage)type, new BinaryReader(new MemoryStream(payload)));
-					} while (mClient.Available > 0);
+					bool open = true;
+					Batch(() => {
+						do {
+							if (!(open = ReadFully(header, 4))) return;
+							int len = BitConverter.ToUInt16(header, 0);
+							ushort type = BitConverter.ToUInt16(header, 2);
+							byte[] payload = new byte[Math.Max(0, len - 4)];
+							if (!(open = len >= 4 && ReadFully(payload, payload.Length))) return;
+							Server.Dispatch(this, (UserMessage)type, new BinaryReader(new MemoryStream(payload)));
+						} while (mClient.Available > 0);
+					});
+					if (!open) return;
 					lock (mIdleLock) mBusy = false;
 				}
 			} catch (IOException) {
@@ -73,11 +77,27 @@ namespace GameServer
 			byte[] data = ms.ToArray();
 			if (data.Length > ushort.MaxValue) throw new InvalidOperationException(msg + " too long");
 			BitConverter.GetBytes((ushort)data.Length).CopyTo(data, 0);
+			MemoryStream batch;
+			if (sBatch != null) { if (!sBatch.TryGetValue(this, out batch)) sBatch[this] = batch = new MemoryStream(); batch.Write(data, 0, data.Length); }
+			else Write(data);
+		}
+
+		void Write(byte[] data)
+		{
 			lock (mSendLock) {
 				if (Closed) return;
 				try { mStream.Write(data, 0, data.Length); return; } catch (IOException) { }
 			}
 			Close();
+		}
+
+		// What one request (or one tick) sends goes out as one write per connection, so the client reads it in one frame, as a real server's replies arrive.
+		[ThreadStatic] static Dictionary<Connection, MemoryStream> sBatch;
+		public static void Batch(Action a)
+		{
+			sBatch = new Dictionary<Connection, MemoryStream>();
+			try { a(); }
+			finally { Dictionary<Connection, MemoryStream> b = sBatch; sBatch = null; foreach (KeyValuePair<Connection, MemoryStream> kv in b) kv.Key.Write(kv.Value.ToArray()); }
 		}
 
 		public void Close()
