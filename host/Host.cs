@@ -130,7 +130,9 @@ public class Host
 		typeof(Tutorials).GetField("mCompleted", S).SetValue(null, false);
 		typeof(GlobalSettings).GetField("mControlScheme", S).SetValue(null, -1);
 		((System.Collections.IList)typeof(LobbyFlow).GetField("mQueuedEvents", S).GetValue(null)).Clear();
-		((System.Collections.IList)typeof(Table).GetField("mList", S).GetValue(null)).Clear();
+		foreach (FieldInfo f in new[] { typeof(Table).GetField("mList", S), typeof(ShowRewards).GetField("mTanks", S), typeof(ShowRewards).GetField("mExteriors", S), typeof(ShowRewards).GetField("mRewards", S) })
+			((System.Collections.IList)f.GetValue(null)).Clear();   // tables registered, rewards waiting to be shown
+		typeof(ShowRewards).GetField("mShowTanksAuto", S).SetValue(null, true);
 		while (GameReport.Pop() != null) { }
 		global::Timer.SetServerSysTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 		global::Timer.SetGameServerTime(0);
