@@ -19,8 +19,8 @@ public class QuestItem : MonoBehaviour
         mLog = questLog;
 
         questIcon.spriteName = "quest_" + questLog.mKind;
-        questName.text = Localization2.GetBold("quest_" + questLog.mKind);
-        goal.text = Localization2.GetBold("quest_goal_" + (int)questLog.mData.mCondition).Replace("{0}", questLog.mData.mRequirement.ToString());
+        questName.text = string.Format(Localization2.GetBold("quest_" + questLog.mKind), "FFFFFFFF");
+        goal.text = GameUtility.Bold(GameUtility.QuestGoalString(questLog.mData.mCondition, questLog.mData.mConditionData).Replace("{0}", questLog.mData.mRequirement.ToString()));
 
         string rewardString = string.Empty;
         foreach (var reward in questLog.mData.mRewards)

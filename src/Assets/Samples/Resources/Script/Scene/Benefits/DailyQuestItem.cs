@@ -20,8 +20,8 @@ public class DailyQuestItem : MonoBehaviour
     public void Setup(DataStructure.QuestProgress log)
     {
         mLog = log;
-        title.text = Localization2.GetBold("quest_" + log.mKind);
-        goal.text = GameUtility.Bold(Localization2.Get("quest_goal_" + (int)log.mData.mCondition).Replace("{0}", log.mData.mRequirement.ToString()));
+        title.text = string.Format(Localization2.GetBold("quest_" + log.mKind), "FFFFFFFF");
+        goal.text = GameUtility.Bold(GameUtility.QuestGoalString(log.mData.mCondition, log.mData.mConditionData).Replace("{0}", log.mData.mRequirement.ToString()));
         foreach (var reward in log.mData.mRewards)
         {
             GameObject go = GameObject.Instantiate(rewardIconTemplate);
