@@ -26,7 +26,7 @@ public class Host
 	public static readonly Dictionary<string, string> Scenes = new Dictionary<string, string> {
 		{ "AsyncLevelLoader", "LevelLoader" },
 		{ GameUtility.LobbyLevel, "LobbyFlow LobbyUserInterface AccountInfo LobbyDailyVictories LobbyStaffInterface LobbyTopBar LobbyOverhaul TankInfoTipRoot ChestItem ResourceBar Bokeh Queueing OnlineRewardInterface PlatoonListPanel" },
-		{ "Game", "GameLoader GameFlow CameraController Reticle AbilityDisplay AbilityObtainableDisplay FloatDisplay Synchronizer Prekickoff GameCountdown GameHandles AnalogStick SpeedMeter LockOnControls WeaponControl HitFeedback HitIndicator KillFeed KillHeadsup DeadPlayerHandles Minimap PlayerArrow" }, { "PreGame", "Pregame" }, { "Endgame", "Endgame" },
+		{ "Game", "GameLoader GameFlow CameraController Reticle AbilityDisplay AbilityObtainableDisplay FloatDisplay Synchronizer Prekickoff GameCountdown GameHandles AnalogStick SpeedMeter LockOnControls WeaponControl HitFeedback HitIndicator KillFeed KillHeadsup HeadsUp DeadPlayerHandles Minimap PlayerArrow" }, { "PreGame", "Pregame" }, { "Endgame", "Endgame" },
 		{ "Deathmatch", "Deathmatch DeathmatchUI" }, { "KingOfTheHill", "KingOfTheHill" }, { "TutorialControls", "TutorialControls" }, { "TutorialControlsEntrance", "TutorialControlsEntrance" }, { "TutorialRehearsalEntrance", "TutorialRehearsalEntrance" },
 		{ "TutorialRehearsal", "TutorialRehearsal" }, { GameUtility.TutorialEndLevel, "TutorialCompleted" },
 		{ "Skilltree", "SkilltreePanel" }, { "ShowRewards", "ShowRewards" }, { "Contacts", "ContactPanel" }, { "FirstCharge", "FirstChargePanel" },
@@ -187,6 +187,7 @@ public class Host
 			else if (c is GameHandles) foreach (int s in new[] { 1, 2, 3, 100 }) { GameObject g = Placeholder.CreateObject("AbilityControl" + s); g.SetActive(false); AbilityControl a = g.AddComponent<AbilityControl>(); Placeholder.Fill(a); a.slot = s; g.transform.SetParent(c.transform, false); g.SetActive(true); }   // the HUD's ability buttons
 			else if (c is Minimap) ((Minimap)c).pixelSize = 100;
 			else if (c is KillFeed) Kids<UILabel>(((KillFeed)c).entryTemplate.transform, 2);
+			else if (c is HeadsUp) ((HeadsUp)c).label.transform.SetParent(((HeadsUp)c).root.transform, false);   // the notice's label, hidden with its root
 			else if (c is FloatDisplay)   // the damage number: five digits from an atlas of digit sprites
 			{
 				TexturedNumber d = ((FloatDisplay)c).template.GetComponent<TexturedNumber>();

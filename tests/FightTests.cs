@@ -167,7 +167,7 @@ public class FightTests
 		}
 	}
 
-	// Holding fire empties the magazine and stops there; a kill counts for the shooter and drops the lock on the dead.
+	// Holding fire empties the magazine and stops there; a kill counts for the shooter, drops the lock on the dead and shows the elimination notice.
 	[Fact]
 	public void FiringStopsAtAnEmptyMagazineAndAKillDropsTheLock()
 	{
@@ -186,6 +186,7 @@ public class FightTests
 			Assert.Equal(1, Me.kills);
 			Assert.Equal("[b]1/3[/b]", Live<DeathmatchUI>().ownLabel.text);
 			Assert.Contains("You destroyed " + target.playerName, t.Run("show KillHeadsup"));
+			Assert.Contains("Enemy destroyed!", t.Run("show HeadsUp"));
 		}
 	}
 
