@@ -54,14 +54,17 @@ public class Host
 	public Action<GameServer.StandInServer> StartServer;   // edits the stand-in before it starts (tests)
 	readonly Action mOnQuit;
 
-	// Options: --state <file> --persistent <dir> --publisher <EPublisher> --commands <file> --server <ip:loginPort:httpPort> --assets <dir> --touch <true|false>
+	// Options: --state <file> --persistent <dir> --publisher <EPublisher> --commands <file> --server <ip:loginPort:httpPort> --assets <dir> --touch <true|false>;
+	// a launcher's key=value (the QQ hall's ID, Key, PID, serverId) is left to Environment, which reads the command line
 	public Host(params string[] args)
 	{
+		Environment.CommandLine = new[] { "host" }.Concat(args).ToArray();
 		Root = FindRoot();
 		StatePath = GameServer.StandInServer.DefaultStatePath;
 		PersistentPath = Path.Combine(Path.GetTempPath(), "tank-host");
 		for (int i = 0; i < args.Length; i += 2)
 		{
+			if (args[i].Contains("=")) { i--; continue; }
 			string v = i + 1 < args.Length ? args[i + 1] : throw new ArgumentException("no value for " + args[i]);
 			switch (args[i])
 			{

@@ -60,6 +60,38 @@ public class LoginTests
 	}
 
 	[Fact]
+	public void QQHallStartWithTheLaunchersArgumentsReachesLobby()
+	{
+		using (TestHost t = new TestHost("QQ_HALL", Quiet, "ID=8F3A1C", "Key=hallkey", "PID=qqgame", "serverId=1"))
+		{
+			t.Until(() => t.Scene == GameUtility.LobbyLevel);
+			t.Host.Wait(1);
+			Assert.Equal(new[] { "8F3A1C", "qqgame" }, new[] { LocalQQHall.Instance.OpenID, LocalQQHall.Instance.QQPID });
+			Assert.Contains("AccountLogin", Log(t));
+			Assert.Contains(t.Host.Server.State.account.name, t.Run("show AccountInfo"));
+		}
+	}
+
+	[Fact]
+	public void QuickSdkSwitchToAnotherAccountShowsThatAccount()
+	{
+		using (TestHost t = new TestHost("QUICKSDK", Quiet))
+		{
+			t.Until(() => t.Scene == GameUtility.LobbyLevel);
+			t.Host.Wait(1);
+			Assert.Contains(t.Host.Server.State.account.name, t.Run("show AccountInfo"));
+			t.Run("call QuickSDK.MenuSwitchAccount Alice");
+			t.Until(() => t.Scene == "Start");
+			Login l = UnityEngine.Object.FindObjectOfType<Login>();
+			t.Until(() => l.userInterFace.gameObject.activeInHierarchy);   // the switched account's sign-in shows the enter button
+			t.Run("call Login.OnBtnEnterGameClick");
+			t.Until(() => t.Scene == GameUtility.LobbyLevel);
+			t.Host.Wait(1);
+			Assert.Contains("Alice@" + System.Environment.MachineName, t.Run("show AccountInfo"));
+		}
+	}
+
+	[Fact]
 	public void ChosenServerIsRememberedForTheNextStart()
 	{
 		using (TestHost t = new TestHost("Default", Quiet))

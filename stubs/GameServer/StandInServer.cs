@@ -156,7 +156,8 @@ namespace GameServer
 			int channel = br.ReadInt32();
 			string user = br.ReadU();
 			AccountState a;
-			if (channel != (int)EChannel.Unknown && !mAccounts.ContainsKey(user)) mAccounts[user] = State.account;   // a platform sign-in owns the data file's account
+			if (channel != (int)EChannel.Unknown && !mAccounts.ContainsKey(user) && !mAccounts.Any(x => x.Value == State.account && x.Key != State.account.name))
+				mAccounts[user] = State.account;   // the first platform sign-in owns the data file's account; a later one gets its own below
 			if (!mAccounts.TryGetValue(user, out a)) {
 				a = State.account.Copy();
 				a.id = mAccounts.Count == 0 ? State.account.id : mAccounts.Values.Max(x => x.id) + 1;

@@ -9,6 +9,7 @@ public class Environment
     public static Environment Instance { get { return mInstance ?? (mInstance = new Environment()); } }
 
     public bool bGetQQInfoSuccessed;
+    public static string[] CommandLine = System.Environment.GetCommandLineArgs();   // the process's; a host in a test process sets its own
 
     readonly Dictionary<string, string> mArguments = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     bool mRead;
@@ -17,7 +18,7 @@ public class Environment
     {
         mRead = true;
         mArguments.Clear();
-        string[] args = System.Environment.GetCommandLineArgs();
+        string[] args = CommandLine;
         for (int i = 1; i < args.Length; ++i)
         {
             foreach (string part in args[i].Split(','))
