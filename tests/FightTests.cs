@@ -136,7 +136,7 @@ public class FightTests
 	// King of the Hill (kills do not end it): the player's hits, then the bots' fire from where they stand; the player's staff
 	// has the hit-taken passive (skill 201, 10% less damage), the bot across from it has it as its nearest foe.
 	[Fact]
-	public void HitsApplyTheSettingsDamageAndBotsFireKillThePlayerWhoRespawns()
+	public void HitsApplyTheSettingsDamageAndBotsFireKillThePlayerWhoRespawnsInAnotherTank()
 	{
 		using (TestHost t = Start(more: s => { s.battle.hitDamage = 400; s.battle.botRange = 200; s.staff[0].skill = 201; }))
 		{
@@ -164,6 +164,9 @@ public class FightTests
 			t.Until(() => Me.alive && Me.numRespawns == 2, Long);
 			Assert.False(Live<DeadPlayerHandles>().root.activeSelf);
 			Assert.Equal(-40f, Me.transform.position.x, 1);
+			Assert.Equal(11, Me.currentVehicleKind);   // left to the respawn time: the first tank not picked yet, as the vehicle switch offers it, which closes
+			Assert.Null(Live<VehicleSwitch>());
+			Assert.True(CameraController.main.enabled);
 		}
 	}
 

@@ -97,6 +97,7 @@ namespace GameServer
 		public string name = "";
 		public List<VehicleState> vehicles = new List<VehicleState>();
 		public VehicleState vehicle;                // the current pick
+		public List<short> picks = new List<short>();   // the kinds picked in the match, in order
 		public float x, y, z, rotation, speed, yaw, pitch, lastRead, spawnedAt;
 		public short throttleState, hp, shield, obtained;   // obtained: the type of the pickup last grabbed
 		public bool living;
@@ -251,6 +252,7 @@ namespace GameServer
 			VehicleState v = p.vehicles.Find(x => x.kind == kind);
 			if (v == null) return;
 			p.vehicle = v;
+			p.picks.Add(kind);
 			Conn.Send(UserMessage.Switch, w => { w.Write(p.id); WriteLoadout(w, v); });
 			if (state == GameFlow.ServerState.Playing && !p.living && p.respawns > 0) Spawn(p, Server.GameTime);
 		}

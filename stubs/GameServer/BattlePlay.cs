@@ -25,6 +25,7 @@ namespace GameServer
 	public partial class Match
 	{
 		public const float Reach = 4, PointRadius = 10, GrabRadius = 5, ObtainableCooldown = 30;
+		const int MaxPicks = 3;
 		readonly List<Action<BinaryWriter>> mShots = new List<Action<BinaryWriter>>();
 		readonly List<KeyValuePair<float, Action<BinaryWriter>>> mHits = new List<KeyValuePair<float, Action<BinaryWriter>>>();   // by the time the shell arrives
 		readonly Dictionary<short, float> mDiedAt = new Dictionary<short, float>(), mLastShot = new Dictionary<short, float>();
@@ -143,13 +144,19 @@ namespace GameServer
 
 		public void Respawn(MatchPlayer p) { Spawn(p, Server.GameTime); }
 
-		// Each tick in play: the dead back after the respawn time, the bots, captures, grabs (the grabber keeps the type), and a Deathmatch team out of lives loses.
+		// As the client's vehicle switch offers it (Player.HasVehicleAvailable, VehicleAvailable): the first of the player's tanks not picked yet in the match, while picks are left.
+		static VehicleState NextPick(MatchPlayer p) { return p.picks.Count >= MaxPicks ? null : p.vehicles.FirstOrDefault(v => !p.picks.Contains(v.kind)); }
+
+		// Each tick in play: the dead back after the respawn time in a pick of their own (none left: out), the bots, captures, grabs (the grabber keeps the type), and a Deathmatch team out of lives loses.
 		void Play(float now)
 		{
 			float dt = mLastPlay < 0 ? 0 : now - mLastPlay, died;
 			mLastPlay = now;
 			foreach (MatchPlayer p in Players)
-				if (!p.living && p.respawns > 0 && p.vehicle != null && mDiedAt.TryGetValue(p.id, out died) && now - died >= Settings.respawnTime) Spawn(p, now);
+			{
+				VehicleState next = NextPick(p);
+				if (!p.living && p.respawns > 0 && p.vehicle != null && mDiedAt.TryGetValue(p.id, out died) && now - died >= Settings.respawnTime && next != null) Switch(p, next.kind);
+			}
 			Bots(dt);
 			InitObtainables();
 			List<float[]> spots = Places(true);
