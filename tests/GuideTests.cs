@@ -166,7 +166,7 @@ public class GuideTests
 	[Fact]
 	public void ControlsTutorialAdvancesAsThePlayerDrivesLocksOnFiresAndUnleashesTheUltimateThenEndsInTheLobby()
 	{
-		using (TestHost t = new TestHost("Default", s => { Quiet(s); s.account.tutorials = 0; s.account.tutorialStage = 202; }, "--touch", "false"))
+		using (TestHost t = new TestHost("Default", s => { Quiet(s); s.account.tutorials = 0; s.account.tutorialStage = 202; s.battle.duration = 1; }, "--touch", "false"))   // no time limit cuts a tutorial
 		{
 			GlobalSettings.controlScheme = (int)AnalogStick.Scheme.TankControl;
 			t.LoginAs("Tester");

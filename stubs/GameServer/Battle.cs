@@ -168,7 +168,7 @@ namespace GameServer
 			if (state == GameFlow.ServerState.Countdown || state == GameFlow.ServerState.Playing) SendSnapshot();
 			if (state == GameFlow.ServerState.Playing) Play(now);
 			if (state == GameFlow.ServerState.Playing) TickMines(now);
-			if (state == GameFlow.ServerState.Playing && now >= endAt) End(Leader());
+			if (state == GameFlow.ServerState.Playing && now >= endAt && !InTutorial) End(Leader());   // a tutorial ends as its foes are cleared (TutorialTick)
 		}
 
 		// The player, then bots named by the client from its data (account 0): the mode's two teams of the settings' size.
@@ -377,7 +377,7 @@ namespace GameServer
 			float now = Server.GameTime;
 			Conn = c;
 			mResumed = true;
-			if (state == GameFlow.ServerState.Playing && now >= endAt) { End(Leader()); return; }
+			if (state == GameFlow.ServerState.Playing && now >= endAt && !InTutorial) { End(Leader()); return; }
 			c.Send(UserMessage.ResumeSession, w => { w.Write((short)1); w.Write(now); w.Write((short)state); w.Write(kickoffAt); w.Write(endAt); WriteMatchup(w); });
 			Run();
 		}
