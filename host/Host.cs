@@ -26,7 +26,7 @@ public class Host
 	public static readonly Dictionary<string, string> Scenes = new Dictionary<string, string> {
 		{ "AsyncLevelLoader", "LevelLoader" },
 		{ GameUtility.LobbyLevel, "LobbyFlow LobbyUserInterface AccountInfo LobbyDailyVictories LobbyStaffInterface LobbyTopBar LobbyOverhaul TankInfoTipRoot ChestItem ResourceBar Bokeh Queueing OnlineRewardInterface PlatoonListPanel" },
-		{ "Game", "GameLoader GameFlow CameraController Reticle AbilityDisplay AbilityObtainableDisplay FloatDisplay Synchronizer Prekickoff GameCountdown GameHandles AnalogStick SpeedMeter LockOnControls WeaponControl HitFeedback HitIndicator KillFeed KillHeadsup DeadPlayerHandles Minimap PlayerArrow" }, { "PreGame", "Pregame" }, { "Endgame", "Endgame" },
+		{ "Game", "GameLoader GameFlow CameraController Reticle AbilityDisplay AbilityObtainableDisplay FloatDisplay Synchronizer Prekickoff GameCountdown GameHandles AnalogStick SpeedMeter LockOnControls WeaponControl HitFeedback HitIndicator KillFeed KillHeadsup DeadPlayerHandles Minimap PlayerArrow PlayerTag" }, { "PreGame", "Pregame" }, { "Endgame", "Endgame" },
 		{ "Deathmatch", "Deathmatch DeathmatchUI" }, { "KingOfTheHill", "KingOfTheHill" }, { "TutorialControls", "TutorialControls" }, { "TutorialControlsEntrance", "TutorialControlsEntrance" }, { "TutorialRehearsalEntrance", "TutorialRehearsalEntrance" },
 		{ "TutorialRehearsal", "TutorialRehearsal" }, { GameUtility.TutorialEndLevel, "TutorialCompleted" },
 		{ "Skilltree", "SkilltreePanel" }, { "ShowRewards", "ShowRewards" }, { "Contacts", "ContactPanel" }, { "FirstCharge", "FirstChargePanel" },
@@ -165,7 +165,7 @@ public class Host
 		{
 			Type t = FindType(n);
 			if (t == null) { Out.WriteLine("scene build: no class " + n); continue; }
-			Component c = t == typeof(VehicleSwitch) ? VehicleSwitchScene(t, n) : t == typeof(VIPPanel) ? Named(t, n, VipTree) : Popups.Contains(" " + n + " ") ? Popup(t, n) : Placeholder.Create(t, n);
+			Component c = t == typeof(VehicleSwitch) ? VehicleSwitchScene(t, n) : t == typeof(PlayerTag) ? OwnTag(n) : t == typeof(VIPPanel) ? Named(t, n, VipTree) : Popups.Contains(" " + n + " ") ? Popup(t, n) : Placeholder.Create(t, n);
 			if (parent != null) c.transform.SetParent(parent, false);
 			if (c is LocalServers) Set(c, "url", Ip + ":" + HttpPort);
 			else if (c is Login) { Login l = (Login)c; l.serverListRoot.GetComponent<LoginServerList>(); l.splashScreen = Kids<UISprite>(l, 2).Select(s => s.gameObject).ToArray(); l.splashPause = new[] { 1f, 1f }; }   // two splash screens, the last stays behind the login
@@ -175,12 +175,7 @@ public class Host
 			else if (c is Synchronizer) { Object.DestroyImmediate(((Synchronizer)c).gameLoader.gameObject); ((Synchronizer)c).gameLoader = Object.FindObjectOfType<GameLoader>(); }
 			else if (c is GameLoader)
 			{
-				GameObject tag = ((GameLoader)c).PlayerTagTemplate = Placeholder.Prefab("PlayerTagTemplate");   // a prefab: its PlayerTag and HP meter (found from the tag up) only live in the copies
-				tag.AddComponent<UIWidget>();
-				Grow(tag.GetComponent<PlayerTag>().ailmentIconTemplate.transform, "Icon Countdown Progress", 0);   // an ailment icon's parts, found by name
-				GameObject hp = new GameObject("hpMeter");
-				hp.transform.SetParent(tag.transform, false);
-				Placeholder.Fill(hp.AddComponent<HitPointMeter>());
+				TagParts(((GameLoader)c).PlayerTagTemplate = Placeholder.Prefab("PlayerTagTemplate"));   // a prefab: its PlayerTag and HP meter only live in the copies
 				foreach (AppearanceTable.Data a in AppearanceTable.GetAll().Values) { GameObject m = ABM.Load<GameObject>("vehicles/" + a.mPrototype, "Imported"); if (m && !m.transform.Find("Dummy_Animation_Tank")) Grow(m.transform, VehicleRig, 0); }
 			}
 			else if (c is AnalogStick) ((AnalogStick)c).inputLimit = Vector2.one;
@@ -346,6 +341,30 @@ public class Host
 		for (int i = 0; i < 5; i++) Placeholder.Create(typeof(LoadoutVehicleItem), "mate" + i).transform.SetParent(v.teammateGrid.transform, false);
 		g.SetActive(true);
 		return v;
+	}
+
+	// A player tag's parts: its widget, an ailment icon's parts (found by name), the HP meter (finds the tag from itself up).
+	static void TagParts(GameObject tag)
+	{
+		tag.AddComponent<UIWidget>();
+		Grow(tag.GetComponent<PlayerTag>().ailmentIconTemplate.transform, "Icon Countdown Progress", 0);
+		GameObject hp = new GameObject("hpMeter");
+		hp.transform.SetParent(tag.transform, false);
+		Placeholder.Fill(hp.AddComponent<HitPointMeter>());
+	}
+
+	// The HUD's own tag: local before its Awake (it follows Player.controlled), in place rather than over the tank,
+	// among the handles always shown (GameHandlesState.Own): hidden from the Game scene's start, shown from the kick-off on.
+	static Component OwnTag(string name)
+	{
+		GameObject g = Placeholder.CreateObject(name);
+		g.SetActive(false);
+		PlayerTag p = g.GetComponent<PlayerTag>();
+		p.local = true; p.dynamic = false;
+		TagParts(g);
+		g.GetComponent<GameHandles>().depth = GameHandlesState.Own;
+		g.SetActive(true);
+		return p;
 	}
 
 	static Component Named(Type t, string name, string tree)

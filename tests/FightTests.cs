@@ -152,6 +152,9 @@ public class FightTests
 			int mine = Me.hp;
 			t.Host.Server.State.battle.botInterval = 2;
 			t.Until(() => Me.hp == mine - 360, Long);
+			HitPointMeter own = PlayerTag.controlled.GetComponentInChildren<HitPointMeter>();   // the HUD's own tag
+			t.Host.Step();
+			Assert.Equal((mine - 360f) / Me.attributes.mMaxHP, own.progress.value, 3);
 			Assert.True((bool)typeof(AbilityReductionOnHitTaken).GetField("mTriggered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Me.GetAbility(3010)));
 			t.Until(() => Live<HitIndicator>().transform.Find("pivot") != null, Long);   // the damage direction
 			t.Host.Server.State.battle.hitDamage = 5000;
