@@ -136,7 +136,7 @@ public class FightTests
 	// King of the Hill (kills do not end it): the player's hits, then the bots' fire from where they stand; the player's staff
 	// has the hit-taken passive (skill 201, 10% less damage), the bot across from it has it as its nearest foe.
 	[Fact]
-	public void HitsApplyTheSettingsDamageAndBotsFireKillThePlayerWhoRespawns()
+	public void HitsApplyTheSettingsDamageAndBotsFireKillThePlayerWhoRespawnsInAnotherTank()
 	{
 		using (TestHost t = Start(more: s => { s.battle.hitDamage = 400; s.battle.botRange = 200; s.staff[0].skill = 201; }))
 		{
@@ -152,6 +152,9 @@ public class FightTests
 			int mine = Me.hp;
 			t.Host.Server.State.battle.botInterval = 2;
 			t.Until(() => Me.hp == mine - 360, Long);
+			HitPointMeter own = PlayerTag.controlled.GetComponentInChildren<HitPointMeter>();   // the HUD's own tag
+			t.Host.Step();
+			Assert.Equal((mine - 360f) / Me.attributes.mMaxHP, own.progress.value, 3);
 			Assert.True((bool)typeof(AbilityReductionOnHitTaken).GetField("mTriggered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Me.GetAbility(3010)));
 			t.Until(() => Live<HitIndicator>().transform.Find("pivot") != null, Long);   // the damage direction
 			t.Host.Server.State.battle.hitDamage = 5000;
@@ -164,6 +167,9 @@ public class FightTests
 			t.Until(() => Me.alive && Me.numRespawns == 2, Long);
 			Assert.False(Live<DeadPlayerHandles>().root.activeSelf);
 			Assert.Equal(-40f, Me.transform.position.x, 1);
+			Assert.Equal(11, Me.currentVehicleKind);   // left to the respawn time: the first tank not picked yet, as the vehicle switch offers it, which closes
+			Assert.Null(Live<VehicleSwitch>());
+			Assert.True(CameraController.main.enabled);
 		}
 	}
 

@@ -97,6 +97,7 @@ namespace GameServer
 		public string name = "";
 		public List<VehicleState> vehicles = new List<VehicleState>();
 		public VehicleState vehicle;                // the current pick
+		public List<short> picks = new List<short>();   // the kinds picked in the match, in order
 		public float x, y, z, rotation, speed, yaw, pitch, lastRead, spawnedAt;
 		public short throttleState, hp, shield, obtained;   // obtained: the type of the pickup last grabbed
 		public bool living;
@@ -167,7 +168,7 @@ namespace GameServer
 			if (state == GameFlow.ServerState.Countdown || state == GameFlow.ServerState.Playing) SendSnapshot();
 			if (state == GameFlow.ServerState.Playing) Play(now);
 			if (state == GameFlow.ServerState.Playing) TickMines(now);
-			if (state == GameFlow.ServerState.Playing && now >= endAt) End(Leader());
+			if (state == GameFlow.ServerState.Playing && now >= endAt && !InTutorial) End(Leader());   // a tutorial ends as its foes are cleared (TutorialTick)
 		}
 
 		// The player, then bots named by the client from its data (account 0): the mode's two teams of the settings' size.
@@ -251,6 +252,7 @@ namespace GameServer
 			VehicleState v = p.vehicles.Find(x => x.kind == kind);
 			if (v == null) return;
 			p.vehicle = v;
+			p.picks.Add(kind);
 			Conn.Send(UserMessage.Switch, w => { w.Write(p.id); WriteLoadout(w, v); });
 			if (state == GameFlow.ServerState.Playing && !p.living && p.respawns > 0) Spawn(p, Server.GameTime);
 		}
@@ -375,7 +377,7 @@ namespace GameServer
 			float now = Server.GameTime;
 			Conn = c;
 			mResumed = true;
-			if (state == GameFlow.ServerState.Playing && now >= endAt) { End(Leader()); return; }
+			if (state == GameFlow.ServerState.Playing && now >= endAt && !InTutorial) { End(Leader()); return; }
 			c.Send(UserMessage.ResumeSession, w => { w.Write((short)1); w.Write(now); w.Write((short)state); w.Write(kickoffAt); w.Write(endAt); WriteMatchup(w); });
 			Run();
 		}
