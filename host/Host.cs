@@ -186,6 +186,7 @@ public class Host
 			else if (c is Minimap) ((Minimap)c).pixelSize = 100;
 			else if (c is KillFeed) Kids<UILabel>(((KillFeed)c).entryTemplate.transform, 2);
 			else if (c is HeadsUp) ((HeadsUp)c).label.transform.SetParent(((HeadsUp)c).root.transform, false);   // the notice's label, hidden with its root
+			else if (c is DeadPlayerHandles) { DeadPlayerHandles d = (DeadPlayerHandles)c; d.countdown.transform.SetParent(d.countdownRoot, false); d.countdownRoot.SetParent(d.root.transform, false); d.ko.transform.SetParent(d.root.transform, false); }   // the countdown and KO, hidden with their roots
 			else if (c is FloatDisplay)   // the damage number: five digits from an atlas of digit sprites
 			{
 				TexturedNumber d = ((FloatDisplay)c).template.GetComponent<TexturedNumber>();
