@@ -171,7 +171,7 @@ public class Host
 			Component c = t == typeof(VehicleSwitch) ? VehicleSwitchScene(t, n) : t == typeof(PlayerTag) ? OwnTag(n) : t == typeof(VIPPanel) ? Named(t, n, VipTree) : Popups.Contains(" " + n + " ") ? Popup(t, n) : Placeholder.Create(t, n);
 			if (parent != null) c.transform.SetParent(parent, false);
 			if (c is LocalServers) Set(c, "url", Ip + ":" + HttpPort);
-			else if (c is Login) { Login l = (Login)c; l.serverListRoot.GetComponent<LoginServerList>(); l.splashScreen = Kids<UISprite>(l, 2).Select(s => s.gameObject).ToArray(); l.splashPause = new[] { 1f, 1f }; }   // two splash screens, the last stays behind the login
+			else if (c is Login) { Login l = (Login)c; l.serverListRoot.GetComponent<LoginServerList>(); l.splashScreen = Kids<UISprite>(l, 2).Select(s => s.gameObject).ToArray(); l.splashPause = new[] { 1f, 1f }; l.buttonEnterGame.transform.SetParent(l.userInterFace.transform, false); l.buttonEnterGame.onClick.Add(new EventDelegate(l.OnBtnEnterGameClick)); }   // two splash screens, the last stays behind the login; the enter button in the login interface
 			else if (c is VerifyAndLaunch) { GameObject q = ((VerifyAndLaunch)c).mQuickSDKHandle; q.SetActive(false); q.AddComponent<QuickSDKHandler>(); q.transform.SetParent(GameObject.FindGameObjectWithTag("stable").transform, false); }   // the SDK's listener outlives the boot scene
 			else if (c is LobbyFlow) Placeholder.CreateObject("LobbyCamera").transform.SetParent(c.transform, false);
 			else if (c is ModeSelection) foreach (UIButton2 b in ((ModeSelection)c).modeButtons = Kids<UIButton2>(c, 4)) b.onClick.Add(new EventDelegate(((ModeSelection)c).OnButtonMode));

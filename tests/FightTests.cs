@@ -170,6 +170,10 @@ public class FightTests
 			Assert.Equal(11, Me.currentVehicleKind);   // left to the respawn time: the first tank not picked yet, as the vehicle switch offers it, which closes
 			Assert.Null(Live<VehicleSwitch>());
 			Assert.True(CameraController.main.enabled);
+			t.Until(() => !Me.alive, Long);   // in the last of the account's tanks (the IS-2 is in the inventory, not owned): KO, no countdown
+			t.Host.Step();
+			Assert.True(Live<DeadPlayerHandles>().ko.activeInHierarchy);
+			Assert.False(Live<DeadPlayerHandles>().countdownRoot.gameObject.activeInHierarchy);
 		}
 	}
 

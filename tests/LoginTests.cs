@@ -84,7 +84,7 @@ public class LoginTests
 			t.Until(() => t.Scene == "Start");
 			Login l = UnityEngine.Object.FindObjectOfType<Login>();
 			t.Until(() => l.userInterFace.gameObject.activeInHierarchy);   // the switched account's sign-in shows the enter button
-			t.Run("call Login.OnBtnEnterGameClick");
+			t.Run("click Login.buttonEnterGame");
 			t.Until(() => t.Scene == GameUtility.LobbyLevel);
 			t.Host.Wait(1);
 			Assert.Contains("Alice@" + System.Environment.MachineName, t.Run("show AccountInfo"));

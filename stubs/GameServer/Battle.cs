@@ -98,6 +98,7 @@ namespace GameServer
 		public List<VehicleState> vehicles = new List<VehicleState>();
 		public VehicleState vehicle;                // the current pick
 		public List<short> picks = new List<short>();   // the kinds picked in the match, in order
+		public short selected;                      // the kind selected in the vehicle switch since the last pick (0: none)
 		public float x, y, z, rotation, speed, yaw, pitch, lastRead, spawnedAt;
 		public short throttleState, hp, shield, obtained;   // obtained: the type of the pickup last grabbed
 		public bool living;
@@ -200,7 +201,7 @@ namespace GameServer
 		{
 			foreach (MatchPlayer p in Players)
 			{
-				if (p.vehicle == null && p.vehicles.Count > 0) Switch(p, p.vehicles[0].kind);
+				if (p.vehicle == null && p.vehicles.Count > 0) Switch(p, NextPick(p).kind);   // the one the switch shows selected
 				if (p.vehicle != null) Spawn(p, now);
 			}
 			state = GameFlow.ServerState.Countdown;
@@ -244,7 +245,9 @@ namespace GameServer
 		public void Select(short kind)
 		{
 			VehicleState v = Local.vehicles.Find(x => x.kind == kind);
-			if (v != null) Conn.Send(UserMessage.Select, w => { w.Write(Local.id); w.Write(kind); w.Write(ExteriorKind(v)); });
+			if (v == null) return;
+			Local.selected = kind;
+			Conn.Send(UserMessage.Select, w => { w.Write(Local.id); w.Write(kind); w.Write(ExteriorKind(v)); });
 		}
 
 		public void Switch(MatchPlayer p, short kind)
@@ -253,6 +256,7 @@ namespace GameServer
 			if (v == null) return;
 			p.vehicle = v;
 			p.picks.Add(kind);
+			p.selected = 0;
 			Conn.Send(UserMessage.Switch, w => { w.Write(p.id); WriteLoadout(w, v); });
 			if (state == GameFlow.ServerState.Playing && !p.living && p.respawns > 0) Spawn(p, Server.GameTime);
 		}

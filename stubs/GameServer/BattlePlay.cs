@@ -144,8 +144,15 @@ namespace GameServer
 
 		public void Respawn(MatchPlayer p) { Spawn(p, Server.GameTime); }
 
-		// As the client's vehicle switch offers it (Player.HasVehicleAvailable, VehicleAvailable): the first of the player's tanks not picked yet in the match, while picks are left.
-		static VehicleState NextPick(MatchPlayer p) { return p.picks.Count >= MaxPicks ? null : p.vehicles.FirstOrDefault(v => !p.picks.Contains(v.kind)); }
+		// The tank the client's vehicle switch shows selected while picks are left (Player.HasVehicleAvailable): the one last selected since the last pick, else the first not picked in the switch's order (VehicleSwitch: class, then the Tank table's).
+		VehicleState NextPick(MatchPlayer p)
+		{
+			if (p.picks.Count >= MaxPicks) return null;
+			List<VehicleState> left = p.vehicles.Where(v => !p.picks.Contains(v.kind)).ToList();
+			if (left.Count == 0) return null;
+			List<short> order = Server.Rows("Tank").OrderBy(r => int.Parse(r[2])).Select(r => short.Parse(r[0])).ToList();
+			return left.FirstOrDefault(v => v.kind == p.selected) ?? left.OrderBy(v => order.IndexOf(v.kind)).First();
+		}
 
 		// Each tick in play: the dead back after the respawn time in a pick of their own (none left: out), the bots, captures, grabs (the grabber keeps the type), and a Deathmatch team out of lives loses.
 		void Play(float now)
@@ -154,8 +161,8 @@ namespace GameServer
 			mLastPlay = now;
 			foreach (MatchPlayer p in Players)
 			{
-				VehicleState next = NextPick(p);
-				if (!p.living && p.respawns > 0 && p.vehicle != null && mDiedAt.TryGetValue(p.id, out died) && now - died >= Settings.respawnTime && next != null) Switch(p, next.kind);
+				VehicleState next = !p.living && p.respawns > 0 && p.vehicle != null && mDiedAt.TryGetValue(p.id, out died) && now - died >= Settings.respawnTime ? NextPick(p) : null;
+				if (next != null) Switch(p, next.kind);
 			}
 			Bots(dt);
 			InitObtainables();

@@ -687,7 +687,7 @@ public class Player : MonoBehaviour {
 			return false;
 		
 		foreach (TankTable.Data tankData in TankTable.deployables) {
-			if (LocalInventory.GetVehicleByKind(tankData.mKind) != null) {
+			if (Array.IndexOf(mGeneralInfo.mVehicle, tankData.mKind) >= 0) {
 				if (!mVehiclePicks.Contains(tankData.mKind))
 					return true;
 			}
