@@ -57,6 +57,7 @@ public class AbilityControl : MonoBehaviour
 				mCooldown = null;
 				mOnTrigger = null;
 				mOnPress = null;
+				mOnCancel = null;
 			}
 		}
 	}
