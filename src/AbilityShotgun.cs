@@ -143,6 +143,10 @@ public class AbilityShotgun : AbilityBase
 				mRange.Read(fields[0]);
 				break;
 
+			case "damage":
+				mDamage.Read(fields[0]);
+				break;
+
 			case "slowing":
 				mSlowing.Read(fields[0]);
 				break;
