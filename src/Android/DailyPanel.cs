@@ -53,20 +53,23 @@ public class DailyPanel : UISystem
     {
         int firstNotDone = -1;
         int alreadyDone  = -1;
+        int index        = 0;
 
         foreach (DataStructure.QuestProgress log in LocalQuests.list)
         {
-            DailyItem item = wheel.AddPanel().GetComponent<DailyItem>();
+            DailyItem item = index < mItems.Count ? mItems[index] : wheel.AddPanel().GetComponent<DailyItem>();
 
+            if (index < mItems.Count) item.rewardGrid.transform.DestroyChildren();
             item.Setup(log);
 
             int meta = log.mMeta;
             int req  = log.mData.mRequirement;
 
-            if (log.mStatus == 0 && firstNotDone < 0)   firstNotDone = mItems.Count;
-            if (log.mStatus == 0 && meta >= req && alreadyDone < 0)     alreadyDone = mItems.Count;
+            if (log.mStatus == 0 && firstNotDone < 0)   firstNotDone = index;
+            if (log.mStatus == 0 && meta >= req && alreadyDone < 0)     alreadyDone = index;
 
-            mItems.Add(item);
+            if (index >= mItems.Count) mItems.Add(item);
+            index++;
         }
 
         if (alreadyDone >= 0)
