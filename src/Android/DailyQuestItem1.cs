@@ -12,6 +12,7 @@ public class DailyQuestItem1 : UnityEngine.MonoBehaviour {
     public UILabel    getRewardedLabel;
 
     DataStructure.QuestProgress mLog;
+    bool mDimmed;
 
     string[] mColorDefine = {/*#RRGGBBAA*/
                                 "FFFFFFFF",/*white00 - before reedem quest title*/
@@ -65,7 +66,11 @@ public class DailyQuestItem1 : UnityEngine.MonoBehaviour {
         UISprite sprite = this.gameObject.GetComponent<UISprite>();
         Color dimSprite;
         dimSprite = new Color (sprite.color.r, sprite.color.g, sprite.color.b, sprite.color.a * 0.8f);
-        sprite.color = dimSprite;
+        if (!mDimmed)
+        {
+            sprite.color = dimSprite;
+            mDimmed = true;
+        }
         title.text = string.Format(Localization2.Get("quest_" + mLog.mKind), mColorDefine[3]);
         goalAndProgressLabel.text = "[b][" + mColorDefine[3]  + "]" + string.Format(GameUtility.QuestGoalString( mLog.mData.mCondition, mLog.mData.mConditionData), mLog.mData.mRequirement) + 
                                     "[-][" + mColorDefine[3]  + "]" + string.Format(Localization2.Get("quest_progress"), mLog.mMeta, mLog.mData.mRequirement) + "[-]";
