@@ -81,6 +81,10 @@ public class MailItemProxy
 				{
 					CreateInstance();
 				}
+				else
+				{
+					mTarget.SetData(mData);
+				}
 				mTarget.gameObject.SetActive(value: true);
 			}
 			else if ((bool)mTarget)
