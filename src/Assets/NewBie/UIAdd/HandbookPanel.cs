@@ -212,7 +212,8 @@ public class HandbookPanel : MonoBehaviour
         {
             HandbookTable.ControlItem controlData = mStepData.mControls[i];
             GameObject src, clone;
-            CloneControl(controlData.mControlName, out clone, out src);
+            if (!CloneControl(controlData.mControlName, out clone, out src))
+                continue;
             if (string.Empty != controlData.mFuncName)
             { 
                 //for clone events
@@ -342,7 +343,8 @@ public class HandbookPanel : MonoBehaviour
         else
         {
             string concacNames = String.Join("/", names);
-            var result = parent.transform.FindChild(concacNames).gameObject;
+            var child = parent.transform.FindChild(concacNames);
+            var result = child != null ? child.gameObject : null;
            return result;
         }
     }
