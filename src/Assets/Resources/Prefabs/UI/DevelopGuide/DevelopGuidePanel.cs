@@ -209,7 +209,7 @@ public class DevelopGuidePanel : UISystem
 
         int redeemableCount = LocalQuests.RedeemableCount(QuestTable.Quest.Kind.QuestReward);
         int numChestCanBeRedeemed = ActivityChest.NumChestCanBeRedeemed();
-        mQuestRewardEffect = RefreshInteractableNotification(mQuestRewardEffect, questRewardAnchor, redeemableCount > 0, (redeemableCount+ numChestCanBeRedeemed).ToString());
+        mQuestRewardEffect = RefreshInteractableNotification(mQuestRewardEffect, questRewardAnchor, (redeemableCount + numChestCanBeRedeemed) > 0, (redeemableCount+ numChestCanBeRedeemed).ToString());
     }
 	#endregion
 }
