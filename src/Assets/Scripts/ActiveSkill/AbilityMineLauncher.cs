@@ -250,6 +250,8 @@ public class AbilityHarass : AbilityShoot
 
 		mCooldown.Setup(charge, 0f);
 		mCooldown.Reset();
+
+		Events.Subscribe<Player, DataStructure.ShellDamage>(EventEnum.Hit, OnHit);
 	}
 
 	protected override void SetupUI(AbilityControl ui)
