@@ -85,7 +85,7 @@ public class UIWheel : MonoBehaviour
 		}
 		else if (mDragging)
 		{
-			int stopAt = (int)(mInterpolation + 0.5f);
+			int stopAt = Mathf.FloorToInt(mInterpolation + 0.5f);
 
 			float durationVelocity = (mInterpolation - mDragStartLocation) / (Time.time - mDragStartTime);
 			float absDurationVelocity = Mathf.Abs(durationVelocity);
