@@ -199,7 +199,7 @@ public class ABM : MonoBehaviour {
                 }
             }
 
-            foreach (KeyValuePair<string, RequestImpl> kv1 in proxy.mRequests) {
+            foreach (KeyValuePair<string, RequestImpl> kv1 in new List<KeyValuePair<string, RequestImpl>>(proxy.mRequests)) {
                 if (kv1.Value.mOp == null && proxy.mBundle != null) { // ensure issued
                     if (kv1.Value.mIsLevel) {
                         kv1.Value.mOp = SceneManager.LoadSceneAsync(kv1.Key, LoadSceneMode.Additive);
@@ -226,9 +226,8 @@ public class ABM : MonoBehaviour {
     }
 
     private void Sweep() {
-        mSweepTimer += Time.unscaledDeltaTime;
-        if (mSweepTimer > sweepInterval) {
-            mSweepTimer = 0.0f;
+        if (Time.unscaledTime - mSweepTimer > sweepInterval) {
+            mSweepTimer = Time.unscaledTime;
 
             ulong memoryFootprint = 0;
             foreach (ABProxy proxy in mProxies.Values) {
