@@ -32,7 +32,7 @@ public class DepthAlignedPanel : MonoBehaviour
 	{
 		mUpdated++;
 
-		if (mUpdated == mPanels.Count)
+		if (mUpdated >= mPanels.Count)
 		{
 			// 昇順
 			mPanels.Sort(Comparer);
