@@ -130,10 +130,12 @@ public class WeaponControl : MonoBehaviour
 			Vector3 barrelShiftEx = barrelRotation * new Vector3 (doubleBarrelDistance, 0, 0) +
 				mControlledPlayer.tank.cannonPosition;
 			Shell shell = Synchronizer.DispatchShell (-1, mControlledPlayer, (short)weaponIndex, null, barrelShift, shootDirection, shootSpeed, WeaponType.MainGun);
-			shell.SetTarget (null, targetPosition);
+			if (shell != null)
+				shell.SetTarget (null, targetPosition);
 			Events.Invoke<Shell, short> (EventEnum.FireLocal, shell, (short)0);
 			Shell shell2 = Synchronizer.DispatchShell (-1, mControlledPlayer, (short)weaponIndex, null, barrelShiftEx, shootDirection, shootSpeed, WeaponType.MainGun);
-			shell2.SetTarget (null, targetPosition);
+			if (shell2 != null)
+				shell2.SetTarget (null, targetPosition);
 			Events.Invoke<Shell, short> (EventEnum.FireLocal, shell2, (short)0);
 		} else {
 			Shell shell = Synchronizer.DispatchShell (-1, mControlledPlayer, (short)weaponIndex, null,
