@@ -71,7 +71,7 @@ public class LocalAnnouncement : MonoBehaviour
                         if (pronouncement.mEndTime > Timer.sysTime)
                         {
                             if (Timer.sysTime >
-                                ((float)pronouncement.mInterval + (float)mLoopPronouncements[pronouncement.mID].mLastPlayTime))
+                                (pronouncement.mInterval + mLoopPronouncements[pronouncement.mID].mLastPlayTime))
                             {
                                 mWaitMsgs.Enqueue(GetPronounceMsg(pronouncement));
                                 mLoopPronouncements[pronouncement.mID].mLastPlayTime = Timer.sysTime;
