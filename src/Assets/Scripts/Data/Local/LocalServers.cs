@@ -100,9 +100,10 @@ public class LocalServers : MonoBehaviour {
 				StreamReader sr = new StreamReader( sIn );
 				
 				mServerInfo.servers.Clear();
-				mServerInfo.serverCount = int.Parse( GetLine( ref sr ) );
+				mServerInfo.serverCount = 0;
+				int count = int.Parse( GetLine( ref sr ) );
 				
-				for ( int i = 0; i < mServerInfo.serverCount; ++i ) {
+				for ( int i = 0; i < count; ++i ) {
 					ServerData newServer = new ServerData();
 					newServer.zoneId = int.Parse(GetLine(ref sr));
 					newServer.name = GetLine(ref sr);
@@ -111,6 +112,7 @@ public class LocalServers : MonoBehaviour {
 					newServer.status = (ServerStatus)int.Parse(GetLine(ref sr));
 					newServer.recommend = (1==int.Parse(GetLine(ref sr)))?true:false;
 					mServerInfo.servers.Add( newServer );
+					mServerInfo.serverCount = mServerInfo.servers.Count;
 				}
 				
 				sIn.Close();
