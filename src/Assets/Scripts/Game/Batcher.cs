@@ -67,12 +67,12 @@ public class Batcher : MonoBehaviour
 			MeshFilter mf = t.GetComponent<MeshFilter>();
 			if (!mf)
 			{
-				return;
+				continue;
 			}
 			MeshRenderer mr = t.GetComponent<MeshRenderer>();
 			if (!mr)
 			{
-				return;
+				continue;
 			}
 			mr.enabled = false;
 			batched++;
