@@ -249,7 +249,7 @@ public class Player : MonoBehaviour {
 			mForceInvisible = value;
 			if (!isLocalPlayer) {
 				if (value) {
-					if (generalInfo.mTeam != controlled.generalInfo.mTeam)
+					if (mModel != null && generalInfo.mTeam != controlled.generalInfo.mTeam)
 						mModel.SetActive(false);
 				} else if (mModel != null && !mModel.activeSelf && spawned && mVisibility > 0.0f && !mForceInvisibleAll) {
 					mModel.SetActive(true);
@@ -804,8 +804,7 @@ public class Player : MonoBehaviour {
 	
 	public float penetration {
 		get {
-			modifier.ModifyAttribute(AugmentType.Penetration, weapons[0].mPenetration);
-			return weapons[0].mPenetration;
+			return modifier.ModifyAttribute(AugmentType.Penetration, weapons[0].mPenetration);
 		}
 	}
 	
