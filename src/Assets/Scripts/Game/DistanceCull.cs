@@ -18,7 +18,7 @@ public class DistanceCull : MonoBehaviour
 
     void Awake()
     {
-	    mCenter = transform.localPosition;
+	    mCenter = transform.position;
 	    ++total;
     }
 
