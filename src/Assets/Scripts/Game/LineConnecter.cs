@@ -40,7 +40,7 @@ public class LineConnecter : MonoBehaviour
 		if (mTween)
 		{
 			mCurEndPoint = Vector3.Lerp(mCurEndPoint, mDestination, Time.deltaTime * 6f);
-			BuildMesh(mDestination);
+			BuildMesh(mCurEndPoint);
 		}
 	}
 
@@ -113,6 +113,7 @@ public class LineConnecter : MonoBehaviour
 			mMesh.MarkDynamic();
 			mMesh.vertices = mVerts;
 			mMesh.uv = mTexcoords;
+			mMesh.subMeshCount = mMaterials.Length;
 			for (int i = 0; i < mMaterials.Length; ++i)
 			{
 				mMesh.SetIndices(mIndices, MeshTopology.Triangles, i);
@@ -183,7 +184,7 @@ public class LineConnecter : MonoBehaviour
                     float dist = delta.magnitude;
                     delta /= dist;
                     RaycastHit hitInfo;
-                    if (Physics.Raycast(p0, delta, out hitInfo, dist, ~LayerMask.NameToLayer("Self")))
+                    if (Physics.Raycast(p0, delta, out hitInfo, dist, ~(1 << LayerMask.NameToLayer("Self"))))
                     {
                         hitSurface = true;
                         p1 = hitInfo.point;
@@ -218,6 +219,7 @@ public class LineConnecter : MonoBehaviour
 			mMesh.MarkDynamic();
 			mMesh.vertices = mVerts;
 			mMesh.uv = mTexcoords;
+			mMesh.subMeshCount = mMaterials.Length;
 			for (int i = 0; i < mMaterials.Length; ++i)
 			{
 				mMesh.SetIndices(mIndices, MeshTopology.Triangles, i);
