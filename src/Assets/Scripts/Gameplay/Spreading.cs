@@ -11,6 +11,7 @@ public class Spreading : MonoBehaviour
 	static float mRotateStartTime = -1f;
 	static bool mFired;
 	static float mSpread;
+	static float mAppliedSpreadCoeff = 1f;
 
 	float mMinSpread;
 	float mMaxSpread;
@@ -28,7 +29,7 @@ public class Spreading : MonoBehaviour
 
 	Player mControlledPlayerCache;
 
-	public static float spread { get { return mSpread; } }
+	public static float spread { get { return mSpread * mAppliedSpreadCoeff; } }
 
 	void Initialize()
 	{
@@ -87,7 +88,7 @@ public class Spreading : MonoBehaviour
 			}
 		}
 
-		mSpread *= mSpreadCoeff;
+		mAppliedSpreadCoeff = mSpreadCoeff;
 	}
 
 	void UpdateSpreadAttributes(AmmoTable.Data weaponData)
