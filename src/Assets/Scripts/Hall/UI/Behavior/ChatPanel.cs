@@ -292,7 +292,11 @@ public class ChatPanel : UISystem
         }
         else if (mType == ChatType.Whisper)
         {
-            if (!mPlatoonMode)
+            if (mWhisperTo != 0)
+            {
+                SetType(ChatType.Whisper, mWhisperTo);
+            }
+            else if (!mPlatoonMode)
 			{
 				SetType(ChatType.World);
 			}
