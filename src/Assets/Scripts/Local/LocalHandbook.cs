@@ -315,6 +315,9 @@ public class LocalHandbook : MonoBehaviour
         DestroyHandbookPanel();
 
         DuringHandbook = false;
+
+        while (Invalide == mCurHandbook && mTriggered.Count > 0)
+            TouchoffHandbook(Dequeue());
 	}
 	
 	// 快进
