@@ -109,7 +109,7 @@ public class LocalContacts : MonoBehaviour
         {
             contact.mStatus = (UserStatus)br.ReadInt16();
             DataStructure.AccountBrief brief = AccountCache.RetrieveBrief(account);
-            brief.mLastLogoutTime = Timer.sysTime;
+            if (brief != null) brief.mLastLogoutTime = Timer.sysTime;
             Events.Invoke<int>(EventEnum.ContactUpdateIndividual, account);
         }
     }
@@ -125,7 +125,7 @@ public class LocalContacts : MonoBehaviour
 
             Suggestion suggestion = new Suggestion();
             suggestion.mAccountID = brief.mAccountID;
-            mSuggestions.Add(brief.mAccountID, suggestion);
+            mSuggestions[brief.mAccountID] = suggestion;
         }
         Events.Invoke(EventEnum.ContactSuggestion);
     }
