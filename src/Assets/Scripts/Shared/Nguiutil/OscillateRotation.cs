@@ -7,14 +7,8 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class OscillateRotation : Oscillater
 {
-	private Vector3 mAxis1 = Vector3.zero;
-	private Vector3 mAxis2 = Vector3.zero;
-	private Quaternion mInitialRotation = Quaternion.identity;
-
-	protected override Vector3 CurrentValue() { mInitialRotation = transform.localRotation; return Vector3.zero; }
-	protected override void Apply (Vector3 value) { transform.localRotation = 
-		mInitialRotation * Quaternion.AngleAxis(value.x, mAxis1) 
-		* Quaternion.AngleAxis(value.y, mAxis2); }
+	protected override Vector3 CurrentValue() { Vector3 e = transform.localEulerAngles; return new Vector3(Mathf.DeltaAngle(0f, e.x), Mathf.DeltaAngle(0f, e.y), Mathf.DeltaAngle(0f, e.z)); }
+	protected override void Apply (Vector3 value) { transform.localRotation = Quaternion.Euler(value); }
 
 	static public OscillateRotation Begin (GameObject go, Vector3 restingValue, Vector3 velocity)
 	{
