@@ -400,6 +400,11 @@ public class ServerProxyManager : MonoBehaviour
 
         while (this.mUdpSocket != null)
         {
+            Socket so = this.mUdpSocket;
+            if (so == null)
+            {
+                break;
+            }
             long t = DateTime.Now.Ticks;
             if (t - this.mPingSendTime > this.mPingInterval)
             {
@@ -414,7 +419,14 @@ public class ServerProxyManager : MonoBehaviour
                 outStream.Seek(8, SeekOrigin.Begin);
                 bw.Write(this.mPingID);
 
-                this.mUdpSocket.Send(msg, 0, 4 + 8, SocketFlags.None);
+                try
+                {
+                    so.Send(msg, 0, 4 + 8, SocketFlags.None);
+                }
+                catch (ObjectDisposedException)
+                {
+                    break;
+                }
                 this.mPingSendTime = t;
                 this.mPingRecord[this.mPingID] = t;
             }
