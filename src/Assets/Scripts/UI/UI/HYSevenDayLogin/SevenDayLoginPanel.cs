@@ -89,6 +89,10 @@ public class SevenDayLoginPanel : UISystem
 		{
 			NewEventPanel.Show();
 		}
+		else
+		{
+			TransitionOut();
+		}
 	}
 
     public bool IsEffectsVisable()
