@@ -201,7 +201,7 @@ public class VehicleSwitch : MonoBehaviour {
 
 			item.Refresh();
 			item.GetComponent<UIButton2>().isEnabled = available && isBelongToTeam;
-			item.GetComponent<UIButton2>().onClick.Add(new EventDelegate(OnButtonSelect));
+			EventDelegate.Add(item.GetComponent<UIButton2>().onClick, OnButtonSelect);
 			item.GetComponent<UIWidget>().color = isBelongToTeam ? Color.white : new Color(0.5f, 0.5f, 0.5f, 0.5f);
 
 			i++;
