@@ -304,7 +304,7 @@ public class AttributeHelp
 		}
 		
 		
-		float modifyAll = modify + 1.0f;
+		float modifyAll = modify + fBaseModify + 1.0f;
 		
 		if (aType == AugmentType.Damage)
 		{
@@ -400,7 +400,7 @@ public class AttributeHelp
 			}
 		}
 
-		float modifyAll = modify + 1.0f;
+		float modifyAll = modify + fBaseModify + 1.0f;
 		
 		if (aType == AugmentType.Damage)
 		{
