@@ -93,7 +93,7 @@ public class CompanyMember : MonoBehaviour
         CompanyMemberItem.SetTemplate(mMemberTemplate);
 
         mEventScroll.gameObject.SetActive(true);
-        mEventScroll.onMomentumMove = OnScroll;
+        mEventScroll.onMomentumMove = OnEventScroll;
         mEventScrollHelper = new ScrollItemHelper<CompanyEventItem>(mEventScroll);
         CompanyEventItem.SetTemplate(mEventTemplate);
         
