@@ -413,6 +413,8 @@ public class BattlePreparation : UISystem
                         slots[i].SetInviting(slots[i + 1].inviting, slots[i + 1].remainingTime);
                 }
             }
+            if (rear && !have)
+                slots[2].SetData(null);
         }
     }
 }
