@@ -74,7 +74,7 @@ public class Minimap : MonoBehaviour
 						go = UnityEngine.Object.Instantiate(captureFlag.gameObject) as GameObject;
 						go.transform.SetParent(captureFlag.transform.parent, false);
 					}
-					Vector3 worldPos = mapData.mCapturePoint[i];
+					Vector3 worldPos = mapData.mCapturePoint[i] - mMapCenter;
 					Vector3 miniPos = new Vector3(pixelSize * worldPos.x / range, pixelSize * worldPos.z / range, 0);
 					go.transform.localPosition = miniPos;
 					mCaptures.Add(go.GetComponent<UISprite>());
