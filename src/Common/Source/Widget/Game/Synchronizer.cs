@@ -224,6 +224,8 @@ public class Synchronizer : MonoBehaviour
 		float	speed = br.ReadSingle();
 
 		Player				player = Player.Get(playerID);
+		if (!player)
+			return;
 		AbilityBase			abilityObj = null;
 		if (abilityKind > 0)
 			abilityObj = player.GetAbility(abilityKind);
@@ -266,6 +268,8 @@ public class Synchronizer : MonoBehaviour
 		dmg.mIsDot = false;
 
 		Player	dealer = Player.Get(dmg.mDealerId);
+		if (!dealer)
+			return;
 		AbilityWeapon weaponAbility = dealer.GetWeaponAbility();
 
         Shell shell = Shell.Get(shellID);
