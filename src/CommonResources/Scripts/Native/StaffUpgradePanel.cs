@@ -373,7 +373,8 @@ public class StaffUpgradePanel : UISystem
         {
             StaffTable.Data sd = StaffTable.Get(items[i].instance.mKind);
             StaffUpgradeTable.Data sud = StaffUpgradeTable.GetCost(items[i].instance.mLevel,sd.mRating);
-            mAddEXP += sud.mMaterialExperience;
+            if (sud != null)
+                mAddEXP += sud.mMaterialExperience;
         }
 
         curLv.text = string.Format("[{0}]{1}[-]", GameUtility.GetStaffLevelColor(mStaff.mLevel), string.Format(Localization2.Get("tank_staff_level"), mStaff.mLevel));
