@@ -59,6 +59,8 @@ public class CrewSetTable : Table
 						augment.mType = (AugmentType)short.Parse(tokens[n++]);
 						augment.mData = float.Parse(tokens[n++]);
 						data.mAugmentations[i].Add(augment);
+						if (augment.mData > mMaxAugmentation[(int)augment.mType])
+							mMaxAugmentation[(int)augment.mType] = augment.mData;
 					}
 				}
 
