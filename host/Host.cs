@@ -136,6 +136,7 @@ public class Host
 		foreach (FieldInfo f in new[] { typeof(Table).GetField("mList", S), typeof(ShowRewards).GetField("mTanks", S), typeof(ShowRewards).GetField("mExteriors", S), typeof(ShowRewards).GetField("mRewards", S) })
 			((System.Collections.IList)f.GetValue(null)).Clear();   // tables registered, rewards waiting to be shown
 		typeof(ShowRewards).GetField("mShowTanksAuto", S).SetValue(null, true);
+		typeof(ShowRewards).GetField("mLoading", S).SetValue(null, false);
 		while (GameReport.Pop() != null) { }
 		global::Timer.SetServerSysTime(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 		global::Timer.SetGameServerTime(0);

@@ -33,6 +33,8 @@ public class ShowRewards : UISystem
 
     static private bool mShowTanksAuto = true;
 
+    static private bool mLoading = false;
+
     /* DIRECTOR */
     private GameObject mEffect = null;
 
@@ -51,6 +53,7 @@ public class ShowRewards : UISystem
     void Start()
     {
         mInstance = this;
+        mLoading = false;
 
         mEffect = null;
 
@@ -61,6 +64,7 @@ public class ShowRewards : UISystem
     void OnDestroy()
     {
         mInstance = null;
+        mLoading = false;
 
         ShowRewards.mTanks.Clear();
         ShowRewards.mRewards.Clear();
@@ -165,8 +169,9 @@ public class ShowRewards : UISystem
     // otherwise just keep the reward info and wait for the panel itself to display it later
     static protected void Show()
     {
-        if (mInstance == null)
+        if (mInstance == null && !mLoading)
         {
+            mLoading = true;
             SceneManager.LoadScene("ShowRewards", LoadSceneMode.Additive);
         }
     }
