@@ -75,7 +75,7 @@ public class Endgame : MonoBehaviour
 
 		GameObject	effect = null;
 		{
-			short	winner = GameReport.Peek().mWinner;
+			short	winner = GameReport.Peek() != null ? GameReport.Peek().mWinner : (short)0;
 			short	localTeam = Player.controlled != null ? Player.controlled.generalInfo.mTeam : (short)1;
 			AudioClip	clip = null;
 			if (winner == localTeam)
