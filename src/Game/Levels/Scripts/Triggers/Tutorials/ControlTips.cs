@@ -59,7 +59,7 @@ public class ControlTips : MonoBehaviour
 			case State.Camera:
                 movementTips.enabled = false;
                 UIAnimation.SetActiveWithTransition(cameraTips.gameObject, 0.3f);
-                UIAnimation.FadeOutIfNecessary(fireTips.gameObject, true, 0.3f);
+                UIAnimation.FadeOutIfNecessary(movementTips.gameObject, true, 0.3f);
 				cameraTips.ResetToBeginning();
 				cameraTips.enabled = true;
                 fireTips.enabled = false;
