@@ -460,12 +460,12 @@ public abstract class AbilityBase : MonoBehaviour
 			if (num2 > 0.001f)
 			{
 				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(+" + GameUtility.PercentageString(num2, "0.0") + ")[-]";
+				text = str + AbilityUpgrade.colorCode + "(+" + num2.ToString("0.0") + ")[-]";
 			}
 			else if (num2 < -0.001f)
 			{
 				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(-" + GameUtility.PercentageString(0f - num2, "0.0") + ")[-]";
+				text = str + AbilityUpgrade.colorCode + "(-" + (0f - num2).ToString("0.0") + ")[-]";
 			}
 			SetTank(tankData);
 			SetStaff(staffData, staffLevel);
