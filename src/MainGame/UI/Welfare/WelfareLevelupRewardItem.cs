@@ -56,6 +56,8 @@ public class WelfareLevelupRewardItem : ScrollItem
 			if (LocalRewards.levelupLastRedeemed < mUpgradeData.mLevel)
 			{
 				UserUpgradeTable.Data _curRedeemable = GetCurRedeemable();
+				btnRedeem.gameObject.SetActive(false);
+				redeemed.gameObject.SetActive(false);
 
 				//	当前可领
 				if (_curRedeemable != null && _curRedeemable.mLevel == mUpgradeData.mLevel)
