@@ -402,6 +402,7 @@ public class ServerUtils
     static public void Raffle(short count)
     {
         NetPacket pack = NetPacket.Create(UserMessage.Raffle);
+        pack.Push(count);
         Servers.Forward.Send(pack);
     }
 
