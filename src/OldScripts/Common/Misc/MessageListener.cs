@@ -27,7 +27,7 @@ public class MessageListener : MonoBehaviour
 
 	static public void Broadcast (string methodName, SendMessageOptions options)
 	{
-		foreach (MessageListener listener in mList)
+		foreach (MessageListener listener in mList.ToArray())
 		{
 			listener.gameObject.BroadcastMessage(methodName, options);
 		}
@@ -35,7 +35,7 @@ public class MessageListener : MonoBehaviour
 
 	static public void Broadcast (string methodName, object parameter, SendMessageOptions options)
 	{
-		foreach (MessageListener listener in mList)
+		foreach (MessageListener listener in mList.ToArray())
 		{
 			listener.gameObject.BroadcastMessage(methodName, parameter, options);
 		}
@@ -43,7 +43,7 @@ public class MessageListener : MonoBehaviour
 
 	static public void Broadcast (string receiver, string methodName, object parameter, SendMessageOptions options)
 	{
-		foreach (MessageListener listener in mList)
+		foreach (MessageListener listener in mList.ToArray())
 		{
 			if (listener.identity == receiver)
 			{
