@@ -44,7 +44,7 @@ public class NetPeer
             }
 
             // Connect
-            mSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            mSocket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             mSocket.Connect(endPoint);
             if (null == mSocket || false == mSocket.Connected)
             {
