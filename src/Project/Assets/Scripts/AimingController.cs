@@ -799,7 +799,7 @@ public class AimingController : MonoBehaviour
                 if (otherKeyValue.Key == AimingController.lockon)
                     continue;
 
-                var d = otherKeyValue.Value - lockonAngle;
+                var d = Mathf.DeltaAngle(lockonAngle * Mathf.Rad2Deg, otherKeyValue.Value * Mathf.Rad2Deg) * Mathf.Deg2Rad;
                 if (d * distance > 0 && Mathf.Abs(d) < minAngleOffset)
                 {
                     minAngleOffset = Mathf.Abs(d);
@@ -815,7 +815,7 @@ public class AimingController : MonoBehaviour
                     if (otherKeyValue.Key == AimingController.lockon)
                         continue;
 
-                    var d = otherKeyValue.Value - lockonAngle;
+                    var d = Mathf.DeltaAngle(lockonAngle * Mathf.Rad2Deg, otherKeyValue.Value * Mathf.Rad2Deg) * Mathf.Deg2Rad;
                     if (d * distance < 0 && Mathf.Abs(d) > maxAngleOffset)
                     {
                         maxAngleOffset = Mathf.Abs(d);
