@@ -188,7 +188,7 @@ public class RP3Personal : MonoBehaviour
 				rank ++;
 			}
 			
-			if(rank == 3)
+			if(rank > 3)
 				break;
 		}
 		
