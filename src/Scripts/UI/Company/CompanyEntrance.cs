@@ -185,6 +185,12 @@ public class CompanyEntrance : MonoBehaviour
 
 		if (morePage)
 		{
+			if (mNextPageTrigger != null)
+			{
+				mNextPageTrigger.onItemClick = OnCompanyClick;
+				if (null != mNextPageTrigger.Instance)
+					mNextPageTrigger.Instance.onItemClick = OnCompanyClick;
+			}
 			mNextPageTrigger = mTargetPool.Allocate();
 			mNextPageTrigger.Parent = companyScroll.transform;
 			mNextPageTrigger.onItemClick = null;
