@@ -75,7 +75,7 @@ public class TexturedNumber : MonoBehaviour
 		if (negative) number = -number;
 		
 		int curdigit = 0;
-		for (; number > 0 && curdigit < digits.Length; curdigit++)
+		for (; (number > 0 || curdigit == 0) && curdigit < digits.Length; curdigit++)
 		{
 			int digit = number % 10;
 			number = number / 10;
