@@ -21,6 +21,7 @@ public class AdditiveRenderSettings : MonoBehaviour
 	float mOldFogDensity;
 	float mOldFogStart;
 	float mOldFogEnd;
+	bool mOldFog;
 	bool mCached;
 
 	void Start ()
@@ -39,6 +40,7 @@ public class AdditiveRenderSettings : MonoBehaviour
 		mOldFogDensity = RenderSettings.fogDensity;
 		mOldFogStart = RenderSettings.fogStartDistance;
 		mOldFogEnd = RenderSettings.fogEndDistance;
+		mOldFog = RenderSettings.fog;
 	}
 
 	public void Apply()
@@ -70,5 +72,6 @@ public class AdditiveRenderSettings : MonoBehaviour
 		RenderSettings.fogDensity = mOldFogDensity;
 		RenderSettings.fogStartDistance = mOldFogStart;
 		RenderSettings.fogEndDistance = mOldFogEnd;
+		RenderSettings.fog = mOldFog;
 	}
 }
