@@ -783,7 +783,7 @@ public class CrewPanel : UISystem
 		long totalExpForMax = 0;
 		CrewTable.Data crewData = CrewTable.Get (this.selectedCrewItem.mKind);
 
-		for(int i = 1; i < 10; i++)
+		for(int i = this.selectedCrewItem.mLevel; i < 10; i++)
 		{
 			CrewFusionTable.Data d = CrewFusionTable.GetCost((Int16)i, crewData.mRating);
 			totalExpForMax += d.mUpgradeExperience;
