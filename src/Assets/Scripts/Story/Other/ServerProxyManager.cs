@@ -277,8 +277,6 @@ public class ServerProxyManager : MonoBehaviour
         UInt16 port = br.ReadUInt16();
         this.mUdpSessionId = br.ReadInt32();
 
-        this.mUdpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-
         IPEndPoint endpoint = null;
         IPAddress ip = null;
         if (IPAddress.TryParse(this.mIP, out ip))
@@ -290,6 +288,7 @@ public class ServerProxyManager : MonoBehaviour
             IPHostEntry entry = Dns.GetHostEntry(this.mIP);
             endpoint = new IPEndPoint(entry.AddressList[0], port);
         }
+        this.mUdpSocket = new Socket(endpoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
         this.mUdpSocket.Connect(endpoint);
 
         this.mUdpScoutMessageCount = 0;
