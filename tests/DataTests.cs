@@ -10,6 +10,7 @@ public class DataTests
 	[Fact]
 	public void EveryRegisteredTableLoadsFromTheShippedDataAndAnswers()
 	{
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // a comma-decimal device
 		using (TestHost t = new TestHost())
 		{
 			t.Until(TestHost.CreateRoleShown);
@@ -19,6 +20,7 @@ public class DataTests
 			foreach (Table table in tables)
 				Assert.True(ABM.Load<TextAsset>("tables", (string)asset.GetValue(table)) != null, table.GetType().Name);
 			Assert.Equal(8, TankTable.Get(8).mKind);
+			Assert.Equal(0.3f, TankTable.Get(8).mSpeedLostRotation);
 			Assert.NotNull(ChestTable.Get(1));
 			Assert.True(BotName.Overlap(BotNameOfTheData()));
 		}

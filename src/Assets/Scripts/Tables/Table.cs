@@ -58,6 +58,7 @@ public abstract class Table
 	
 	public static void LoadAll()
 	{
+		System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		AddAll();
 		
 		for (int iter = 0; iter < mList.Count; ++iter)
