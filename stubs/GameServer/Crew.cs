@@ -21,7 +21,7 @@ namespace GameServer
 				if (t == null || food.Count == 0 || CrewFusionRow(t.level, CrewRating(t.kind))[2] == "0") return;
 				short r = CrewRating(t.kind);
 				long gain = food.Sum(f => long.Parse(CrewFusionRow(f.level, CrewRating(f.kind))[3]));
-				long room = Enumerable.Range(1, Defines.MaxCrewLevel - 1).Sum(l => long.Parse(CrewFusionRow((short)l, r)[2])) - t.exp;
+				long room = Enumerable.Range(t.level, Defines.MaxCrewLevel - t.level).Sum(l => long.Parse(CrewFusionRow((short)l, r)[2])) - t.exp;
 				if (!CrewPay(c, Currency.Gold, Defines.CrewCostCoinPerExp * Math.Min(gain, room))) return;
 				t.exp += gain;
 				for (long need; (need = long.Parse(CrewFusionRow(t.level, r)[2])) != 0 && t.exp >= need; t.level++) t.exp -= need;
