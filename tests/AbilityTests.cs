@@ -127,6 +127,13 @@ public class AbilityTests
 			t.Run("click /GameHandles/AbilityControl100");
 			t.Until(() => Cooldown(ult).status == CooldownStatus.Charging, Long);
 			Assert.Equal(2, Sent(t));
+			t.Until(() => Cooldown(ult).ready, 90);
+			t.Run("click /GameHandles/AbilityControl100");
+			t.Until(() => Cooldown(ult).status == CooldownStatus.Unleashing, Long);
+			ult.ReleaseUI();   // as a respawn releases the button before the ability goes: a press then cancels nothing
+			t.Run("click /GameHandles/AbilityControl100");
+			t.Host.Step();
+			Assert.Equal(3, Sent(t));
 		}
 	}
 
