@@ -177,6 +177,21 @@ public class FightTests
 		}
 	}
 
+	// After a death the vehicle switch shows again (it showed at the pick too): one click on a tank sends one Select.
+	[Fact]
+	public void AfterADeathAClickInTheVehicleSwitchSendsOneSelect()
+	{
+		using (TestHost t = Start(more: s => { s.battle.hitDamage = 5000; s.battle.botRange = 200; s.battle.respawnTime = 30; }))
+		{
+			Play(t, "call Queueing.QueueUp Competitive");
+			t.Host.Server.State.battle.botInterval = 1;
+			t.Until(() => !Me.alive && Live<VehicleSwitch>() != null, Long);
+			t.Run("click /VehicleSwitch/classRoot1/item11");
+			t.Host.Step();
+			lock (t.Host.Server.Lock) Assert.Equal(1, t.Host.Server.Log.Count(x => x == "Select"));
+		}
+	}
+
 	// Holding fire empties the magazine and stops there; a kill counts for the shooter, drops the lock on the dead and shows the elimination notice.
 	[Fact]
 	public void FiringStopsAtAnEmptyMagazineAndAKillDropsTheLock()
