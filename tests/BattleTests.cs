@@ -8,9 +8,9 @@ public class BattleTests
 {
 	const float Long = 120f;
 
-	static TestHost Start(float queue = 0.2f, float duration = 1.5f)
+	static TestHost Start(float queue = 0.2f, float duration = 1.5f, short teamSize = 3)
 	{
-		return new TestHost("Default", s => { s.battle.queueTime = queue; s.battle.pickTime = 1.5f; s.battle.countdown = 0.5f; s.battle.duration = duration; s.battle.botInterval = 0; s.battle.loseMastery = 100; });
+		return new TestHost("Default", s => { s.battle.queueTime = queue; s.battle.pickTime = 1.5f; s.battle.countdown = 0.5f; s.battle.duration = duration; s.battle.botInterval = 0; s.battle.loseMastery = 100; s.battle.teamSize = teamSize; });
 	}
 
 	static T Live<T>() where T : Object { return Object.FindObjectOfType<T>(); }
@@ -139,22 +139,25 @@ public class BattleTests
 		}
 	}
 
-	// Endgame's banner and the report's title and rewards follow the winning team (team kills decide when time runs out).
+	// Endgame's banner and the report's title and rewards follow the winning team (team kills decide when time runs out);
+	// in a team of four the player 4th in eliminations gets no medal for them.
 	[Theory]
 	[InlineData(1, 0, "userinfo_win", ReportPanel3.BattleResultType.Win, 50040)]
 	[InlineData(0, 2, "userinfo_lose", ReportPanel3.BattleResultType.Lose, 50020)]
 	public void ResultFollowsTheWinningTeam(int ownKills, int foeKills, string banner, ReportPanel3.BattleResultType result, long gold)
 	{
-		using (TestHost t = Start())
+		using (TestHost t = Start(teamSize: 4))
 		{
 			Queue(t);
 			Play(t);
-			lock (t.Host.Server.Lock) { Match m = Game(t); m.Players[0].kills = (short)ownKills; m.Players[5].kills = (short)foeKills; }
+			lock (t.Host.Server.Lock) { Match m = Game(t); m.Players[0].kills = (short)ownKills; m.Players[5].kills = (short)foeKills; m.Players[0].eliminations = 1; m.Players[1].eliminations = 4; m.Players[2].eliminations = 3; m.Players[3].eliminations = 2; }
 			t.Until(() => Live<Endgame>() != null && Live<Endgame>().bannerText.text.Length > 0, Long);
 			Assert.Equal(Localization2.GetBoldAndItalic(banner), Live<Endgame>().bannerText.text);
 			t.Until(() => Live<ReportPanel3>() != null, Long);
 			Assert.Equal(result, ReportPanel3.instance.BattleResult);
 			Assert.Equal(gold, LocalAccount.Data.mGold);
+			t.Until(() => Live<RP3Personal>() != null && Live<RP3Personal>().pMedalSprites[0].spriteName.StartsWith("report3_"), Long);
+			Assert.Equal("report3_nonemedal", Live<RP3Personal>().pMedalSprites[0].spriteName);
 			t.Run("call ReportPanel3.OnRewardPanelGoOnButtonClicked");
 			t.Until(() => GameReport.Peek() == null);
 		}
