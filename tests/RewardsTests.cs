@@ -38,6 +38,7 @@ public class RewardsTests
 			DailyQuestItem1[] items = Object.FindObjectsOfType<DailyQuestItem1>().OrderByDescending(i => i.transform.localPosition.y).ToArray();
 			Assert.Equal(new short[] { 101, 102, 302, 301 }, items.Select(i => i.GetQuestProgress().mKind));
 			Assert.True(On(items[0].buttonRedeem) && On(items[1].undoLabel) && On(items[3].getRewardedLabel));
+			float dimmed = items[3].GetComponent<UISprite>().color.a;
 
 			items[0].OnButtonRedeem();
 			Assert.Contains("icon_activity", Page(t));
@@ -48,6 +49,15 @@ public class RewardsTests
 			Assert.Null(ShowRewards.instance);
 			Assert.NotNull(DailyQuestPanel.instance);
 			Assert.True(On(items[0].getRewardedLabel) && !On(items[0].buttonRedeem));
+			Assert.Equal(dimmed, items[3].GetComponent<UISprite>().color.a);   // a redeemed row dims once, not again on each refresh
+
+			t.Run("call DailyPanel.Show");
+			t.Until(() => Object.FindObjectsOfType<DailyItem>().Length == 12);
+			DailyItem row = Object.FindObjectOfType<DailyItem>();
+			int icons = row.rewardGrid.transform.childCount;
+			Events.Invoke(EventEnum.QuestResetDaily);
+			Assert.Equal(12, Object.FindObjectsOfType<DailyItem>().Length);   // the reset sets the rows up again, it adds none
+			t.Until(() => row.rewardGrid.transform.childCount == icons);      // the old icons go at the frame's end
 		}
 	}
 
@@ -81,6 +91,10 @@ public class RewardsTests
 
 			t.Run("click /DevelopGuidePanel/tabsGrid/UIButton21");
 			t.Host.Wait(0.5f);
+			Find<DevelopQuestItem>(i => i.getQuestProgress().mKind == 101).OnButtonRedeemClicked();
+			Page(t);
+			Continue(t);
+			Assert.Contains(Badge("questReward", 1), t.Run("show DevelopGuidePanel"));   // no quest left to redeem, but the 60 chest is
 			DevelopQuestItem kills = Find<DevelopQuestItem>(i => i.getQuestProgress().mKind == 102);
 			Assert.True(On(kills.gotoBtn));
 			kills.OnButtonGotoClicked();
