@@ -182,6 +182,7 @@ public class StoreTests
 			Assert.Contains("You got the IS-2!", t.Run("show ShowRewards"));
 			Assert.Equal(400, LocalAccount.Data.mDiamond);
 			Assert.Contains(0, LocalRewards.SalesPurchasedList);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ShowRewards>());   // the gift's two rewards in one frame load one panel
 		}
 	}
 
