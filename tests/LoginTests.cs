@@ -117,6 +117,18 @@ public class LoginTests
 	}
 
 	[Fact]
+	public void ServerListOpensAfterARefreshFindsTheServerGone()
+	{
+		using (TestHost t = new TestHost("Default", Quiet))
+		{
+			t.Until(() => LocalServers.ServerData.Selected != null);
+			typeof(GameServer.StandInServer).GetMethod("StopHttp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(t.Host.Server, null);
+			t.Until(() => LocalServers.Info.servers.Count == 0);   // the 10-second refresh got an empty body
+			t.Run("call Login.OnBtnChangeServerClick");
+		}
+	}
+
+	[Fact]
 	public void NewerBundleIsDownloadedAndUsed()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "tank-assets-" + Guid.NewGuid().ToString("N")), loc = Path.Combine(dir, "localization");
