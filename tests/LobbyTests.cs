@@ -138,6 +138,13 @@ public class LobbyTests
 			t.Until(() => !Held(9));
 			t.Until(() => !Announcement.IsPlaying, 30);
 			Assert.Equal("", Ticker());
+			Timer.SetServerSysTime((Timer.sysTime + 1000) / 128 * 128 + 40);   // 40 s past a multiple of 128, the step of epoch seconds as floats
+			t.Run("server AnnouncementAdd 10 \"Repair crews on duty\" true 60");
+			var loops = (Dictionary<uint, LocalAnnouncement.PronounceStatu>)typeof(LocalAnnouncement).GetField("mLoopPronouncements", Hidden).GetValue(Object.FindObjectOfType<LocalAnnouncement>());
+			t.Until(() => loops.ContainsKey(10));
+			long played = loops[10].mLastPlayTime;
+			t.Host.Wait(30);
+			Assert.Equal(played, loops[10].mLastPlayTime);   // not replayed before its 60 s interval
 		}
 	}
 
