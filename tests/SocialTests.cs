@@ -67,6 +67,9 @@ public class SocialTests
 			All<ChatMessageItem>().First(i => i.content.text.Contains("Wingman:")).OnClicked();   // the player menu, then whisper
 			Assert.Equal("Wingman", chat.menuPlayerName.text);
 			Do(t, "call ChatPanel.OnButtonMenuWhisper");
+			t.Run("call ChatPanel.OnButtonChannel");   // to World, and round again to Whisper
+			t.Run("call ChatPanel.OnButtonChannel");
+			Assert.Equal("[b]Whisper[/b]", chat.channelType.text);
 			Do(t, "type ChatPanel.messageInput psst");
 			Do(t, "call ChatPanel.OnButtonSendMessage", "[E36BFF][Whisper]");
 
