@@ -73,6 +73,21 @@ public class CrewTests
 	}
 
 	[Fact]
+	public void FusionNearTheTopCostsOnlyTheExperienceLeft()
+	{
+		using (TestHost t = Open("CrewPanel.Show", s => { GameServer.ItemState c = s.crews.Find(x => x.id == 22); c.level = 9; c.exp = 2600; s.account.gold = 250; }))
+		{
+			CrewPanel p = Panel;
+			p.CrewInTeamRoot.memberList[1].OnCrewClick();
+			t.Run("call CrewPanel.OnButtonUpgrade");
+			Pick(20, 21);                                                       // 60 + 90 exp; 100 left to level 10
+			Assert.Equal("200", p.UpdateCostLabel.text);
+			t.Run("call CrewPanel.OnToServerUpgrade");                           // 250 gold is enough
+			t.Until(() => Sent(t, UserMessage.CrewFusion) == 1);
+		}
+	}
+
+	[Fact]
 	public void EvolveTurnsLevelTenCrewIntoItsEvolvedKind()
 	{
 		using (TestHost t = Open("CrewPanel.Show"))
