@@ -190,7 +190,7 @@ public class GarageTests
 	[Fact]
 	public void UpgradeStaffByFeedingOthers()
 	{
-		using (TestHost t = Open("LobbyFlow.OnButtonBarracks"))
+		using (TestHost t = Open("LobbyFlow.OnButtonBarracks", s => s.staff[1].level = 4)) // the Mechanic past its rating's last level
 		{
 			t.Run("call StaffInformation.OnStaffUpgradeClick"); // the Sharpshooter, lv 2, on tank 8
 			t.Host.Wait(1);
@@ -206,6 +206,8 @@ public class GarageTests
 			Assert.Null(LocalInventory.Get<Instance.Staff>(12));
 			Assert.Null(LocalInventory.Get<Instance.Staff>(14));
 			Assert.Equal(0.1f, p.expBarCurrent.value, 3);
+			Live<StaffItem>(x => x.instance.mID == 11).OnClicked(); // past the table: no experience as material
+			Assert.Equal("Exp 10/100", p.expValue.text);
 		}
 	}
 
