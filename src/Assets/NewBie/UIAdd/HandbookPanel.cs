@@ -264,7 +264,7 @@ public class HandbookPanel : MonoBehaviour
             LocalHandbook.Instance.MarkAsComplete(mCurHandbook);
         //---- if there are more steps in next handbook. play it immediately.
         if (LocalHandbook.Instance.CurStep > 0 && mStepData.mHasSibling)
-            UpdateHandbook(mHandbookData.mID, (short)LocalHandbook.Instance.CurStep);
+            UpdateHandbook(mHandbookData.mID, LocalHandbook.Instance.CurStep);
         //-------------------------------
     }
 

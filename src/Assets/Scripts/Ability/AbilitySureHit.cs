@@ -42,7 +42,7 @@ public class AbilitySureHit : AbilityUltimate {
 	public override void Tick(float timeslice) {
 		base.Tick(timeslice);
 
-		var s = mCooldown.Tick((float)RealTime.deltaTime);
+		var s = mCooldown.Tick(RealTime.deltaTime);
 		switch(s) {
 		case CooldownStatus.OnActivate:
 			if(player.isLocalPlayer) {

@@ -39,7 +39,7 @@ public class AbilityTransformIce : AbilityUltimate {
 	public override void Tick(float timeslice) {
 		base.Tick(timeslice);
 
-		var s = mCooldown.Tick((float)RealTime.deltaTime);
+		var s = mCooldown.Tick(RealTime.deltaTime);
 		switch(s) {
 		case CooldownStatus.OnActivate:
 			player.modifier.AddTemporaryModifier(AugmentType.ReloadTime,

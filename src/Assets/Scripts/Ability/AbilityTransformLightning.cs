@@ -46,7 +46,7 @@ public class AbilityTransformLightning : AbilityUltimate {
 	public override void Tick(float timeslice) {
 		base.Tick(timeslice);
 
-		CooldownStatus status = mCooldown.Tick((float)RealTime.deltaTime);
+		CooldownStatus status = mCooldown.Tick(RealTime.deltaTime);
 		switch(status) {
 		case CooldownStatus.OnActivate:
 			player.modifier.AddTemporaryModifier(AugmentType.Damage, mDamageBuff.Evaluate(player, this),

@@ -37,7 +37,7 @@ public class AbilityTriAssault : AbilityUltimate {
 	public override void Tick(float timeslice) {
 		base.Tick(timeslice);
 
-		var s = mCooldown.Tick((float)RealTime.deltaTime);
+		var s = mCooldown.Tick(RealTime.deltaTime);
 		switch(s) {
 		case CooldownStatus.OnActivate:
 			if(player.isLocalPlayer) {

@@ -105,6 +105,6 @@ public class MailItem : MonoBehaviour
 
 	public static MailItem GetNew()
 	{
-		return UnityEngine.Object.Instantiate((GameObject)mTemplate).GetComponent<MailItem>();
+		return UnityEngine.Object.Instantiate(mTemplate).GetComponent<MailItem>();
 	}
 }

@@ -42,7 +42,7 @@ public class ActivityChest : MonoBehaviour
         List<Transform> list = pChestGrid.GetChildList();
         for (int i = 0; i < 5; ++i)
         {
-            list[i].GetComponent<ActivityChestItem>().Refresh((short)index);
+            list[i].GetComponent<ActivityChestItem>().Refresh(index);
         }
     }
 
