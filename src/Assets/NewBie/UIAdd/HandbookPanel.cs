@@ -311,8 +311,7 @@ public class HandbookPanel : MonoBehaviour
         }
         else
         {
-            var result = parent.transform.FindChild(name).gameObject;
-             return result;
+            return parent.transform.FindChild(name).gameObject;
         }
     }
 
@@ -322,8 +321,7 @@ public class HandbookPanel : MonoBehaviour
         {
             if (names.Length <= 1)
             {
-                var result = GameObject.Find(names[0]);
-               return result;
+                return GameObject.Find(names[0]);
             }
             else
             {
@@ -344,8 +342,7 @@ public class HandbookPanel : MonoBehaviour
         {
             string concacNames = String.Join("/", names);
             var child = parent.transform.FindChild(concacNames);
-            var result = child != null ? child.gameObject : null;
-           return result;
+            return child != null ? child.gameObject : null;
         }
     }
     //------------------------------------
