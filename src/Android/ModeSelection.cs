@@ -30,11 +30,11 @@ public class ModeSelection : UISystem
         }
 
 
-        if (LocalAccount.Data.mLevel < 5)
+        if (LocalAccount.Data.mLevel < Defines.LadderUnlockLevel)
         {
             modeButtons[1].isEnabled = false;
             ladderUnlockLevel.gameObject.SetActive(true);
-            ladderUnlockLevel.text = string.Format(Localization2.GetBold("level_unlock"), ((short)5).ToString());
+            ladderUnlockLevel.text = string.Format(Localization2.GetBold("level_unlock"), Defines.LadderUnlockLevel.ToString());
         }
         else
         {

@@ -617,7 +617,7 @@ public class LocalInventory : UnityEngine.MonoBehaviour
     public static List<Instance.Staff> GetStaffOn(Instance.Vehicle v)
     {
         List<Instance.Staff> staffs = new List<Instance.Staff>();
-        for (int slot = 0; slot < 3; slot++)
+        for (int slot = 0; slot < Defines.NumStaffSlots; slot++)
         {
             Instance.Staff staff = Get<Instance.Staff>(v.mStaffs[slot]);
             if (staff != null) { staffs.Add(staff); }
@@ -655,7 +655,7 @@ public class LocalInventory : UnityEngine.MonoBehaviour
 	{
 		List<string> result = new List<string>();
 
-		for ( int i=0; i<3; ++i ) 
+		for ( int i=0; i<Defines.NumCrewSetMembers; ++i ) 
         {
             bool bHaveCrew = false;
             for( int j = 0; j < LocalAccount.Data.mBattleCrews.Length; ++j )
@@ -663,7 +663,7 @@ public class LocalInventory : UnityEngine.MonoBehaviour
                 if( LocalAccount.Data.mBattleCrews[j] == -1 )
                     continue;
                 Instance.Crew crew = LocalInventory.Get<Instance.Crew>( LocalAccount.Data.mBattleCrews[j] );
-                if( crew.data.mGroup == data.mMembers[i] && crew.data.mRating >= 3 )
+                if( crew.data.mGroup == data.mMembers[i] && crew.data.mRating >= Defines.MinCrewSetActiveRating )
                 {
                     bHaveCrew = true;
                     continue;
@@ -736,9 +736,9 @@ public class LocalInventory : UnityEngine.MonoBehaviour
             if( LocalAccount.Data.mBattleCrews[i] == -1 )
                 continue;
             Instance.Crew crew = LocalInventory.Get<Instance.Crew>( LocalAccount.Data.mBattleCrews[i] );
-            if( crew.data.mRating < 3 )
+            if( crew.data.mRating < Defines.MinCrewSetActiveRating )
                 continue;
-			for( int j = 0; j < 3; ++j )
+			for( int j = 0; j < Defines.NumCrewSetMembers; ++j )
 			{
 				if( crew.data.mGroup == data.mMembers[j] )
 				{

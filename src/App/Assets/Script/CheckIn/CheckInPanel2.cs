@@ -114,7 +114,7 @@ public class CheckInPanel2 : UISystem
 
     private void Jump2Page()
     {
-        if (mJumptoNewEvent &&  LocalAccount.Data.mLevel >= 6)
+        if (mJumptoNewEvent &&  LocalAccount.Data.mLevel >= Defines.ShowNewEventLv)
         {
             GameObject.Destroy(gameObject);
             NewEventPanel.Show();

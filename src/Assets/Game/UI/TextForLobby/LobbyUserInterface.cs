@@ -245,7 +245,7 @@ public class LobbyUserInterface : MonoBehaviour
 
 	public void RefreshLevelLimit()
 	{
-		techtree.SetActive(LocalAccount.Data.mLevel >= 3);
+		techtree.SetActive(LocalAccount.Data.mLevel >= Defines.TechtreeUnlockLevel);
 		bottomEntranceGrid.Reposition();
 	}
 	private void OnUIExclusiveSystemBegin(UISystem system)

@@ -37,7 +37,7 @@ public class MailPanel : UISystem
 	private UIScrollView mMailScrollView;
 
 	[SerializeField]
-	private RewardItem[] mRewards = new RewardItem[4];
+	private RewardItem[] mRewards = new RewardItem[MaxRewardCount];
 
 	private const int MaxRewardCount = 4;
 
@@ -59,7 +59,7 @@ public class MailPanel : UISystem
 		mTips.text = string.Format(Localization2.GetBold("mail_unread"), 0);
 		btnFetchAll.onClick.Add(new EventDelegate(OnFetchAllClick));
 		MailItem.SetTemplate(mMailPrefab);
-		int size = ((LocalMail.Mails.Values.Count <= 8) ? 8 : LocalMail.Mails.Values.Count);
+		int size = ((LocalMail.Mails.Values.Count <= mPageSize) ? mPageSize : LocalMail.Mails.Values.Count);
 		mMailsPool = new ObjectPool<MailItemProxy>(size);
 		mMailScrollView.onMomentumMove = OnScrollViewMomentumMove;
 		Events.Subscribe(EventEnum.MailUpdate, RefreshMail);
@@ -126,7 +126,7 @@ public class MailPanel : UISystem
 				mMailTitle.text = data.mName;
 				mMailText.text = data.mDesc;
 			}
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MaxRewardCount; i++)
 			{
 				if (null != mRewards[i] && i < data.mCount)
 				{
@@ -143,7 +143,7 @@ public class MailPanel : UISystem
 		}
 		mMailTitle.text = string.Empty;
 		mMailText.text = string.Empty;
-		for (int j = 0; j < 4; j++)
+		for (int j = 0; j < MaxRewardCount; j++)
 		{
 			if (null != mRewards[j])
 			{
@@ -219,7 +219,7 @@ public class MailPanel : UISystem
 		for (int i = 0; i < mMailList.Count; i++)
 		{
 			Vector2 vector = new Vector2(0f, mScrollHeight * 0.5f - mMailItemSize.y * (float)i);
-			if (i > num - 8 && i < num + 8)
+			if (i > num - mPageSize && i < num + mPageSize)
 			{
 				mMailList[i].Visible = true;
 				mMailList[i].LocateTo(vector, transition: true);
@@ -322,7 +322,7 @@ public class MailPanel : UISystem
 		{
 			return false;
 		}
-		for (int i = 0; i < 4 && i < mail.mCount; i++)
+		for (int i = 0; i < MaxRewardCount && i < mail.mCount; i++)
 		{
 			if (!RedeemTest(mail.mItems[i], out err))
 			{

@@ -30,7 +30,7 @@ public class ActivityChest : MonoBehaviour
         pActivity.text = string.Format(Localization2.GetBold("developguide_activity"), LocalAccount.Data.mActivity);
        
         List<Transform> list = pChestGrid.GetChildList();
-        for (int i = 0; i < 5; ++ i)
+        for (int i = 0; i < Defines.NumActivityReward; ++ i)
         {
             list[i].GetComponent<ActivityChestItem>().Setup((short)i);
         }
@@ -40,7 +40,7 @@ public class ActivityChest : MonoBehaviour
     void OnQuestActivityRedeem(short index)
     {
         List<Transform> list = pChestGrid.GetChildList();
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < Defines.NumActivityReward; ++i)
         {
             list[i].GetComponent<ActivityChestItem>().Refresh(index);
         }
@@ -49,7 +49,7 @@ public class ActivityChest : MonoBehaviour
     void ActivityUpdate()
     {
         List<Transform> list = pChestGrid.GetChildList();
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < Defines.NumActivityReward; ++i)
         {
             list[i].GetComponent<ActivityChestItem>().ActivityUpdate();
         }
@@ -72,7 +72,7 @@ public class ActivityChest : MonoBehaviour
     {
         int num = 0;
         short curActivity = LocalAccount.Data.mActivity;
-        for(short i=0;i<5;++i)
+        for(short i=0;i<Defines.NumActivityReward;++i)
         {
             bool isReceived = LocalAccount.Data.mActivityRrewardReceived[i];
             short needActivity = Defines.AcitivityRewardRequired[i];

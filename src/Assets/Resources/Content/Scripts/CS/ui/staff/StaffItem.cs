@@ -131,7 +131,7 @@ public class StaffItem : ScrollItem
         List<Instance.Vehicle> vehicles = LocalInventory.GetListOf<Instance.Vehicle>();
         foreach (Instance.Vehicle item in vehicles)
         {
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < Defines.NumStaffSlots; ++i)
             {
                 if (item.mStaffs[i] == mStaff.mID)
                 {
