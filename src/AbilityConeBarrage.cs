@@ -21,8 +21,8 @@ public class AbilityConeBarrage : AbilityUltimate
     protected override void Init()
     {
         base.Init();
-        float water_scale = player.modifier.ModifyAttribute(AugmentType.UltimateCharge, mCharge.Evaluate(player, this));
-        mCooldown.Setup(water_scale, mInterval.Evaluate(player, this) * (int)mBatches.Evaluate(player, this));
+        float charge = player.modifier.ModifyAttribute(AugmentType.UltimateCharge, mCharge.Evaluate(player, this));
+        mCooldown.Setup(charge, mInterval.Evaluate(player, this) * (int)mBatches.Evaluate(player, this));
         mCooldown.Reset();
     }
 

@@ -12,8 +12,8 @@ public class AbilityHarassMissile : AbilityUltimate
     protected override void Init()
     {
         base.Init();
-        float water_scale = player.modifier.ModifyAttribute(AugmentType.UltimateCharge, mCharge.Evaluate(player, this));
-        mCooldown.Setup(water_scale, 0);
+        float charge = player.modifier.ModifyAttribute(AugmentType.UltimateCharge, mCharge.Evaluate(player, this));
+        mCooldown.Setup(charge, 0);
         mCooldown.Reset();
         Events.Subscribe<Player, DataStructure.ShellDamage>(EventEnum.Hit, OnHit);
     }

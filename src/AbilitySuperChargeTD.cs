@@ -9,8 +9,8 @@ public class AbilitySuperChargeTD : AbilityUltimate
     protected override void Init()
     {
         base.Init();
-        float water_scale = player.modifier.ModifyAttribute(AugmentType.UltimateCharge, mCharge.Evaluate(player, this));
-        mCooldown.Setup(water_scale, mDuration.Evaluate(player, this));
+        float charge = player.modifier.ModifyAttribute(AugmentType.UltimateCharge, mCharge.Evaluate(player, this));
+        mCooldown.Setup(charge, mDuration.Evaluate(player, this));
         mCooldown.Reset();
     }
 
