@@ -63,7 +63,7 @@ public class DailyQuestPanel : UISystem
     {
         foreach (DataStructure.QuestProgress log in LocalQuests.list)
         {
-            if (log.mData.mType !=100) continue;
+            if (log.mData.mType !=QuestTable.Quest.Kind.QuestReward) continue;
 
             if (status == 0)
             {

@@ -160,7 +160,7 @@ public class LobbyUserInterface : MonoBehaviour
 			num2++;
 		}
 		mCalendarEffect = RefreshInteractableNotification(mCalendarEffect, calendarAnchor, LocalRewards.checkInRedeemable, "1");
-		int num3 = Mathf.Max(LocalQuests.RedeemableCount(100));
+		int num3 = Mathf.Max(LocalQuests.RedeemableCount(QuestTable.Quest.Kind.QuestReward));
 		mQuestDailyEffect = RefreshInteractableNotification(mQuestDailyEffect, questAnchor, num3 > 0, string.Empty);
 		num = Mathf.Max(LocalQuests.RedeemableCount(0));
 		num2 += num;
@@ -172,7 +172,7 @@ public class LobbyUserInterface : MonoBehaviour
 		num = Mathf.Max((LocalSkilltree.GetRecentResearched() != 0) ? 1 : 0);
 		mLoadoutEffect = RefreshInteractableNotification(mLoadoutEffect, loadoutAnchor, num > 0, Mathf.Max(num).ToString());
 		mContactEffect = RefreshInteractableNotification(mContactEffect, contactAnchor, LocalContacts.hasRequest, Mathf.Max(LocalContacts.numRequested).ToString());
-		num3 = Mathf.Max(LocalQuests.RedeemableCount(100) + LocalLvRewardMark.NotMarkedLvCount() + ActivityChest.NumChestCanBeRedeemed());
+		num3 = Mathf.Max(LocalQuests.RedeemableCount(QuestTable.Quest.Kind.QuestReward) + LocalLvRewardMark.NotMarkedLvCount() + ActivityChest.NumChestCanBeRedeemed());
 		mDevelopGuideEffect = RefreshInteractableNotification(mDevelopGuideEffect, developGuideAnchor, num3 > 0, Mathf.Max(num3).ToString());
 		num = Mathf.Max(SevenDayQuestPanel.RedeemableCount());
 		mSevenDayQuestEffect = RefreshInteractableNotification(mSevenDayQuestEffect, sevenDayQuestAnchor, num > 0, Mathf.Max(num).ToString());
