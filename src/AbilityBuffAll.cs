@@ -50,7 +50,7 @@ public class AbilityBuffAll : AbilityUltimate
         switch (mCooldown.Tick(RealTime.deltaTime))
         {
             case CooldownStatus.OnActivate:
-                if (mSelfBuffType >= 0 && mSelfBuffType < 31)
+                if (mSelfBuffType >= 0 && mSelfBuffType < (int)AugmentType.NumOfAugmentType)
                 {
                     player.modifier.AddTemporaryModifier((AugmentType)mSelfBuffType, mSelfBuff.Evaluate(player, this), mCooldown.unleashDuration);
                 }

@@ -18,7 +18,7 @@ public class AbilityForgeArmor : AbilityBase
     
     protected override void Init ()
     {
-        if (mBuffType >= 0 && mBuffType < 31) {
+        if (mBuffType >= 0 && mBuffType < (int)AugmentType.NumOfAugmentType) {
             mMod = player.modifier.AddTemporaryModifier ((AugmentType)mBuffType, 0f, -1f);
         }
 
