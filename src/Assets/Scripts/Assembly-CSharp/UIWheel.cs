@@ -256,7 +256,7 @@ public class UIWheel : MonoBehaviour
 
 		if (dist < this.numVisibleEachSide + 1)
 		{
-			alpha = (float)(this.numVisibleEachSide - dist) / this.numVisibleEachSide;
+			alpha = (this.numVisibleEachSide - dist) / this.numVisibleEachSide;
 			alpha = alpha * (1 - this.minAlpha) + this.minAlpha;
 			alpha = Mathf.Clamp01(alpha);
 		}

@@ -40,7 +40,7 @@ public class LeaderboardManager : MonoBehaviour
     #region OnMsgLeaderBoardLoad
     void OnMsgLeaderBoardLoad(BinaryReader br)
     {
-        var type = (int)br.ReadInt32();
+        var type = br.ReadInt32();
         Leaderboard leaderboard = Get((LeaderboardType)type);
         if (null == leaderboard)
             return;

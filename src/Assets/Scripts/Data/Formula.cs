@@ -162,7 +162,7 @@ public class Formula
       char c = str[index];
       if ((c >= '0') && (c <= '9'))
       {
-        int digit = (int)(c - '0');
+        int digit = c - '0';
         if (dotFound)
         {
           decimals+= (decimalsFactor * digit);
@@ -259,7 +259,7 @@ public class Formula
       }
       if ((name.Length == 2) && (name[0] == '_'))
       {
-        int index2 = (int)(name[1] - '0');
+        int index2 = name[1] - '0';
         if ((index2 >= 0) && (index2 < 10))
         {
           return new Parameter(index2);
