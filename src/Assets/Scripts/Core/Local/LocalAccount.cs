@@ -83,14 +83,14 @@ public class LocalAccount : MonoBehaviour
         mAccount.mExperience = br.ReadInt64();
         Events.Invoke<short, short>(EventEnum.ExperienceUpdate, oldLv, mAccount.mLevel);
 
-        if (mAccount.mLevel >= 3 &&
+        if (mAccount.mLevel >= Defines.TechtreeUnlockLevel &&
             LocalSkilltree.SkillUnlockTime(1) <= 0 &&
             LocalSkilltree.GetSkill(1) == null)
         {
             LocalHandbook.Instance.TouchoffHandbook(LocalHandbook.EHandBookType.handbook_techtree);
         }
 
-        if (mAccount.mLevel >= 5) LocalHandbook.Instance.TouchoffHandbook(LocalHandbook.EHandBookType.handbook_ladder);
+        if (mAccount.mLevel >= Defines.LadderUnlockLevel) LocalHandbook.Instance.TouchoffHandbook(LocalHandbook.EHandBookType.handbook_ladder);
 
         if (Defines.Publisher == EPublisher.QUICKSDK && oldLv != mAccount.mLevel)
         {

@@ -18,7 +18,7 @@ public class LocalRewards : MonoBehaviour {
     private static bool[] mCalendarRewardRedeemed = new bool[CalendarRewardsPerMonth];
     private static long mLatestCalendarEntry = 0;
     
-    private static bool[] mRankRewardRedeemed = new bool[74];
+    private static bool[] mRankRewardRedeemed = new bool[Defines.NumRanks];
 
     private static short mCountedLogins = 0;
     private static short mLatestLoginRewardRedeemd = 0;
@@ -133,7 +133,7 @@ public class LocalRewards : MonoBehaviour {
 
     void OnMsgRankRewardLoad( System.IO.BinaryReader br ) {
         // sender already initializes this value, but let's do it again anyway
-        for(int i=0;i<74;i++)
+        for(int i=0;i<Defines.NumRanks;i++)
         {
             mRankRewardRedeemed[i] = false;
         }
@@ -144,7 +144,7 @@ public class LocalRewards : MonoBehaviour {
             short rank = br.ReadInt16();
             long date = br.ReadInt64();
 
-            if(rank < 0 || rank >= 74)
+            if(rank < 0 || rank >= Defines.NumRanks)
                 continue;
 
             // zeros on date means not redeemed

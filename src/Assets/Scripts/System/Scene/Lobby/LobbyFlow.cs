@@ -343,7 +343,7 @@ public class LobbyFlow : MonoBehaviour
             return;
         }
 
-        if (LocalAccount.Data.mLevel >= 6)
+        if (LocalAccount.Data.mLevel >= Defines.ShowNewEventLv)
         {
             NewEventPanel.Show();
             return;
