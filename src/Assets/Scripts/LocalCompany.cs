@@ -142,11 +142,11 @@ public class LocalCompany : MonoBehaviour
                 AddReq(request);
             }
         }
-        else if (result == 27)
+        else if (result == (short)ErrorCode.CompanyRequestExits)
         {
             Popup.Show(Localization2.Get("company_request_exist"));
         }
-        else if (result == 28)
+        else if (result == (short)ErrorCode.CompanyRequestTooMuch)
         {
             Popup.Show(Localization2.Get("company_reqeuest_toomuch"));
         }
@@ -230,12 +230,12 @@ public class LocalCompany : MonoBehaviour
             target.mPosition = position;
         }
 
-        if (position == 0)
+        if (position == (short)ECompanyPosition.Header)
         {
             DataStructure.CompanyMember oldHeader = GetMember(mBrief.mHeader);
             if (oldHeader != null)
             {
-                oldHeader.mPosition = 3;
+                oldHeader.mPosition = (short)ECompanyPosition.Common;
             }
             mBrief.mHeader = member;
 

@@ -87,7 +87,7 @@ public class LocalSkilltree : MonoBehaviour {
             if ( pair.Value.mUnlockTime <= curTime ) {
                 SkilltreeTable.Data entry = SkilltreeTable.Get( pair.Value.mKind );
                 if ( entry != null ) {
-                    if ( entry.mApplicableClass == 100 || entry.mApplicableClass == tankClass ) {
+                    if ( entry.mApplicableClass == (short)TankTable.GeneralClass.All || entry.mApplicableClass == tankClass ) {
                         SkillTable.Data skillEntry = SkillTable.Get( entry.mSkillKind );
                         if ( skillEntry != null ) {
                             ret.Add( pair.Value );
@@ -98,7 +98,7 @@ public class LocalSkilltree : MonoBehaviour {
                 // Get previous level
                 SkilltreeTable.Data entry = SkilltreeTable.Get( pair.Value.mKind );
                 if ( entry != null ) {
-                    if ( entry.mApplicableClass == 100 || entry.mApplicableClass == tankClass ) {
+                    if ( entry.mApplicableClass == (short)TankTable.GeneralClass.All || entry.mApplicableClass == tankClass ) {
                         SkillTable.Data skillEntry = SkillTable.Get( entry.mSkillKind );
                         if ( skillEntry != null ) {
                             ret.Add( new DataStructure.SkillTree() {

@@ -567,7 +567,7 @@ public class Player : MonoBehaviour {
 		}
 		
 		// Load all the abilities and set their levels
-		for (int i = 0; i < 3; ++i) {
+		for (int i = 0; i < Defines.NumStaffSlots; ++i) {
 			StaffTable.Data staffData = StaffTable.Get(loadout.mStaffKind[i]);
 			if (staffData == null) continue;
 			
@@ -583,7 +583,7 @@ public class Player : MonoBehaviour {
 			}
 		}
 		
-		for (int i = 0; i < 64; ++i) {
+		for (int i = 0; i < Defines.MaxSkilltreeActive; ++i) {
 			short kind = generalInfo.mSkilltree[i];
 			if (kind == 0)
 				continue;
@@ -592,7 +592,7 @@ public class Player : MonoBehaviour {
 			SkillTable.Data skillData = SkillTable.Get(skilltreeData.mSkillKind);
 			if (skillData == null) continue;
 			
-			if (skilltreeData.mApplicableClass == 100 || skilltreeData.mApplicableClass == (short)tankData.mClass) {
+			if (skilltreeData.mApplicableClass == (short)TankTable.GeneralClass.All || skilltreeData.mApplicableClass == (short)tankData.mClass) {
 				AbilityBase skilltreeAbility = AbilityBase.TryLoadEquipable(skillData.mAbility, skillData.mAbilityVariant, gameObject, this);
 				if (skilltreeAbility != null) {
 					AddAbility(skilltreeAbility);

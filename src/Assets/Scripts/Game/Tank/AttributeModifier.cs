@@ -5,8 +5,8 @@ public class AttributeModifier : MonoBehaviour
 {
 	bool mInvulnerable;
 	Player mPlayer;
-	float[] mStaffModifier = new float[31];
-	float[] mExteriorModifier = new float[31];
+	float[] mStaffModifier = new float[(int)AugmentType.NumOfAugmentType];
+	float[] mExteriorModifier = new float[(int)AugmentType.NumOfAugmentType];
 	List<Skill> mSkills = new List<Skill>();
 	List<short> mMasteryAbilityList = new List<short>();
 	List<TemporaryModifier> mTempModifiers = new List<TemporaryModifier>();
@@ -23,7 +23,7 @@ public class AttributeModifier : MonoBehaviour
 		public short mLevel;
 		public bool mActivated;
 		public float mStockpile;
-		public float[] mEffects = new float[2];
+		public float[] mEffects = new float[Defines.NumSkillAugmentations];
 	}
 	
 	public class TemporaryModifier
@@ -138,7 +138,7 @@ public class AttributeModifier : MonoBehaviour
 		DataStructure.VehicleLoadout loadout = mPlayer.currentLoadout;
 		TankTable.Data tank = TankTable.Get(loadout.mVehicleKind);
 		
-		for (int t = 0; t < 31; ++t)
+		for (int t = 0; t < (int)AugmentType.NumOfAugmentType; ++t)
 		{
 			mStaffModifier[t] = 0;
 			mExteriorModifier[t] = 0;
@@ -148,7 +148,7 @@ public class AttributeModifier : MonoBehaviour
 		
 		mInvulnerable = false;
 		
-		for (int s = 0; s < 64; ++s)
+		for (int s = 0; s < Defines.MaxSkilltreeActive; ++s)
 		{
 			short skilltreeKind = mPlayer.generalInfo.mSkilltree[s];
 			if (skilltreeKind == 0)
@@ -170,7 +170,7 @@ public class AttributeModifier : MonoBehaviour
 			}
 		}
 		
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < Defines.NumStaffSlots; ++i)
 		{
 			short staffSkillKind = loadout.mStaffSkillKind[i];			
 			short staffKind = loadout.mStaffKind[i];
@@ -185,7 +185,7 @@ public class AttributeModifier : MonoBehaviour
 																			staffLevel * staff.mAugmentations[aug].mDeltaData;
 				}
 				
-				for (int a = 0; a < 3; ++a)
+				for (int a = 0; a < Defines.NumStaffRandomAugment; ++a)
 				{
 					if (staffLevel >= Defines.StaffRandomAugmentUnlockLevel[a] && a < Defines.StaffRandomAugmentActive[staff.mRating - 1])
 					{
@@ -298,7 +298,7 @@ public class AttributeModifier : MonoBehaviour
 			if (skill.mActivated == false)
 				continue;
 				
-			for (int aug = 0; aug < 2; ++aug)
+			for (int aug = 0; aug < Defines.NumSkillAugmentations; ++aug)
 			{
 				if (skill.mData.mAugmentations[aug].mType == type)
 				{
@@ -444,7 +444,7 @@ public class AttributeModifier : MonoBehaviour
 		bool stockpileTrigger = skill.mData.mTrigger == SkillTrigger.HitStockpile || skill.mData.mTrigger == SkillTrigger.KillStockpile;
 		bool stockpileEffect = false;
 						
-		for (int a = 0; a < 2; ++a)
+		for (int a = 0; a < Defines.NumSkillAugmentations; ++a)
 		{
 			if (skill.mActivated == false)
 			{
