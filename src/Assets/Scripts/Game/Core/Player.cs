@@ -820,11 +820,11 @@ public class Player : MonoBehaviour {
 			
 			if (mWeaponDownTime[i] <= 0.0f && mWeapons[i] != null) {
 				float reloadTime = ReloadTime(i);
-				float authorator = mReloadRatio[i] * reloadTime;
-				if (authorator < reloadTime) {
+				float elapsed = mReloadRatio[i] * reloadTime;
+				if (elapsed < reloadTime) {
 					if (!HasAilment(AilmentType.Malfunctioning)) {
-						authorator += RealTime.deltaTime;
-						mReloadRatio[i] = authorator / reloadTime;
+						elapsed += RealTime.deltaTime;
+						mReloadRatio[i] = elapsed / reloadTime;
 					}
 				} else {
 					mReloadRatio[i] = 1.01f;
