@@ -131,13 +131,13 @@ public class CameraConfig : MonoBehaviour
 	void UpdateDistance()
 	{
 		distanceLabel.text = mDistance.ToString();
-		camController.CameraDistance = -(float)mDistance;
+		camController.CameraDistance = -mDistance;
 	}
 
 	void UpdateElevation()
 	{
 		elevationLabel.text = mElevation.ToString();
-		camController.CameraElevation = (float)mElevation;
+		camController.CameraElevation = mElevation;
 	}
 
 	public void OnSliderFov(float value)

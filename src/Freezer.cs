@@ -46,7 +46,7 @@ public class Freezer : MonoBehaviour {
 				Vector3 movedPos = mPosition + dist * mDirection;
 
 				RaycastHit hitInfo;
-				if (Physics.Raycast(mPosition, mDirection, out hitInfo, (float)dist, Layers.terrainLayerMask)) {
+				if (Physics.Raycast(mPosition, mDirection, out hitInfo, dist, Layers.terrainLayerMask)) {
 					movedPos = hitInfo.point;
 					stop = true;
 				}

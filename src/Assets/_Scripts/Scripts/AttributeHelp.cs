@@ -231,9 +231,9 @@ public class AttributeHelp
 		}
 		else if(aType == AugmentType.ShellSpeed)
 		{
-			float value = (float)ammoData.mDispatchSpeed;
-			baseVal = (float)value * base_modify;
-			max = min = (float)value * modify;
+			float value = ammoData.mDispatchSpeed;
+			baseVal = value * base_modify;
+			max = min = value * modify;
 		}
 	}
 

@@ -70,9 +70,9 @@ public class HappyNewServerPanel : UISystem
 		grid [(int)mTab].GetChild (0).GetComponent<UISprite> ().enabled = false;
 		grid [(int)mTab].GetChild (1).GetComponent<UISprite> ().enabled = true;
 		grid [(int)mTab].GetChild (2).GetComponent<UILabel> ().text = string.Format (Localization2.Get ("happynewserver_tab_name_" + (int)mTab), mColorDefine [0]);
-		grid [(int)tab].GetChild (0).GetComponent<UISprite> ().enabled = true;
-		grid [(int)tab].GetChild (1).GetComponent<UISprite> ().enabled = false;
-		grid [(int)tab].GetChild (2).GetComponent<UILabel> ().text = string.Format (Localization2.Get ("happynewserver_tab_name_" + tab), mColorDefine [1]);
+		grid [tab].GetChild (0).GetComponent<UISprite> ().enabled = true;
+		grid [tab].GetChild (1).GetComponent<UISprite> ().enabled = false;
+		grid [tab].GetChild (2).GetComponent<UILabel> ().text = string.Format (Localization2.Get ("happynewserver_tab_name_" + tab), mColorDefine [1]);
 
 		mTab = (HappyNewServerTabIndex)tab;
 		Setup ();

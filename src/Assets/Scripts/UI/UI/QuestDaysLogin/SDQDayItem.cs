@@ -57,7 +57,7 @@ public class SDQDayItem : MonoBehaviour
 		int ret = 0;
 		foreach(DataStructure.QuestProgress progress in LocalQuests.list)
 		{
-			if(progress.mData.mType != (short)QuestType.SevenDaysQuest)
+			if(progress.mData.mType != QuestType.SevenDaysQuest)
 			{
 				continue;
 			}
@@ -70,7 +70,7 @@ public class SDQDayItem : MonoBehaviour
             {
                 continue;
             }
-			if(progress.mStatus == (short)QuestStatus.NotRedeemed && progress.mMeta >= progress.mData.mRequirement)
+			if(progress.mStatus == QuestStatus.NotRedeemed && progress.mMeta >= progress.mData.mRequirement)
 			{
 				++ret;
 			}
