@@ -43,7 +43,7 @@ public class CollapseObject : MonoBehaviour
 					mAnimation["fall"].enabled = true;
 					mCollapsed = true;
 					AudioSource component = GetComponent<AudioSource>();
-					if ((bool)component)
+					if (component)
 					{
 						component.Play();
 					}

@@ -18,7 +18,7 @@ public class Destructable : MonoBehaviour
 	{
 		Effects.Play("UBRES_EFFECT_TH_TANK_RAM_OBSTACLE", base.transform.position, base.transform.rotation, 0.5f);
 		AudioSource component = GetComponent<AudioSource>();
-		if ((bool)component)
+		if (component)
 		{
 			component.Play();
 		}

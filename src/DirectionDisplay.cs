@@ -81,7 +81,7 @@ public class DirectionDisplay : MonoBehaviour
 			mTank = Player.controlled.transform;
 			base.transform.SetParent(mTank, false);
 		}
-		if ((bool)mTank)
+		if (mTank)
 		{
 			float curve = (0f - Mathf.Abs(AnalogStick.value.x)) * test;
 			float bend = Mathf.Sign(AnalogStick.value.x);

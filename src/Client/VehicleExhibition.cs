@@ -94,7 +94,7 @@ public class VehicleExhibition : MonoBehaviour
 			{
 				yield return VehicleUtils.InstantiateDecalAO(mOnAppearanceKind, true, false);
 				GameObject decal = Coroutines.GetOutput<GameObject>(base.gameObject, 0);
-				if ((bool)decal)
+				if (decal)
 				{
 					decal.SetActive(true);
 					decal.transform.SetParent(newAppearance.transform, false);
