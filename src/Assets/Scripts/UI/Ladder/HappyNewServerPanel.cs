@@ -200,8 +200,7 @@ public class HappyNewServerPanel : UISystem
 					continue;
 			}
 
-			var log =difficult;
-			if (log.mStatus == status)
+			if (difficult.mStatus == status)
 			{
 				item.Refresh ();
 				var position = new Vector3(mItemStartX, mItemStartY - mItemHeight * mItemIndex, 0);
