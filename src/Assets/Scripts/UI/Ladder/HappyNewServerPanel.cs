@@ -192,15 +192,15 @@ public class HappyNewServerPanel : UISystem
 	{
 		foreach (var item in mItems)
 		{
-			var difficult = item.GetQuestPorgress();
+			var log = item.GetQuestPorgress();
 			if (status == 0) {
-				if (reedemable && difficult.mMeta < difficult.mData.mRequirement)
+				if (reedemable && log.mMeta < log.mData.mRequirement)
 					continue;
-				if (!reedemable && difficult.mMeta >= difficult.mData.mRequirement)
+				if (!reedemable && log.mMeta >= log.mData.mRequirement)
 					continue;
 			}
 
-			if (difficult.mStatus == status)
+			if (log.mStatus == status)
 			{
 				item.Refresh ();
 				var position = new Vector3(mItemStartX, mItemStartY - mItemHeight * mItemIndex, 0);

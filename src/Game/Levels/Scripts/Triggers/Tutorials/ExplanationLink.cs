@@ -91,15 +91,15 @@ public class ExplanationLink : MonoBehaviour
 		
 		graphic.alpha = Mathf.Lerp(graphic.alpha, finalAlpha, Time.deltaTime * 5f);
 		
-		float round = mWidget.width * 0.5f;
-		float all = mWidget.height * 0.5f;
+		float halfWidth = mWidget.width * 0.5f;
+		float halfHeight = mWidget.height * 0.5f;
 
-		if (end.x > start.x + round) start.x = start.x + round;
-		else if (end.x < start.x - round) start.x = start.x - round;
+		if (end.x > start.x + halfWidth) start.x = start.x + halfWidth;
+		else if (end.x < start.x - halfWidth) start.x = start.x - halfWidth;
 		else start.x = end.x;
 		
-		if (end.y > start.y + all) start.y = start.y + all;
-		else if (end.y < start.y - all) start.y = start.y - all;
+		if (end.y > start.y + halfHeight) start.y = start.y + halfHeight;
+		else if (end.y < start.y - halfHeight) start.y = start.y - halfHeight;
 		else start.y = end.y;
 
 		Vector3 delta = end - start;
