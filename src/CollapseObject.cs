@@ -28,7 +28,7 @@ public class CollapseObject : MonoBehaviour
 			return;
 		}
 		mTimer += Time.deltaTime;
-		if (mTimer > 0.5f)
+		if (mTimer > checkInterval)
 		{
 			mTimer = 0f;
 			foreach (Player player in Player.map.Values)

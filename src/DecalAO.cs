@@ -128,18 +128,18 @@ public class DecalAO : MonoBehaviour
 
 		for( int y = 0; y < subdivision + 1; ++y )
 		{
-            float xVertOrig = y * 1.0f / 8;
+            float xVertOrig = y * 1.0f / subdivision;
             xVertOrig *= bounds.x;
             xVertOrig -= bounds.x * 0.5f;
 
             for ( int x = 0; x < subdivision + 1; ++x )
             {
-                float zVertOrig = x * 1.0f / 8;
+                float zVertOrig = x * 1.0f / subdivision;
                 zVertOrig *= bounds.y;
                 zVertOrig -= bounds.y * 0.5f;
 
                 mVerts[y * 9 + x] = mVertOrig[y * 9 + x] = new Vector3(xVertOrig, 0, zVertOrig);
-                mTexcoords[y * 9 + x] = new Vector2(y * 1.0f / 8, x * 1.0f / 8);
+                mTexcoords[y * 9 + x] = new Vector2(y * 1.0f / subdivision, x * 1.0f / subdivision);
             }
 		}
 

@@ -47,7 +47,7 @@ public class DirectionDisplay : MonoBehaviour
 		int[] indices = new int[18];
 		int vertex = 0;
 		int index = 0;
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Segments; i++)
 		{
 			mVertices[vertex] = mVertices[vertex + 1] = mVertices[vertex + 2] = mVertices[vertex + 3] = Vector3.zero;
 			mColors[vertex] = mColors[vertex + 1] = mColors[vertex + 2] = mColors[vertex + 3] = forwardColor;
@@ -97,7 +97,7 @@ public class DirectionDisplay : MonoBehaviour
 			float step = 0.5f;
 			float t = 0f;
 			int vertex = 0;
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < Segments; i++)
 			{
 				if (y < 0f)
 				{

@@ -35,7 +35,7 @@ public class BlurryImageGenerator : MonoBehaviour
         Count,
     }
 
-    private int mState = 0;
+    private int mState = (int)State.Frame;
 
     void OnEnable()
     {
@@ -62,7 +62,7 @@ public class BlurryImageGenerator : MonoBehaviour
         mBlurMaterialLater = new Material(blurShaderLaterPass);
         mBlurMaterialLater.SetVector("Weight", blurWeight);
 
-        mState = 0;
+        mState = (int)State.Frame;
 
         mDoFParameterize = mCamera.gameObject.AddComponent<DoFParameterize>();
         mDoFParameterize.Setup(dofParameterizeShader, width, frameBufferHeight);
@@ -145,7 +145,7 @@ public class BlurryImageGenerator : MonoBehaviour
                     textureOutput.mainTexture = mBlurredFinal;
                 }
 
-                mState = 0;
+                mState = (int)State.Frame;
                 break;
             }
             else

@@ -106,7 +106,7 @@ public class BlueVipBonusPanel : UISystem
 
         short nextLv = RewardTable.GetNextBlueVipRewardLevel(rewardInfo.mRedeemedLastLevel);
 
-        int arrInd = 0;
+        int arrInd = (int)BlueVipBonus.New;
 
         // new 
         hasReward[arrInd] = blueVipInfo.IsVipValid() && !rewardInfo.mRedeemedNew;
@@ -120,7 +120,7 @@ public class BlueVipBonusPanel : UISystem
         btnRedeemSprite[arrInd].color = !hasReward[arrInd] ? NGUIMath.HexToColor(0x4C4C4C80u) : Color.white;
 
         // level
-        arrInd = 1;
+        arrInd = (int)BlueVipBonus.Level;
         hasReward[arrInd] = blueVipInfo.isBlueVip &&
             LocalAccount.Data.mLevel >= nextLv && nextLv > rewardInfo.mRedeemedLastLevel;
         var rewardLv = RewardTable.GetBlueVipLevelReward(nextLv);
@@ -133,7 +133,7 @@ public class BlueVipBonusPanel : UISystem
         btnRedeemSprite[arrInd].color = !hasReward[arrInd] ? NGUIMath.HexToColor(0x4C4C4C80u) : Color.white;
 
         // daily
-        arrInd = 2;
+        arrInd = (int)BlueVipBonus.Daily;
         hasReward[arrInd] = blueVipInfo.IsVipValid() && !IsToday(rewardInfo.mRedeemedLastDaily);
         var rewardDaily = RewardTable.BlueVipRewardDaily;
         for (int i = 0; i < rewardDaily.mRewardCount; i++)
@@ -145,7 +145,7 @@ public class BlueVipBonusPanel : UISystem
         btnRedeemSprite[arrInd].color = !hasReward[arrInd] ? NGUIMath.HexToColor(0x4C4C4C80u) : Color.white;
 
         // daily super
-        arrInd = 3;
+        arrInd = (int)BlueVipBonus.DailySuper;
         hasReward[arrInd] = blueVipInfo.isBlueSuperVip && !IsToday(rewardInfo.mRedeemedLastDailySuper);
         var rewardDailySuper = RewardTable.BlueVipRewardDailySuper;
         for (int i = 0; i < rewardDailySuper.mRewardCount; i++)
@@ -157,7 +157,7 @@ public class BlueVipBonusPanel : UISystem
         btnRedeemSprite[arrInd].color = !hasReward[arrInd] ? NGUIMath.HexToColor(0x4C4C4C80u) : Color.white;
 
         // daily year
-        arrInd = 4;
+        arrInd = (int)BlueVipBonus.DailyYear;
         hasReward[arrInd] = blueVipInfo.isBlueYearVip && !IsToday(rewardInfo.mRedeemedLastDailyYear);
         var rewardDailyYear = RewardTable.BlueVipRewardDailyYear;
         for (int i = 0; i < rewardDailyYear.mRewardCount; i++)
