@@ -261,12 +261,12 @@ public class CrewPanel : UISystem
 					this.crewSkill2.SetSkill(null, true);
 					break;
 				case 1:
-					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < 3);
+					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < Defines.MinCrewSetActiveRating);
 					this.crewSkill2.SetSkill(null, true);
 					break;
 				case 2:
-					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < 3);
-					this.crewSkill2.SetSkill(skills[1], selectedCrewItem.data.mRating < 3);
+					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < Defines.MinCrewSetActiveRating);
+					this.crewSkill2.SetSkill(skills[1], selectedCrewItem.data.mRating < Defines.MinCrewSetActiveRating);
 					break;
 				}
 				if(this.currentState == states.StateTeamList)
@@ -363,12 +363,12 @@ public class CrewPanel : UISystem
 					this.crewSkill2.SetSkill(null, true);
 					break;
 				case 1:
-					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < 3);
+					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < Defines.MinCrewSetActiveRating);
 					this.crewSkill2.SetSkill(null, true);
 					break;
 				case 2:
-					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < 3);
-					this.crewSkill2.SetSkill(skills[1], selectedCrewItem.data.mRating < 3);
+					this.crewSkill1.SetSkill(skills[0], selectedCrewItem.data.mRating < Defines.MinCrewSetActiveRating);
+					this.crewSkill2.SetSkill(skills[1], selectedCrewItem.data.mRating < Defines.MinCrewSetActiveRating);
 					break;
 				}
 			}
@@ -576,7 +576,7 @@ public class CrewPanel : UISystem
 				return ;
 			}
 			
-			if(this.selectedCrewItem.mLevel != 10)
+			if(this.selectedCrewItem.mLevel != Defines.MaxCrewLevel)
 			{
 				Popup.Show(Localization2.Get("crew_needmaxlevel"));
 				return ;
@@ -783,7 +783,7 @@ public class CrewPanel : UISystem
 		long totalExpForMax = 0;
 		CrewTable.Data crewData = CrewTable.Get (this.selectedCrewItem.mKind);
 
-		for(int i = this.selectedCrewItem.mLevel; i < 10; i++)
+		for(int i = this.selectedCrewItem.mLevel; i < Defines.MaxCrewLevel; i++)
 		{
 			CrewFusionTable.Data d = CrewFusionTable.GetCost((Int16)i, crewData.mRating);
 			totalExpForMax += d.mUpgradeExperience;
@@ -861,7 +861,7 @@ public class CrewPanel : UISystem
 		{
 			return ;
 		}
-		if(this.selectedCrewItem.mLevel != 10)
+		if(this.selectedCrewItem.mLevel != Defines.MaxCrewLevel)
 		{
 			Popup.Show(Localization2.Get("crew_needmaxlevel"));
 			return ;

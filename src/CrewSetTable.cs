@@ -13,7 +13,7 @@ public class CrewSetTable : Table
 	{
 		public short mKind;
 		public string mNameKey;
-		public short[] mMembers = new short[3];
+		public short[] mMembers = new short[Defines.NumCrewSetMembers];
 		public short[] mNumAugmentations = new short[(int)CrewState.NumOfCrewState];
 		public List<Augmentation>[] mAugmentations = new List<Augmentation>[(int)CrewState.NumOfCrewState];
 	}
@@ -45,7 +45,7 @@ public class CrewSetTable : Table
 				Data data = new Data();
 				data.mKind = short.Parse(tokens[n++]);
 				data.mNameKey = tokens[n++];
-				for (int i = 0; i < 3; ++i)
+				for (int i = 0; i < Defines.NumCrewSetMembers; ++i)
 					data.mMembers[i] = short.Parse(tokens[n++]);
 
 				for (int i = 0; i < (int)CrewState.NumOfCrewState; ++i)

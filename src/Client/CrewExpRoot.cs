@@ -67,7 +67,7 @@ public class CrewExpRoot : MonoBehaviour
 
 			long toplusExp = 0;
 			var crewdata = CrewTable.Get(selectedCrew.mKind);
-			for(short i = selectedCrew.mLevel; i < 10; i++)
+			for(short i = selectedCrew.mLevel; i < Defines.MaxCrewLevel; i++)
 			{
 				var leveldata = CrewFusionTable.GetCost(i, crewdata.mRating);
 				toplusExp += leveldata.mUpgradeExperience;

@@ -50,7 +50,7 @@ public class BattlePreparation : UISystem
         Events.Subscribe(EventEnum.PlatoonRoomRefresh, OnRoomRefresh);
 
         roomRoot.gameObject.SetActive(true);
-        inviteRoot.Show(3 - LocalPlatoon.Members.Count, InviteCallback);
+        inviteRoot.Show(Defines.MaxPlatoonMembers - LocalPlatoon.Members.Count, InviteCallback);
         loadoutInspector.gameObject.SetActive(false);
 
         RefresMember();
@@ -88,7 +88,7 @@ public class BattlePreparation : UISystem
 	void Update () 
 	{
         mNumInvites = 0;
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < Defines.MaxPlatoonMembers; ++i)
         {
             if (slots[i].InviteExpired())
             {
@@ -194,7 +194,7 @@ public class BattlePreparation : UISystem
     {
         if (LocalPlatoon.IsLeader(LocalAccount.Data.mAccountID))
         {
-            inviteRoot.Show(3 - LocalPlatoon.Members.Count, InviteCallback);
+            inviteRoot.Show(Defines.MaxPlatoonMembers - LocalPlatoon.Members.Count, InviteCallback);
         }
     }
 
@@ -204,7 +204,7 @@ public class BattlePreparation : UISystem
         List<int> invalidInvites = new List<int>();
         for (int i = 0; i < inviteTargets.Length; ++i)
         {
-            for (int j = 0; j < 3; ++j)
+            for (int j = 0; j < Defines.MaxPlatoonMembers; ++j)
             {
                 if (slots[j].Data != null && slots[j].Data.mAccountID == inviteTargets[i] || slots[j].inviting == inviteTargets[i])
                 {
@@ -221,7 +221,7 @@ public class BattlePreparation : UISystem
         ServerUtils.PlatoonInvite(validInvites.ToArray());
         for (int i = 0; i < validInvites.Count; ++i)
         {
-            for (int j = 0; j < 3; ++j)
+            for (int j = 0; j < Defines.MaxPlatoonMembers; ++j)
             {
                 if (slots[j].Data != null && slots[j].Data.mAccountID == validInvites[i])
                 {
@@ -233,7 +233,7 @@ public class BattlePreparation : UISystem
                 }
                 else if (slots[j].Data == null && slots[j].inviting < 0)
                 {
-                    slots[j].SetInviting(validInvites[i], 25f);
+                    slots[j].SetInviting(validInvites[i], Defines.MaxInviteWaitingTime);
                     break;
                 }
             }
@@ -243,7 +243,7 @@ public class BattlePreparation : UISystem
     void RefreshSelf()
     {
         DataStructure.PlatoonMember self = LocalPlatoon.GetMember(LocalAccount.Data.mAccountID);
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < Defines.MaxPlatoonMembers; ++i)
         {
         }
         slots[0].SetData(self);
@@ -270,7 +270,7 @@ public class BattlePreparation : UISystem
                 if (slots[slotMemberIndex].inviting >= 0)
                 {
                     bool isShift = false;
-                    for(int iterator = 3 - 1; iterator > slotMemberIndex; --iterator)
+                    for(int iterator = Defines.MaxPlatoonMembers - 1; iterator > slotMemberIndex; --iterator)
                     {
                         if(slots[iterator].inviting == members[i].mAccountID)
                         {

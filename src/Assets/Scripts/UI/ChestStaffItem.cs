@@ -98,7 +98,7 @@ public class ChestStaffItem : MonoBehaviour {
         SetEffect(data);
         if (staff == null)
         {
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < Defines.NumStaffRandomAugment; ++i)
             {
                 if (randAugTitle[i] != null)
                 {
@@ -113,7 +113,7 @@ public class ChestStaffItem : MonoBehaviour {
         }
         else
         {
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < Defines.NumStaffRandomAugment; ++i)
             {
                 if (i < Defines.StaffRandomAugmentActive[data.mRating - 1])
                 {

@@ -68,7 +68,7 @@ public class AttributeHelp
 		{
 			float staffBaseModify = 0.0f; // Base modify is always additive...
 			float staffSkillModify = 0.0f; // Base modify is always additive...
-			for (int iSlot = 0; iSlot < 3; iSlot++)
+			for (int iSlot = 0; iSlot < Defines.NumStaffSlots; iSlot++)
 			{
 				Instance.Staff staff = LocalInventory.Get<Instance.Staff>(staffs[iSlot]);
 				if (staff != null)
@@ -85,7 +85,7 @@ public class AttributeHelp
 								eligible = true;
 							}
 						}
-						for (int k = 0; k < 3; k++)
+						for (int k = 0; k < Defines.NumStaffRandomAugment; k++)
 						{
 							if (staff.mLevel >= Defines.StaffRandomAugmentUnlockLevel[k] &&
 								k < Defines.StaffRandomAugmentActive[staffData.mRating - 1] &&
@@ -248,7 +248,7 @@ public class AttributeHelp
 		float fBaseModify = 0.0f; // Base modify is Additive...
 
 		// Staffs
-		for (Int16 iSlot = 0; iSlot < 3; iSlot++)
+		for (Int16 iSlot = 0; iSlot < Defines.NumStaffSlots; iSlot++)
 		{
 			Int16 id = vehicle.mStaffs[iSlot];
 			if (iSlot == staffSlot) id = staffID;
@@ -268,7 +268,7 @@ public class AttributeHelp
 							eligible = true;
 						}
 					}
-					for (int k = 0; k < 3; k++)
+					for (int k = 0; k < Defines.NumStaffRandomAugment; k++)
 					{
 						if (staff.mLevel >= Defines.StaffRandomAugmentUnlockLevel[k] &&
 							k < Defines.StaffRandomAugmentActive[staffData.mRating - 1] &&
@@ -346,7 +346,7 @@ public class AttributeHelp
 		float modify = 0.0f;
 		float fBaseModify = 0.0f; // Base modify is Additive...
 
-		for (Int16 iSlot = 0; iSlot < 3; iSlot++)
+		for (Int16 iSlot = 0; iSlot < Defines.NumStaffSlots; iSlot++)
 		{
 			Instance.Staff staff = LocalInventory.Get<Instance.Staff>(vehicle.mStaffs[iSlot]);
 			if (staff != null)
@@ -363,7 +363,7 @@ public class AttributeHelp
 							eligible = true;
 						}
 					}
-					for (int k = 0; k < 3; k++)
+					for (int k = 0; k < Defines.NumStaffRandomAugment; k++)
 					{
 						if (staff.mLevel >= Defines.StaffRandomAugmentUnlockLevel[k] &&
 							k < Defines.StaffRandomAugmentActive[staffData.mRating - 1] &&

@@ -118,9 +118,9 @@ public class CompanySetting : MonoBehaviour
 
         int lvl;
         int.TryParse(mLevel.value, out lvl);
-        if (lvl > 30)
+        if (lvl > Defines.CompanyMaxLevelLimit)
         {
-            mLevel.value = 30.ToString();
+            mLevel.value = Defines.CompanyMaxLevelLimit.ToString();
         }
     }
 }

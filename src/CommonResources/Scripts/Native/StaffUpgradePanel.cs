@@ -263,7 +263,7 @@ public class StaffUpgradePanel : UISystem
 
 	public void OnButtonUpgrade()
 	{
-        if(mStaff.mLevel >= 15)
+        if(mStaff.mLevel >= Defines.NumStaffLevels)
         {
             Popup.Show(Localization2.Get("tank_upgrade_level_lock"));
             return;
@@ -384,7 +384,7 @@ public class StaffUpgradePanel : UISystem
         mCurExp = mStaff.mExperience;
         long addExp = mAddEXP;
         long needExp = 0;
-        for (int i = mStaff.mLevel; i < 15; i++)
+        for (int i = mStaff.mLevel; i < Defines.NumStaffLevels; i++)
         {
             StaffUpgradeTable.Data sud = StaffUpgradeTable.GetCost((short)i,staffData.mRating);
             if (sud != null)
@@ -405,9 +405,9 @@ public class StaffUpgradePanel : UISystem
             }
         }
 
-        if (mTargetLV > 15)
+        if (mTargetLV > Defines.NumStaffLevels)
         {
-            mTargetLV = 15;
+            mTargetLV = Defines.NumStaffLevels;
         }
 
         targetLv.text = string.Format("[{0}]{1}[-]", GameUtility.GetStaffLevelColor((short)mTargetLV), string.Format(Localization2.Get("tank_staff_level"), mTargetLV));
@@ -462,7 +462,7 @@ public class StaffUpgradePanel : UISystem
             level.text = string.Format("[{0}]{1}[-]", GameUtility.GetStaffLevelColor(mStaff.mLevel), string.Format(Localization2.Get("tank_staff_level"), mStaff.mLevel));
         }
 
-        StaffItem.Enough = mTargetLV >= 15;
+        StaffItem.Enough = mTargetLV >= Defines.NumStaffLevels;
         staffShow.SetUpgradeLv((short)(mTargetLV - mStaff.mLevel));
     }
 

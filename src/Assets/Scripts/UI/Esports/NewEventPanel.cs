@@ -41,7 +41,7 @@ public class NewEventPanel : UISystem
 
     public void OnGotoTankClick()
     {
-        TankPanel.Show(3, -1, null);
+        TankPanel.Show(Defines.NewEventVehicleKind, -1, null);
         Remove();
     }
 

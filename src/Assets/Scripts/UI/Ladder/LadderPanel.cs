@@ -222,7 +222,7 @@ public class LadderPanel : UISystem
 
 	public void OnDailyBonusRedeem()
 	{
-		if (LocalLadder.Data.mDailyVictories < 3 || LocalLadder.Data.mDailyBonus)
+		if (LocalLadder.Data.mDailyVictories < Defines.LadderDailyBonusVectories || LocalLadder.Data.mDailyBonus)
 			return;
 
 		ServerUtils.RedeemLadderDailyBonus ();
@@ -308,16 +308,16 @@ public class LadderPanel : UISystem
 	{
 		if (LocalLadder.Data.mDailyBonus) {
 			dailyBonusRedeemed.gameObject.SetActive (true);
-			dailyBonusProgress.text = string.Format (Localization2.GetBold("ladder_chest_progress"), 3, 3);
+			dailyBonusProgress.text = string.Format (Localization2.GetBold("ladder_chest_progress"), Defines.LadderDailyBonusVectories, Defines.LadderDailyBonusVectories);
 			ABM.Bind ("ui/textures", "ladder_daily_chest_bg_0", dailyBonusRoot);
 		} else {
 			dailyBonusRedeemed.gameObject.SetActive (false);
 
-			if (LocalLadder.Data.mDailyVictories >= 3) {
+			if (LocalLadder.Data.mDailyVictories >= Defines.LadderDailyBonusVectories) {
 				dailyBonusProgress.text = Localization2.GetBold("ladder_chest_fetchable");
 				ABM.Bind ("ui/textures", "ladder_daily_chest_bg_1", dailyBonusRoot);
 			} else {
-				dailyBonusProgress.text = string.Format (Localization2.GetBold("ladder_chest_progress"), LocalLadder.Data.mDailyVictories, 3);
+				dailyBonusProgress.text = string.Format (Localization2.GetBold("ladder_chest_progress"), LocalLadder.Data.mDailyVictories, Defines.LadderDailyBonusVectories);
 				ABM.Bind ("ui/textures", "ladder_daily_chest_bg_0", dailyBonusRoot);
 			}
 		}

@@ -188,7 +188,7 @@ public class PlatoonListPanel : MonoBehaviour
             requestFirst.gameObject.SetActive(false);
 
         nonOnList.gameObject.SetActive(mPlatoonItems.Count == 0);
-        requestMore.gameObject.SetActive(mPlatoonItems.Count >= 20);
+        requestMore.gameObject.SetActive(mPlatoonItems.Count >= Defines.MaxPlatoonsEachRequest);
         if(requestMore.gameObject.activeSelf)
         {
             var posY = Mathf.Min(halfScrollHeight - 86 - grid.cellHeight * mPlatoonItems.Count, -halfScrollHeight - 86);

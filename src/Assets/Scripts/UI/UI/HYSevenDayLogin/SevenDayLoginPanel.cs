@@ -85,7 +85,7 @@ public class SevenDayLoginPanel : UISystem
 		{
 			CheckInPanel2.Show(false, true);
 		}
-		else if(LocalAccount.Data.mLevel >= 6)
+		else if(LocalAccount.Data.mLevel >= Defines.ShowNewEventLv)
 		{
 			NewEventPanel.Show();
 		}

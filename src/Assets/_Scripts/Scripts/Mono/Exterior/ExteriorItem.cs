@@ -63,8 +63,8 @@ public class ExteriorItem : ScrollItem
             var data = ExteriorTable.Get(exteriorKind);
             ABM.Bind("ui/icon/tank", data.mNameKey, texture);
             exteriorName.text = Localization2.GetBold(data.mNameKey);
-            quality.gameObject.SetActive((data.mKind >= 200));
-            border.spriteName = data.mKind < 200 ? "tank_item_frame" : "tank_item_frame_purple";
+            quality.gameObject.SetActive((data.mKind >= Defines.Super_exterior_kind));
+            border.spriteName = data.mKind < Defines.Super_exterior_kind ? "tank_item_frame" : "tank_item_frame_purple";
         }
         RefreshStatus();
     }
