@@ -366,27 +366,27 @@ public class BattlePreparation : UISystem
         if (brief != null) name = brief.mName;
 
         string message = string.Empty;
-        if (errCode == 20)
+        if (errCode == (short)ErrorCode.PlatoonInviteeBusy)
         {
             message = string.Format(Localization2.Get("platoon_invitee_busy"), name);
         }
-        else if (errCode == 21)
+        else if (errCode == (short)ErrorCode.PlatoonInviteeReject)
         {
             message = string.Format(Localization2.Get("platoon_invitee_reject"), name);
         }
-        else if (errCode == 16)
+        else if (errCode == (short)ErrorCode.PlatoonInviteeInPlatoon)
         {
             message = string.Format(Localization2.Get("platoon_invitee_in_latoon"), name);
         }
-        else if (errCode == 17)
+        else if (errCode == (short)ErrorCode.PlatoonInviteeLadderLock)
         {
             message = string.Format(Localization2.Get("platoon_invitee_level_lock"), name);
         }
-        else if (errCode == 22)
+        else if (errCode == (short)ErrorCode.PlatoonInviteeAlready)
         {
             message = string.Format(Localization2.Get("platoon_invitee_already"), name);
         }
-        else if (errCode == 23)
+        else if (errCode == (short)ErrorCode.PlatoonInviteeSegmentLock)
         {
             message = string.Format(Localization2.Get("ladder_invite_invalid"), name);
         }
