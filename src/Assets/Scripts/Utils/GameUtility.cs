@@ -373,15 +373,15 @@ public static class GameUtility
 		if (TankTable.Get(kind) == null) return values;
 		float min, max, baseVal;
 		AttributeHelp.Calc(AugmentType.Damage, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
-		values[0] = (min + max) * 0.5f / 2000f;
+		values[0] = (min + max) * 0.5f / AttributeMaxValue.Damage;
 		AttributeHelp.Calc(AugmentType.Armor, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
-		values[1] = (100f / max - 1f) / 160f;   // the armor behind AttributeHelp's damage taken, 100 / (1 + armor)
+		values[1] = (100f / max - 1f) / AttributeMaxValue.Defense;   // the armor behind AttributeHelp's damage taken, 100 / (1 + armor)
 		AttributeHelp.Calc(AugmentType.Hitpoint, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
-		values[2] = max / 14000f;
+		values[2] = max / AttributeMaxValue.HP;
 		AttributeHelp.Calc(AugmentType.ReloadTime, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
 		values[3] = max > 0f ? (8f - 60f / max) / 6f : 0f;
 		AttributeHelp.Calc(AugmentType.SpeedLimit, kind, staffs, exterior, out min, out max, out baseVal, final, final, final, charge, final);
-		values[4] = max / 80f;
+		values[4] = max / AttributeMaxValue.Speed;
 		for (int i = 0; i < values.Length; ++i)
 			values[i] = Mathf.Max(0f, values[i] * 10f);
 		return values;
