@@ -16,7 +16,7 @@ public class ReticleMachineGun : MonoBehaviour {
 	void Start () {
 		mMagazineSize = Player.controlled.weapons[0].mAmmoPerMagazine;
 
-		underscore.width = (int)(30 + mMagazineSize * 13);
+		underscore.width = 30 + mMagazineSize * 13;
 
 		mAmmoSprite.Add(ammoTemplate);
 

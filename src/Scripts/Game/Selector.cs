@@ -42,7 +42,7 @@ public class Selector : MonoBehaviour
         }
 
         Vector3 pos = optionTemplate.transform.localPosition;
-        pos.x += (float)mWidth * (float)mOptions;
+        pos.x += mWidth * (float)mOptions;
         newOption.transform.localPosition = pos;
         mOptions++;
 

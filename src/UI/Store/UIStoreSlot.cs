@@ -70,8 +70,8 @@ public class StorePanel : UISystem
     public void OnTabChanged(int tab)
     {
         panels[(int)mTab].gameObject.SetActive(false);
-        panels[(int)tab].gameObject.SetActive(true);
-        UIAnimation.FlyIn(panels[(int)tab].gameObject, Vector3.zero, new Vector3(300, 0, 0));
+        panels[tab].gameObject.SetActive(true);
+        UIAnimation.FlyIn(panels[tab].gameObject, Vector3.zero, new Vector3(300, 0, 0));
         mTab = (Merchandise)tab;
     }
 

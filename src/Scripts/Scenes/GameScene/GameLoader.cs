@@ -153,7 +153,7 @@ public class GameLoader : MonoBehaviour
 
 	public static IEnumerable	SwitchVehicleModelForPlayer(GameObject go, Player player, short kind, short exteriorKind)
 	{
-        yield return VehicleUtils.InstantiateByTankKind((short)kind, (short)exteriorKind, false, true);
+        yield return VehicleUtils.InstantiateByTankKind(kind, exteriorKind, false, true);
         var	newModel = Coroutines.GetOutput<GameObject>(go, 1);
 		if (newModel != null)
 		{
@@ -163,7 +163,7 @@ public class GameLoader : MonoBehaviour
 			player.model = newModel;
 			newModel.transform.SetParent(player.transform, false);
 
-            yield return VehicleUtils.InstantiateDecalAOByTankKind((short)kind, (short)exteriorKind, true, false);
+            yield return VehicleUtils.InstantiateDecalAOByTankKind(kind, exteriorKind, true, false);
             var	decal = Coroutines.GetOutput<GameObject>(go, 1);
 			if (decal)
 			{
