@@ -130,16 +130,14 @@ public class TankAnimation : MonoBehaviour
 		MathU.Angle.Round(mRightWheelRotation);
 		if (leftWheels != null)
 		{
-			Transform[] wheels = leftWheels;
-			foreach (Transform wheel in wheels)
+			foreach (Transform wheel in leftWheels)
 			{
 				wheel.localRotation = Quaternion.AngleAxis(mLeftWheelRotation, Vector3.right);
 			}
 		}
 		if (rightWheels != null)
 		{
-			Transform[] wheels = rightWheels;
-			foreach (Transform wheel in wheels)
+			foreach (Transform wheel in rightWheels)
 			{
 				wheel.localRotation = Quaternion.AngleAxis(mRightWheelRotation, Vector3.right);
 			}

@@ -295,13 +295,11 @@ public abstract class AbilityBase : MonoBehaviour
 			float num2 = formula.Evaluate(player, this) - num;
 			if (num2 > 0.099f)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(+" + num2.ToString("0.0") + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(+" + num2.ToString("0.0") + ")[-]";
 			}
 			else if (num2 < -0.099f)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(-" + (0f - num2).ToString("0.0") + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(-" + (0f - num2).ToString("0.0") + ")[-]";
 			}
 			SetTank(tankData);
 			SetStaff(staffData, staffLevel);
@@ -332,13 +330,11 @@ public abstract class AbilityBase : MonoBehaviour
 			num2 -= num;
 			if (num2 > 0.001f)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(+" + GameUtility.PercentageString(num2, "0.0") + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(+" + GameUtility.PercentageString(num2, "0.0") + ")[-]";
 			}
 			else if (num2 < -0.001f)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(-" + GameUtility.PercentageString(0f - num2, "0.0") + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(-" + GameUtility.PercentageString(0f - num2, "0.0") + ")[-]";
 			}
 			SetTank(tankData);
 			SetStaff(staffData, staffLevel);
@@ -367,13 +363,11 @@ public abstract class AbilityBase : MonoBehaviour
 			int num4 = (int)formula.Evaluate(player, this) - num2;
 			if (num3 != 0)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(+" + num3.ToString() + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(+" + num3.ToString() + ")[-]";
 			}
 			if (num4 != 0)
 			{
-				string str = text2;
-				text2 = str + AbilityUpgrade.colorCode + "(+" + num4.ToString() + ")[-]";
+				text2 = text2 + AbilityUpgrade.colorCode + "(+" + num4.ToString() + ")[-]";
 			}
 			SetTank(tankData);
 			SetStaff(staffData, staffLevel);
@@ -397,8 +391,7 @@ public abstract class AbilityBase : MonoBehaviour
 			int num2 = (int)formula.Evaluate(player, this) - num;
 			if (num2 != 0)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(+" + num2.ToString() + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(+" + num2.ToString() + ")[-]";
 			}
 			SetTank(tankData);
 			SetStaff(staffData, staffLevel);
@@ -429,13 +422,11 @@ public abstract class AbilityBase : MonoBehaviour
 			int num4 = (int)(dot.Evaluate(player, this) * repeats.Evaluate(player, this)) - num2;
 			if (num3 != 0)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(+" + num3.ToString() + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(+" + num3.ToString() + ")[-]";
 			}
 			if (num4 != 0)
 			{
-				string str = text2;
-				text2 = str + AbilityUpgrade.colorCode + "(+" + num4.ToString() + ")[-]";
+				text2 = text2 + AbilityUpgrade.colorCode + "(+" + num4.ToString() + ")[-]";
 			}
 			SetTank(tankData);
 			SetStaff(staffData, staffLevel);
@@ -459,13 +450,11 @@ public abstract class AbilityBase : MonoBehaviour
 			float num2 = interval.Evaluate(player, this) * repeats.Evaluate(player, this) - num;
 			if (num2 > 0.001f)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(+" + num2.ToString("0.0") + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(+" + num2.ToString("0.0") + ")[-]";
 			}
 			else if (num2 < -0.001f)
 			{
-				string str = text;
-				text = str + AbilityUpgrade.colorCode + "(-" + (0f - num2).ToString("0.0") + ")[-]";
+				text = text + AbilityUpgrade.colorCode + "(-" + (0f - num2).ToString("0.0") + ")[-]";
 			}
 			SetTank(tankData);
 			SetStaff(staffData, staffLevel);
