@@ -91,7 +91,7 @@ public class GuideChooseTank :  UISystem
                 continue;
             }
 
-            if (i >= 3)
+            if (i >= maxSkillNum)
                 break;
             abilitys[i] = abs[i];
             if (abs[i].variant == 0)

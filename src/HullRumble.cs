@@ -56,13 +56,13 @@ public class HullRumble : MonoBehaviour
 		{
 			return;
 		}
-		float impulse = mTank.GetImpulse() * 18f;
+		float impulse = mTank.GetImpulse() * Multiplier;
 		if (Mathf.Abs(impulse) > 0.1f)
 		{
-			float kick = impulse * -1f;
-			if (Mathf.Abs(kick) > 150f)
+			float kick = impulse * collisionIntensity;
+			if (Mathf.Abs(kick) > CollisionCap)
 			{
-				kick = 150f * Mathf.Sign(kick);
+				kick = CollisionCap * Mathf.Sign(kick);
 			}
 			mOscillater.AddVelocity(new Vector3(kick, 0f, 0f));
 			mTank.SetImpulse(0f);

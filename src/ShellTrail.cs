@@ -44,10 +44,10 @@ public class ShellTrail : MonoBehaviour
 		if (!Mathf.Approximately(distance, 0f))
 		{
 			delta /= distance;
-			mCurrentPosition += Mathf.MoveTowards(0f, distance, Time.deltaTime * 512f) * delta;
+			mCurrentPosition += Mathf.MoveTowards(0f, distance, Time.deltaTime * maxSpeed) * delta;
 			if (mEffect != null && !mEffect.activeSelf)
 			{
-				mTraveled += Time.deltaTime * 512f;
+				mTraveled += Time.deltaTime * maxSpeed;
 				if (mTraveled > 2f)
 				{
 					mEffect.SetActive(true);

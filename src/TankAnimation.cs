@@ -106,11 +106,11 @@ public class TankAnimation : MonoBehaviour
 			float speed = mTank.GetSpeed();
 			float rotatingSpeed = mTank.GetRotatingSpeed();
 			mLeftTrackSpeed = (mRightTrackSpeed = speed * trackSpeedCoeff);
-			mLeftWheelSpeed = (mRightWheelSpeed = speed * 30f);
-			mLeftTrackSpeed += rotatingSpeed * 0.108f;
-			mRightTrackSpeed -= rotatingSpeed * 0.108f;
-			mLeftWheelSpeed += rotatingSpeed * 4.5f;
-			mRightWheelSpeed -= rotatingSpeed * 4.5f;
+			mLeftWheelSpeed = (mRightWheelSpeed = speed * wheelSpeedCoeff);
+			mLeftTrackSpeed += rotatingSpeed * trackRotatingCoeff;
+			mRightTrackSpeed -= rotatingSpeed * trackRotatingCoeff;
+			mLeftWheelSpeed += rotatingSpeed * wheelRotatingCoeff;
+			mRightWheelSpeed -= rotatingSpeed * wheelRotatingCoeff;
 		}
 		mLeftTrackOffset += Time.deltaTime * mLeftTrackSpeed;
 		mRightTrackOffset += Time.deltaTime * mRightTrackSpeed;

@@ -13,7 +13,7 @@ public class RP3TeamMember : MonoBehaviour {
 	public UIButton2[] pFriendBtns;
 	
 	//Data
-	private int[] mPlayerAccoutIds = new int[4];
+	private int[] mPlayerAccoutIds = new int[mPlayerNum];
 
 	// Use this for initialization
 	void Start () {

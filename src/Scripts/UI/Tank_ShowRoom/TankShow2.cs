@@ -48,10 +48,10 @@ public class TankShow2 : MonoBehaviour
         remove { pb -= value; }
     }
 
-    float[] radarThresholds = new float[5] { 10, 10, 10, 10, 10 };
-    float[] radarThresholds2 = new float[5] { 10, 10, 10, 10, 10 };
-    float[] radarValues = new float[5];
-    float[] radarValues2 = new float[5];
+    float[] radarThresholds = new float[dimensionNum] { 10, 10, 10, 10, 10 };
+    float[] radarThresholds2 = new float[dimensionNum] { 10, 10, 10, 10, 10 };
+    float[] radarValues = new float[dimensionNum];
+    float[] radarValues2 = new float[dimensionNum];
 
     bool mInitialed;
 
@@ -89,7 +89,7 @@ public class TankShow2 : MonoBehaviour
         radarValues = GameUtility.CalcTankDimensionValus(vehicle, false, true);
         radarValues2 = GameUtility.CalcTankDimensionValus(vehicle, true, true);
 
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < dimensionNum; i++)
         {
             radarValues2[i] = (radarValues2[i] - radarValues[i]) * 3f + radarValues[i];
         }
