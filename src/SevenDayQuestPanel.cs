@@ -189,7 +189,7 @@ public class SDQQuests : MonoBehaviour
 					continue;
 			}
 
-			short day = (short)(it.mData.mStartTime / 86400 + 1);
+			short day = (short)(it.mData.mStartTime / Timer.SEC_OF_DAY + 1);
 			if (day != mCurrentDay)
 				continue;
 			if (it.mData.mCondition == QuestGoal.SevenDayQuestFinished)
@@ -289,7 +289,7 @@ public class SDQAllDayQuests : MonoBehaviour
 			}
 		}
 		long now = Timer.sysTime;
-		short today = (short)((now - start) / 86400 + 1);
+		short today = (short)((now - start) / Timer.SEC_OF_DAY + 1);
 
 		return today;
 	}
@@ -303,7 +303,7 @@ public class SDQAllDayQuests : MonoBehaviour
 			if (it.mData.mType != (int)QuestType.Daily)
 				continue;
 
-			short day = (short)(it.mData.mStartTime / 86400 + 1);
+			short day = (short)(it.mData.mStartTime / Timer.SEC_OF_DAY + 1);
 			if (day > today)
 				continue;
 

@@ -168,7 +168,7 @@ public class StaffTankAssign : MonoBehaviour
                     onInstanceProxy = item;
                 }
 
-                for(short i = 0; i < 3; ++i)
+                for(short i = 0; i < Defines.NumStaffSlots; ++i)
                 {
                     Instance.Staff staff = LocalInventory.Get<Instance.Staff>(mVehicle.mStaffs[i]);
                     staffs[i].SetData(mVehicle, staff);
@@ -202,7 +202,7 @@ public class StaffTankAssign : MonoBehaviour
     {
         Dictionary<short, float> modifyMap = new Dictionary<short, float>();
         int totalLevel = 0;
-        for (short i = 0; i < 3; ++i )
+        for (short i = 0; i < Defines.NumStaffSlots; ++i )
         {
             Instance.Staff staff = LocalInventory.Get<Instance.Staff>(mVehicle.mStaffs[i]);
             if (staff != null)
@@ -267,7 +267,7 @@ public class StaffTankAssign : MonoBehaviour
 
     public void OnButtonDemountAll()
     {
-        for(short i = 0; i < 3; ++i)
+        for(short i = 0; i < Defines.NumStaffSlots; ++i)
         {
             Instance.Staff staff = LocalInventory.Get<Instance.Staff>(mVehicle.mStaffs[i]);
             if (staff != null)
@@ -286,7 +286,7 @@ public class StaffTankAssign : MonoBehaviour
     {
         if (object.ReferenceEquals(mVehicle, vehicle))
         {
-            for (short i = 0; i < 3; ++i)
+            for (short i = 0; i < Defines.NumStaffSlots; ++i)
             {
                 Instance.Staff staff = LocalInventory.Get<Instance.Staff>(vehicle.mStaffs[i]);
                 if (staff == null)

@@ -215,7 +215,7 @@ public class VehicleSwitch : MonoBehaviour {
 
 		RefreshTeammates();
 
-		leftRespawn.text = (3 - Player.controlled.numRespawns).ToString();
+		leftRespawn.text = (Defines.RespawnPerGame - Player.controlled.numRespawns).ToString();
 
 		CameraController.main.enabled = false;
 

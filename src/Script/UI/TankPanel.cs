@@ -769,7 +769,7 @@ public class TankPanel : UISystem {
 	}
 
 	void SetTankStaff(Instance.Vehicle vehicle) {
-		for (short i = 0; i < 3; ++i) {
+		for (short i = 0; i < Defines.NumStaffSlots; ++i) {
 			Instance.Staff staff = LocalInventory.Get<Instance.Staff>(vehicle.mStaffs[i]);
 			staffs[i].Set(vehicle, staff, i);
 		}

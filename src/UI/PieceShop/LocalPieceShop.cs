@@ -43,10 +43,10 @@ public class LocalPieceShop : MonoBehaviour
         get
         {
             DateTime date = DateTime.Now;
-            if (date.Hour < 12)
-                return (long)(new DateTime(date.Year, date.Month, date.Day, 12, 0, 0) - GameUtility.DateOrigin).TotalSeconds;
+            if (date.Hour < Defines.PieceShopResetHour2)
+                return (long)(new DateTime(date.Year, date.Month, date.Day, Defines.PieceShopResetHour2, 0, 0) - GameUtility.DateOrigin).TotalSeconds;
             else
-                return (long)(new DateTime(date.Year, date.Month, date.Day, 0, 0, 0) - GameUtility.DateOrigin).TotalSeconds + 86400;
+                return (long)(new DateTime(date.Year, date.Month, date.Day, Defines.PieceShopResetHour1, 0, 0) - GameUtility.DateOrigin).TotalSeconds + Timer.SEC_OF_DAY;
         }
     }
 

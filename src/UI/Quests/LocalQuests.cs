@@ -78,7 +78,7 @@ public class LocalQuests : MonoBehaviour
             mQuests.Add(quest);
         }
         LocalAccount.Data.mActivity = 0;
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < Defines.NumActivityReward; ++i)
         {
             LocalAccount.Data.mActivityRrewardReceived[i] = false;
         }

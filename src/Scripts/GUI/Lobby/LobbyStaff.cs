@@ -50,7 +50,7 @@ public class LobbyStaffInterface : MonoBehaviour {
 
     public void SetStaffs(Instance.Vehicle vehicle) {
         mVehicle = vehicle;
-        for (short i = 0; i < 3; i++) {
+        for (short i = 0; i < Defines.NumStaffSlots; i++) {
             Instance.Staff staff = LocalInventory.Get<Instance.Staff>(vehicle.mStaffs[i]);
             staffs[i].Refresh(staff, i);
         }
@@ -68,7 +68,7 @@ public class LobbyStaffInterface : MonoBehaviour {
 
     void OnStaffDemount(Instance.Vehicle vehicle) {
         if (mVehicle == vehicle) {
-            for (short i = 0; i < 3; i++) {
+            for (short i = 0; i < Defines.NumStaffSlots; i++) {
                 Instance.Staff staff = LocalInventory.Get<Instance.Staff>(vehicle.mStaffs[i]);
                 staffs[i].Refresh(staff, i);
             }

@@ -83,7 +83,7 @@ public class CompanyEntrance : MonoBehaviour
 		Events.Subscribe(EventEnum.OnCompanyLoadMore, OnLoadMoreClick);
 
 		curPage = 1;
-		ServerUtils.CompanyGet(curPage, 10);
+		ServerUtils.CompanyGet(curPage, Defines.ComanyPageSize);
 
 		emptyTips.gameObject.SetActive(mTargets.Count <= 0);
 		emptySearch.gameObject.SetActive(false);
@@ -91,7 +91,7 @@ public class CompanyEntrance : MonoBehaviour
 		btnJoin.gameObject.SetActive(mTargets.Count > 0);
 		mSearchResult = null;
 		mCompanys.Clear();
-		tabCreate.gameObject.SetActive(LocalAccount.Data.mLevel >= 10);
+		tabCreate.gameObject.SetActive(LocalAccount.Data.mLevel >= Defines.CompanyCreateLevel);
 
 		avatarPanel.Hide();
 		companyAvata.spriteName = avatarPanel.LastAvatar.ToString();
@@ -110,7 +110,7 @@ public class CompanyEntrance : MonoBehaviour
 			company.Read(br);
 			mCompanys.Add(company);
 		}
-		morePage = (sz < total) && (sz >= 10);
+		morePage = (sz < total) && (sz >= Defines.ComanyPageSize);
 		if (morePage == false)
 		{
 			Debug.Log("no more company");
@@ -273,7 +273,7 @@ public class CompanyEntrance : MonoBehaviour
 
 	private void OnLoadMoreClick()
 	{
-		ServerUtils.CompanyGet(curPage, 10);
+		ServerUtils.CompanyGet(curPage, Defines.ComanyPageSize);
 	}
 
 	public void OnChangeIconClick()
@@ -302,9 +302,9 @@ public class CompanyEntrance : MonoBehaviour
 			return;
 		}
 
-		if (LocalAccount.Data.mLevel < 10)
+		if (LocalAccount.Data.mLevel < Defines.CompanyCreateLevel)
 		{
-			Popup.Show(string.Format(Localization2.Get("company_create_level"), 10));
+			Popup.Show(string.Format(Localization2.Get("company_create_level"), Defines.CompanyCreateLevel));
 			return;
 		}
 
@@ -316,14 +316,14 @@ public class CompanyEntrance : MonoBehaviour
 
 		if (inputName.value == inputName.defaultText || inputName.value.Length == 0)
 		{
-			Popup.Show(string.Format(Localization2.Get("company_name_len"), 16));
+			Popup.Show(string.Format(Localization2.Get("company_name_len"), Defines.MaxLengthCompanyName));
 			return;
 		}
 
 		int count = inputName.value.Length;
-		if (count > 16)
+		if (count > Defines.MaxLengthCompanyName)
 		{
-			Popup.Show(string.Format(Localization2.Get("company_name_len"), 16));
+			Popup.Show(string.Format(Localization2.Get("company_name_len"), Defines.MaxLengthCompanyName));
 			return;
 		}
 
@@ -334,9 +334,9 @@ public class CompanyEntrance : MonoBehaviour
 		}
 
 		count = inputProunce.value.Length;
-		if (count > 50)
+		if (count > Defines.MaxLengthCompanyDesc)
 		{
-			Popup.Show(string.Format(Localization2.Get("company_desc_len"), 50));
+			Popup.Show(string.Format(Localization2.Get("company_desc_len"), Defines.MaxLengthCompanyDesc));
 			return;
 		}
 

@@ -66,9 +66,9 @@ public class CompanyManager : MonoBehaviour
 			return;
 		}
 
-		if (Timer.sysTime - LocalCompany.Instance.Brief.mLastResign < 8 * 3600)
+		if (Timer.sysTime - LocalCompany.Instance.Brief.mLastResign < Defines.CompanyResignIntervalHour * 3600)
 		{
-			Popup.Show(string.Format(Localization2.Get("company_resign_limit"), 8));
+			Popup.Show(string.Format(Localization2.Get("company_resign_limit"), Defines.CompanyResignIntervalHour));
 			return;
 		}
 

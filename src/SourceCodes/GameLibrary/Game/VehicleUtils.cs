@@ -156,7 +156,7 @@ public class VehicleUtils
 
     public static float ScoreOfStaff(short kind, short level, short rating)
     {        
-        return Defines.StaffPower[rating - 1] * (1f + 0.01f * level);
+        return Defines.StaffPower[rating - 1] * (1f + Defines.StaffPowerDelta * level);
     }
 
     public static int GetEquipableCount(Instance.Vehicle vehicle)

@@ -85,7 +85,7 @@ public class ContactPanel : UISystem
 		switch(mTab)
 		{
 		case Tab.Friends:
-			subtitle.text = Localization2.Get("contact_num") + ": " + LocalContacts.numFriends + "/" + 100;
+			subtitle.text = Localization2.Get("contact_num") + ": " + LocalContacts.numFriends + "/" + Defines.MaxNumContacts;
 			break;
 		case Tab.Requests:
 			subtitle.text = Localization2.Get("contact_request_num") + ": " + LocalContacts.numRequested;
@@ -137,14 +137,14 @@ public class ContactPanel : UISystem
 			Popup.Show(Localization2.Get("contact_query_exist_3"));
 			return;
 		}
-		if (LocalContacts.numFriends >= 100)
+		if (LocalContacts.numFriends >= Defines.MaxNumContacts)
 		{
-			Popup.Show(string.Format(Localization2.Get("contact_num_too_much"), 100));
+			Popup.Show(string.Format(Localization2.Get("contact_num_too_much"), Defines.MaxNumContacts));
 			return;
 		}
-		if (LocalContacts.numRequesting >= 20)
+		if (LocalContacts.numRequesting >= Defines.MaxNumRequestContacts)
 		{
-			Popup.Show(string.Format(Localization2.Get("contact_request_too_much"), 20));
+			Popup.Show(string.Format(Localization2.Get("contact_request_too_much"), Defines.MaxNumRequestContacts));
 			return;
 		}
 		ServerUtils.ContactRequestByName(queryInput.value);
