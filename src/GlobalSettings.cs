@@ -375,10 +375,10 @@ public class GlobalSettings : UISystem
 
 	private void RefreshLanguageStatus()
 	{
-		string tente = Localization2.language;
+		string currentLanguage = Localization2.language;
 		for (int i = 0; i < languages.Length; ++i)
 		{
-			languages[i].tick.enabled = (languages[i].language == tente);
+			languages[i].tick.enabled = (languages[i].language == currentLanguage);
 		}
 	}
 

@@ -263,14 +263,14 @@ public class ShowRewards : UISystem
         pShowcasing.gameObject.SetActive(true);   // GameObject
         pGrid.gameObject.SetActive(false);
 
-        ExteriorTable.Data excalibur = ExteriorTable.Get(exterior);
+        ExteriorTable.Data exteriorData = ExteriorTable.Get(exterior);
 
-        string title = string.Format(Localization2.Get("showrewards_title3"), Localization2.Get(excalibur.mNameKey));
+        string title = string.Format(Localization2.Get("showrewards_title3"), Localization2.Get(exteriorData.mNameKey));
         pTitle.text = GameUtility.Bold(title);
 
-        if (excalibur != null)
+        if (exteriorData != null)
         {
-            pExteriorBonus.text = GameUtility.AugmentTypeToString(excalibur.mAugmentType) + "+" + Mathf.Abs(Mathf.Round(excalibur.mAugmentData * 100.0f)).ToString() + "%";
+            pExteriorBonus.text = GameUtility.AugmentTypeToString(exteriorData.mAugmentType) + "+" + Mathf.Abs(Mathf.Round(exteriorData.mAugmentData * 100.0f)).ToString() + "%";
         }
 
         if (0 < ShowRewards.mExteriorExchanges.Count)
@@ -285,12 +285,12 @@ public class ShowRewards : UISystem
 
         if (pShowcasing.IsAlreadySetUp())
         {
-            pShowcasing.RefreshByKind(excalibur.mTankKind, exterior, false);
+            pShowcasing.RefreshByKind(exteriorData.mTankKind, exterior, false);
         }
         else
         {
             pShowcasing.Setup();
-            pShowcasing.RefreshByKind(excalibur.mTankKind, exterior, false);
+            pShowcasing.RefreshByKind(exteriorData.mTankKind, exterior, false);
         }
 
         // play effect at tank model position ( if the effect is still playing, no need )

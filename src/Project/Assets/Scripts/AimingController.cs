@@ -726,9 +726,9 @@ public class AimingController : MonoBehaviour
     {
         Player onPlayer = null;
 
-        for (Transform tftn = collider.transform; tftn; tftn = tftn.parent)
+        for (Transform t = collider.transform; t; t = t.parent)
         {
-            onPlayer = tftn.GetComponent<Player>();
+            onPlayer = t.GetComponent<Player>();
             if (onPlayer)
                 break;
         }

@@ -24,9 +24,9 @@ public class TankPhaseStar : MonoBehaviour
 		{
 			for(int i = grid.transform.childCount; i < num; i++)
 			{
-				GameObject photoshopiStar = GameObject.Instantiate(star) as GameObject;	
+				GameObject newStar = GameObject.Instantiate(star) as GameObject;	
 				
-				photoshopiStar.transform.SetParent(grid.transform,false);
+				newStar.transform.SetParent(grid.transform,false);
 			}
 		}
 		else
