@@ -337,7 +337,7 @@ public class CrewPanel : UISystem
 					AbilitysTexts [i].text = "[b][i][9B9A98FF]" + GameUtility.AugmentTypeToString (selectedCrewItem.data.mAugmentations [i].mType) + 
 						"+" +
 							Math.Abs(selectedCrewItem.data.mAugmentations [i].mBaseData + (selectedCrewItem.mLevel-1) * selectedCrewItem.data.mAugmentations [i].mDeltaData).ToString("0.0%");
-					CrewTable.Data data = CrewTable.Get ((Int16)(selectedCrewItem.mKind + 1));
+					CrewTable.Data data = CrewTable.Get (selectedCrewItem.data.mEvolveTo);
 					if (data != null)
 					{
 						AbilitysTexts [i].text += "[15E569FF]<+" + 

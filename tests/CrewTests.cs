@@ -97,6 +97,7 @@ public class CrewTests
 			Pick(20, 24, 25, 27);
 			Assert.Equal(3, CrewItemsForUpgrade.CrewMemberList.Count(m => m.bSelected));
 			Assert.Equal("1350", p.EvolveCostLabel.text);
+			Assert.Contains("<+1.3%>", p.AbilitysTexts[0].text);   // the evolved kind's (13020's) attribute beside its own
 			t.Run("call CrewPanel.OnToServerEvolve");
 			t.Host.Wait(4);
 			Assert.Equal(13020, Get(26).mKind);

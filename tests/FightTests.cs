@@ -133,6 +133,21 @@ public class FightTests
 		}
 	}
 
+	// A gun of one shot a magazine (the T-34's) fires when the button is let go, not while it is held.
+	[Fact]
+	public void ASingleShotGunFiresOnRelease()
+	{
+		using (TestHost t = Start(more: s => s.vehicles[0].owned = false))
+		{
+			Play(t);
+			Assert.Equal(11, Me.currentVehicleKind);
+			t.Run("key Space down"); t.Run("wait 1");
+			Assert.Equal(1, Me.magazine[0]);
+			t.Run("key Space up");
+			t.Until(() => Me.magazine[0] == 0);
+		}
+	}
+
 	// King of the Hill (kills do not end it): the player's hits, then the bots' fire from where they stand; the player's staff
 	// has the hit-taken passive (skill 201, 10% less damage), the bot across from it has it as its nearest foe.
 	[Fact]

@@ -90,9 +90,12 @@ public class SocialTests
 	[Fact]
 	public void FriendsAreApprovedRemovedFoundByNameRequestedAndRetracted()
 	{
-		using (TestHost t = Lobby())
+		using (TestHost t = Lobby(st => st.requested.Add(new BriefState { id = 40002, name = "Ranger" })))
 		{
 			State s = t.Host.Server.State;
+			Assert.NotNull(LocalContacts.GetRequested(40002));
+			t.Run("server ContactRequestRetrieve 40002");   // its sender takes it back
+			t.Until(() => LocalContacts.GetRequested(40002) == null);
 			Do(t, "call LobbyFlow.OnButtonContact", "In the lobby");
 			Do(t, "call ContactPanel.OnChangeTab 1", () => Open<ContactItem>());
 			Do(t, "call ContactItem.OnButtonApprove", () => LocalContacts.Get(20002) != null);

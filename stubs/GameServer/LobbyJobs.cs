@@ -77,6 +77,8 @@ namespace GameServer
 		public void AnnouncementAdd(uint id, string text, bool loop = false, int interval = 0) { Push(UserMessage.AnnouncementAdd, null, (w, a) => WritePronouncement(w, id, text, loop, interval)); }
 		public void AnnouncementUpdate(uint id, string text, bool loop = false, int interval = 0) { Push(UserMessage.AnnouncementUpdate, null, (w, a) => WritePronouncement(w, id, text, loop, interval)); }
 		public void AnnouncementCancel(uint id) { Push(UserMessage.AnnouncementCancel, null, (w, a) => w.Write(id)); }
+		// a player who asked to be a friend takes the request back
+		public void ContactRequestRetrieve(int id) { Push(UserMessage.ContactRequestRetrieve, a => Take(State.requested, id), (w, a) => w.Write(id)); }
 
 		static void WritePronouncement(BinaryWriter w, uint id, string text, bool loop, int interval)
 		{

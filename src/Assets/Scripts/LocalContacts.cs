@@ -203,7 +203,7 @@ public class LocalContacts : MonoBehaviour
 
     void OnMsgContactRequestRetrieve(BinaryReader br)
     {
-        short account = br.ReadInt16();
+        int account = br.ReadInt32();
         if (mRequested.ContainsKey(account))
         {
             mRequested.Remove(account);

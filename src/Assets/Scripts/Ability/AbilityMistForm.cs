@@ -54,6 +54,7 @@ public class AbilityMistForm : AbilityBase
         {
             case CooldownStatus.OnActivate:
                 mMod.mValue = mSpeedBuff.Evaluate(player, this);
+                player.modifier.AddTemporaryModifier(AugmentType.Damage, mDamageBuff.Evaluate(player, this), mCooldown.unleashDuration);
                 player.ApplyAilment(AilmentType.CantAttack, mCooldown.unleashDuration, Player.AilmentApplyMethod.Compare);
 
                 if (mUI) mUI.SetTriggered(true);

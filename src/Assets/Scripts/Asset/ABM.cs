@@ -506,7 +506,7 @@ public class ABM : MonoBehaviour {
                         }
                     }
 
-                    if (needDownload) {
+                    if (needDownload && Path.GetFullPath(mExternalDir + entry.mPath).StartsWith(Path.GetFullPath(mExternalDir))) {
                         Downloader downloader = new Downloader(entry);
                         downloader.mFinished = false;
                         mDownloaders.Add(downloader);

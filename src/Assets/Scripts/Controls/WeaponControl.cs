@@ -203,7 +203,6 @@ public class WeaponControl : MonoBehaviour
 			if (mWeapon != null) {
 				mAutomatic = mWeapon.mAmmoPerMagazine > 1;
 			}
-			mAutomatic = true;
 			mPressing = false;
 			mDoubleBarrel = (mTankData.mKind % doubleBarrelTankKind == 0) && (mTankData.mKind < 5000);
 			weaponButton.isEnabled = (mWeapon != null);
