@@ -12,6 +12,7 @@ namespace GameServer
 	{
 		readonly TcpClient mClient;
 		readonly NetworkStream mStream;
+		readonly Socket mSocket;   // kept: a closed TcpClient drops its Client, while the socket itself throws ObjectDisposedException
 		readonly object mSendLock = new object();
 		public readonly StandInServer Server;
 		public readonly bool Login;
@@ -28,13 +29,14 @@ namespace GameServer
 			Server = server; mClient = client; Login = login;
 			mClient.NoDelay = true;
 			mStream = client.GetStream();
+			mSocket = client.Client;
 		}
 
 		public void Run()
 		{
 			byte[] header = new byte[4];
 			try {
-				while (mClient.Client.Poll(-1, SelectMode.SelectRead)) {
+				while (mSocket.Poll(-1, SelectMode.SelectRead)) {
 					lock (mIdleLock) mBusy = true;
 					bool open = true;
 					Batch(() => {

@@ -90,6 +90,7 @@ namespace UnityEngine
 			Time.frameCount = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
 			SceneManager.Reset();
 			Resources.Reset();
+			Input.Reset();
 		}
 
 		static void Each(MonoBehaviour[] all, string message)

@@ -140,6 +140,9 @@ namespace UnityEngine
 
 		public static void SetAxis(string name, float value) { lock (sAxes) sAxes[name] = value; }
 
+		// No key or axis held: the frame count starts again, and a key set in an earlier run would read as just changed.
+		internal static void Reset() { lock (sAxes) sAxes.Clear(); lock (sKeys) sKeys.Clear(); }
+
 		public static void SetKey(KeyCode key, bool down)
 		{
 			lock (sKeys)
